@@ -1,0 +1,35 @@
+namespace ProtoLib
+{
+    public enum ENUM_MODEL_CLASS
+    {
+        MODEL_CLASS_FOOD_1 = 1001, // 普通食物军团生物1
+        MODEL_CLASS_FOOD_2 = 1002, // 普通食物军团生物2
+        MODEL_CLASS_FOOD_3 = 1003, // 普通食物军团生物3
+        MODEL_CLASS_BULLET_FOOD = 1004, // 豆子食物
+        MODEL_CLASS_BULLET = 0, // 特殊豆子生物
+
+        MODEL_CLASS_VIRUS_1 = 3001, // 病毒怪物
+        MODEL_CLASS_VIRUS_2 = 3002,
+        MODEL_CLASS_VIRUS_3 = 3003,
+        MODEL_CLASS_VIRUS_4 = 3004,
+        MODEL_CLASS_VIRUS_5 = 3005,
+        MODEL_CLASS_VIRUS_6 = 3006,
+        MODEL_CLASS_VIRUS_7 = 3007,
+        MODEL_CLASS_VIRUS_8 = 3008,
+        MODEL_CLASS_VIRUS_9 = 3009,
+        MODEL_CLASS_VIRUS_10 = 3010,
+
+        MODEL_CLASS_PLAYERBIRD = 10000, // 玩家
+        MODEL_CLASS_PLAYERPANDA = 10001, // 玩家
+        MODEL_CLASS_PLAYERCHICKEN = 10002, // 玩家
+        MODEL_CLASS_PLAYERKNIGHT = 10003, // 玩家
+        MODEL_CLASS_PLAYERLION = 10004, // 玩家
+        MODEL_CLASS_PLAYERDEVIL = 10005, // 玩家
+        MODEL_CLASS_PLAYERGHOST = 10006, // 玩家
+        MODEL_CLASS_PLAYERNATIVE = 10007, // 玩家
+        MODEL_CLASS_PLAYERDUSTPAN = 10008, // 玩家
+        MODEL_CLASS_PLAYERFROG = 10009, // 玩家
+        MODEL_CLASS_PLAYERSKULL = 10010, // 玩家
+        MODEL_CLASS_PLAYERTREEMAN = 10011, // 玩家
+    }
+}

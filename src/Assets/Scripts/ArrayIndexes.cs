@@ -1,0 +1,5 @@
+[System.Serializable]
+public class ArrayIndexes
+{
+    public int[] indexes;
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class ChatInfo
+{
+    public string content;
+    public long time;
+    public int ID;
+    public int Type;
+    public int headSprite;
+    public int frameSprite;
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class ScenePoint : MonoBehaviour {
+
+    void OnDrawGizmos()
+    {
+        Gizmos.DrawIcon(transform.position, "guanbi");
+    }
+}

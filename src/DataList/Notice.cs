@@ -1,0 +1,6 @@
+public class NoticeConfig
+{   
+    
+    public int number;
+    public string description;
+}

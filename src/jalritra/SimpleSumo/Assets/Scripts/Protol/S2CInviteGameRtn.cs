@@ -1,0 +1,6 @@
+namespace ProtoLib
+{
+    public class S2CInviteGameRtn : HttpRtnBase
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace ProtoLib
+{
+    public class S2CSearchFriendsRtn : HttpRtnBase
+    {
+        public FriendBaseInfo PlayerInfo;
+    }
+}
