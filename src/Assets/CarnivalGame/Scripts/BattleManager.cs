@@ -10,6 +10,7 @@ public class BattleManager : MonoBehaviour
     public enum BATTLE_TYPE
     {
         BT_PERSON = 0,
+        BT_EXP = BT_PERSON,     // the personal battle is the exp battle
         BT_TEAM,
         BT_ITEM,
         BT_RANK,
@@ -3251,7 +3252,7 @@ public class BattleManager : MonoBehaviour
                         {
                             if (cinfo1.body != null && cinfo2.body != null)
                             {
-                                float fdis1 = Vector3.Distance(cinfo1.body.get_transform.position, cinfo2.body.get_transform.position);
+                                float fdis1 = Vector3.Distance(cinfo1.body.transform.position, cinfo2.body.transform.position);
                                 if (fdis1 < fdis)
                                 {
                                     fdis = fdis1;
@@ -3263,7 +3264,7 @@ public class BattleManager : MonoBehaviour
                     }
                     else if (cinfo1.body != null && pBattle.mCellData.body != null)
                     {
-                        float fdis1 = Vector3.Distance(cinfo1.body.get_transform.position, pBattle.mCellData.body.get_transform.position);
+                        float fdis1 = Vector3.Distance(cinfo1.body.transform.position, pBattle.mCellData.body.transform.position);
                         if (fdis1 < fdis)
                         {
                             fdis = fdis1;
@@ -3968,7 +3969,7 @@ public class BattleManager : MonoBehaviour
                         BattlePlayer fp = p.mCelllist.Count > 0 ? p.mCelllist[0].body : null;
                         if (fp != null)
                         {
-                            float pdis = Vector3.Distance(bp.get_transform.position, fp.get_transform.position);
+                            float pdis = Vector3.Distance(bp.transform.position, fp.transform.position);
                             if (pdis < mCameraDis)
                             {
                                 mCameraDis = pdis;

@@ -2,6 +2,8 @@ using UnityEngine;
 
 public class ChatInfo
 {
+    public enum ChatType { SELF, OTHER }
+
     public string content;
     public long time;
     public int ID;

@@ -49,7 +49,7 @@ public class CameraStateMain : CameraState {
                 && BattleManager.share.viewPlayer.mCelllist[0].body != null)
             {
                 followpoint = mBattleCamera.currentTarget.GetComponent<CameraTargetPoint>();
-                mBattleCamera.currentTarget.position = BattleManager.share.viewPlayer.mCelllist[0].body.get_transform.position;
+                mBattleCamera.currentTarget.position = BattleManager.share.viewPlayer.mCelllist[0].body.transform.position;
                 followpoint.UpdateCollision(mBattleCamera.battleCamera, mBattleCamera.currentTarget.position); 
                 if (!mBattleCamera.configged)
                 {

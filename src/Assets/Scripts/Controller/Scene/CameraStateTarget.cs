@@ -16,7 +16,7 @@ public class CameraStateTarget : CameraState
 	public override void OnEnter()
 	{
         followpoint = mBattleCamera.currentTarget.GetComponent<CameraTargetPoint>();
-        mBattleCamera.currentTarget.position = BattleManager.share.controllerPlayer.mCelllist[0].body.get_transform.position;
+        mBattleCamera.currentTarget.position = BattleManager.share.controllerPlayer.mCelllist[0].body.transform.position;
         followpoint.UpdateCollision(BattleCamera.share.battleCamera, mBattleCamera.currentTarget.position);
         mBattleCamera.ChangeDistance(BattleCamera.share.distance_to_main, 0.6f, iTween.EaseType.easeInExpo);
         mBattleCamera.Follow();

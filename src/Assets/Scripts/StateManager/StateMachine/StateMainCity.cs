@@ -414,7 +414,7 @@ public class StateMainCity : SceneState
 
         TutorialManager.TUTORIAL_STEP nTutorialStep = (TutorialManager.TUTORIAL_STEP)nTutorial;
 
-        if (BattleStatus.mSelfCharacterBaseInfo.m_nStar >= 50 && nTutorialStep > TutorialManager.TUTORIAL_STEP.TS_17 && nTutorialStep < TutorialManager.TUTORIAL_STEP.TS_22 && TutorialManager.TutorialMgr == null)
+        if (BattleStatus.mSelfCharacterBaseInfo.m_nStar >= 50 && nTutorialStep > TutorialManager.TUTORIAL_STEP.TS_17 && nTutorialStep < TutorialManager.TUTORIAL_STEP.TS_TUTORL_OVER2 && TutorialManager.TutorialMgr == null)
         {
             bool bInit = ((BattleStatus.settingsFlag >> 24) & 0x01) == 0x01;
             if (!bInit)
@@ -452,7 +452,7 @@ public class StateMainCity : SceneState
 
         GetMatchTime();
 
-        if (nTutorialStep == TutorialManager.TUTORIAL_STEP.TS_18 || nTutorialStep >= TutorialManager.TUTORIAL_STEP.TS_22)
+        if (nTutorialStep == TutorialManager.TUTORIAL_STEP.TS_18 || nTutorialStep >= TutorialManager.TUTORIAL_STEP.TS_TUTORL_OVER2)
         {
             if (!TutorialManager.TutorialOpen && !BattleStatus.isPlayCameraAnim) // 引导新手期间不会播放
             {

@@ -2553,8 +2553,8 @@ public class StateRoleInfo : SceneState
     /// </summary>
     private void updatePetInfo()
     {
-        UILabel PetName = GenericHelper.FindChildWidgetByName<UILabel>(petInfo, "PetName", false);
-        UILabel PetDescription = GenericHelper.FindChildWidgetByName<UILabel>(petInfo, "PetDescription", false);
+        UILabel PetName = GenericHelper.FindChildWidgetByName<UILabel>(this.petInfo, "PetName", false);
+        UILabel PetDescription = GenericHelper.FindChildWidgetByName<UILabel>(this.petInfo, "PetDescription", false);
         //显示召唤兽是否上阵的标志
         UISprite sprite = GenericHelper.FindChildWidgetByName<UISprite>(PetName.gameObject, "SpriteStatus", false);
 
@@ -3223,8 +3223,8 @@ public class StateRoleInfo : SceneState
             int nOffSet = obj.name.IndexOf("PetItem");
             if ((nOffSet != -1) && int.TryParse(obj.name.Substring(7), out m_nChoosePetIndex))
             {
-                UILabel PetName = GenericHelper.FindChildWidgetByName<UILabel>(petInfo, "PetName", false);
-                UILabel PetDescription = GenericHelper.FindChildWidgetByName<UILabel>(petInfo, "PetDescription", true);
+                UILabel PetName = GenericHelper.FindChildWidgetByName<UILabel>(this.petInfo, "PetName", false);
+                UILabel PetDescription = GenericHelper.FindChildWidgetByName<UILabel>(this.petInfo, "PetDescription", true);
                 //显示召唤兽是否上阵的标志
                 UISprite sprite = GenericHelper.FindChildWidgetByName<UISprite>(PetName.gameObject, "SpriteStatus", false);
 

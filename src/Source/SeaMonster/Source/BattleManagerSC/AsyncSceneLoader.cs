@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using DelegateManager;
+using static DelegateManager;
 using UnityEngine;
 
 public class AsyncSceneLoader : MonoBehaviour

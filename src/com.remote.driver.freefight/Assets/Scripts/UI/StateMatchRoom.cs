@@ -120,7 +120,7 @@ public class StateMatchRoom : SceneState
         _labelroomcreatename.text = "来自“" + roomcreater + "”的房间";
         _labelroomrenshu.text = roomcurrentnums + "/" + roommaxnums;
 
-        if (StateMatch.Instance._currentEnterRoomType == StateMatch.EnterRoomType.NONE ||
+        if (StateMatch.Instance._currentEnterRoomType == StateMatch.EnterRoomType.NULL ||
             StateMatch.Instance._currentEnterRoomType == StateMatch.EnterRoomType.WJFROMLOBBY)
         {
             roomid = StateMatchLobby.Share._selectedRoomid;

@@ -113,8 +113,8 @@ public class CellInfo
         BattleManager.share.AdjustCellRealPosition(parent);
         if (body != null)
         {
-            Vector3 oldpos = body.get_transform.position;
-            body.get_transform.position = new Vector3(realpos.x, oldpos.y, realpos.z);
+            Vector3 oldpos = body.transform.position;
+            body.transform.position = new Vector3(realpos.x, oldpos.y, realpos.z);
         }
 
     }
@@ -209,7 +209,7 @@ public class CellInfo
     {
         if (body != null)
         {
-            Vector3 oldpos = body.get_transform.position;
+            Vector3 oldpos = body.transform.position;
             Vector3 newpos = new Vector3(realpos.x, oldpos.y, realpos.z);
 
             Vector3 dir = (newpos - oldpos).normalized;
@@ -219,11 +219,11 @@ public class CellInfo
             Vector3 tempNewPos = oldpos + dir * Time.deltaTime * (flag ? Mathf.Min(.5f, speed) : speed);
             if (Vector3.Distance(tempNewPos, newpos) < .1f)
             {
-                body.get_transform.position = newpos;
+                body.transform.position = newpos;
             }
             else
             {
-                body.get_transform.position = tempNewPos;
+                body.transform.position = tempNewPos;
             }
         }
     }
@@ -287,7 +287,7 @@ public class CellInfo
         float curspeed = this.maxspeed * lastMoveSpeedrate * fSpeedRate;
         SetSpeed(curspeed);
         float movedis = 0.2f * speed;
-        Vector3 oldpos = body.get_transform.position;
+        Vector3 oldpos = body.transform.position;
         Vector3 startpos = new Vector3(oldpos.x, 0, oldpos.z);
         this.direction = LastMoveDegangle * (3.1415926f / 180.0f);
 
