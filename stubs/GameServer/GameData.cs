@@ -27,7 +27,7 @@ namespace GameServerStandIn
 	{
 		public int Id;
 		public int PetId;
-		public int CountDown;   // hours the gift stays on offer
+		public int CountDown;   // seconds the gift stays on offer
 		public int TicketNeeded;
 		public int DiamondNeeded;
 	}

@@ -85,7 +85,7 @@ namespace GameServerStandIn
 			j["uid"] = a.Uid;
 			j["err"] = string.Empty;
 			j["time"] = m_World.NowMs;
-			j["level"] = a.Type;
+			j["level"] = (int)a.Type;
 			j["townip"] = "127.0.0.1";
 			j["townport"] = m_Server.TownPort;
 			j["townsocketport"] = m_Server.ChatPort;

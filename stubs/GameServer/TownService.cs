@@ -407,7 +407,7 @@ namespace GameServerStandIn
 		}
 
 		// my private chats: {rt, ChatFlag: [partners with unread], ChatTop: [ids], ChatList: [one row per message]}
-		// Type 0 = I sent it, 1 = the partner did; ID, Name, Head and Frame are the partner's
+		// Type SELF = I sent it, OTHER = the partner did; ID and Name are the partner's, Head and Frame the writer's
 		private JsonNode GetChatList(WebRequest req, Account a, Character c)
 		{
 			JsonArray list = new JsonArray();
@@ -427,7 +427,7 @@ namespace GameServerStandIn
 					["Head"] = author.Icon,
 					["Frame"] = author.Border,
 					["time"] = m.Time,
-					["Type"] = mine ? 0 : 1,
+					["Type"] = (int)(mine ? ChatInfo.ChatType.SELF : ChatInfo.ChatType.OTHER),
 					["Content"] = m.Content,
 				});
 			}

@@ -5,14 +5,6 @@ using System.Linq;
 
 namespace GameServerStandIn
 {
-	// CharacterBaseInfoType sent as the login answer's "level"
-	public static class AccountType
-	{
-		public const int Player = 0;
-		public const int GM = 1;
-		public const int Referee = 2;
-	}
-
 	public class Account
 	{
 		public int Uid;
@@ -20,7 +12,7 @@ namespace GameServerStandIn
 		public string Password;
 		public string Channel;         // "" for a registered account, "quickSdk" for the sign-in SDK
 		public string ChannelUid;
-		public int Type = AccountType.Player;
+		public CharacterBaseInfoType Type = CharacterBaseInfoType.Player1;   // the login answer's "level"
 		public int CharacterId;        // 0 until newplayer
 		public string Token;           // from the last login
 		public string SessionId;       // JSESSIONID given by getmyplayers after that login
@@ -390,12 +382,12 @@ namespace GameServerStandIn
 				}
 				foreach (MissionRow m in Data.Missions)
 					c.Missions[m.Id] = new MissionState();
-				// the first super gift is on offer for its Count_down hours (a day without one)
+				// the first super gift is on offer for its Count_down seconds (a day without one)
 				if (Data.Gifts.Count > 0)
 				{
-					int hours = Data.Gifts[0].CountDown > 0 ? Data.Gifts[0].CountDown : 24;
+					int seconds = Data.Gifts[0].CountDown > 0 ? Data.Gifts[0].CountDown : 86400;
 					c.TicketReward = Data.Gifts[0].Id;
-					c.TicketRewardEnd = c.CreateTime + hours * 3600000L;
+					c.TicketRewardEnd = c.CreateTime + seconds * 1000L;
 				}
 				Characters.Add(c.Pid, c);
 				a.CharacterId = c.Pid;
