@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace GameServerStandIn
 {
-	public class Account
+	public partial class Account
 	{
 		public int Uid;
 		public string Name;            // register name, or the channel's user name
@@ -49,7 +49,7 @@ namespace GameServerStandIn
 		public string Content;
 	}
 
-	public class Character
+	public partial class Character
 	{
 		public int Pid;
 		public int Uid;
@@ -169,7 +169,7 @@ namespace GameServerStandIn
 		}
 	}
 
-	public class World
+	public partial class World
 	{
 		public readonly object Lock = new object();
 		public GameData Data;

@@ -1,0 +1,34 @@
+using System;
+using System.IO;
+using GameServerStandIn;
+
+// The server stand-in in-process on free ports, and players pointed at it through their settings.
+public sealed class GameSession : IDisposable
+{
+	public readonly GameServer Server;
+	readonly string m_dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+
+	public GameSession()
+	{
+		Server = new GameServer(0, 0, 0, 0);
+		Server.Start();
+	}
+
+	public World World { get { return Server.World; } }
+
+	// a player signed in as sdkUser; each player keeps its own data folder under the session
+	public PlayerProcess StartPlayer(string sdkUser)
+	{
+		string hosts = "203.0.113.10=127.0.0.1,192.168.0.27=127.0.0.1"
+			+ ",127.0.0.1:8080=127.0.0.1:" + Server.LoginPort
+			+ ",203.0.113.10:8888=127.0.0.1:" + Server.TownPort
+			+ ",192.168.0.27:8083=127.0.0.1:" + Server.TownPort
+			+ ",192.168.0.27:12004=127.0.0.1:" + Server.ChatPort;
+		return new PlayerProcess(Path.Combine(m_dir, sdkUser), "hosts=" + hosts + "\nsdk_user=" + sdkUser + "\n");
+	}
+
+	public void Dispose()
+	{
+		Server.Stop();
+	}
+}
