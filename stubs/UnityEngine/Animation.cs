@@ -220,6 +220,8 @@ namespace UnityEngine
 			Play(m_names.TryGetValue(stateNameHash, out n) ? n : stateNameHash.ToString(), layer, normalizedTime);
 		}
 
+		internal void Restart() { m_stateStart = Time.time; }
+
 		public void CrossFade(string stateName, float transitionDuration) { Play(stateName); }
 		public void CrossFade(string stateName, float transitionDuration, int layer) { Play(stateName, layer); }
 

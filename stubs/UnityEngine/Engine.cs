@@ -121,6 +121,9 @@ namespace UnityEngine
 				if (!mb.m_awoken) Awaken(mb);
 				else if (mb.m_enabled) CallEnable(mb);
 			}
+			// an Animator starts its state over when its object is shown
+			foreach (Animator a in go.GetComponentsInChildren<Animator>())
+				a.Restart();
 		}
 
 		// go just stopped being active: OnDisable below it, its coroutines end
