@@ -161,13 +161,13 @@ public class StateCommon : SceneState
 		GenericHelper.NGUIOnClickSound(btn_match_notice, ToMatchNotice);
 		btn_match_notice.SetActive(BattleStatus.IsMatch);
 
-		_objMatchIconRedPoint = GenericHelper.FindChildByName(mUIRoot, "redpoint");
+		_objMatchIconRedPoint = GenericHelper.FindChildByName(mUIRoot, "redpoint", true);
 		_objMatchIconRedPoint.SetActive(false);
 
-		_objMatchState = GenericHelper.FindChildByName(btn_match_notice, "saishikaiqi");
+		_objMatchState = GenericHelper.FindChildByName(btn_match_notice, "saishikaiqi", true);
 		_objMatchState.SetActive(false);
 		
-		_matchkaisai = GenericHelper.FindChildWidgetByName<UILabel>(_objMatchState, "saishikaiqilabel", false);
+		_matchkaisai = GenericHelper.FindChildWidgetByName<UILabel>(_objMatchState, "saishikaiqilabel", true);
 		_matchTimer = GenericHelper.FindChildWidgetByName<UILabel>(btn_match_notice, "timekaiqilabel", true);
 		_matchTimer.text = string.Empty;
 		_matchTimer.gameObject.SetActive(false);
@@ -346,7 +346,7 @@ public class StateCommon : SceneState
 	void SetBagRedPot()
 	{
 		GameObject btn_Bag = GenericHelper.FindChildByName(mUIRoot, "btn_bag");
-		GameObject btn_RedPot = GenericHelper.FindChildByName(btn_Bag, "RedPot");
+		GameObject btn_RedPot = GenericHelper.FindChildByName(btn_Bag, "RedPot", true);
 		bool bhaveRealItem = false;
 		foreach(int itemId in BattleStatus.allItemRewardID)
 		{
@@ -363,7 +363,7 @@ public class StateCommon : SceneState
 	void SetPrivateChatRedPot()
 	{
 		GameObject button = GenericHelper.FindChildByName(mUIRoot, "PrivateChat");
-		GameObject button02 = GenericHelper.FindChildByName(button, "RedPot");
+		GameObject button02 = GenericHelper.FindChildByName(button, "RedPot", true);
 		if (button02)
 		{
 			button02.SetActive(BattleStatus.chatFlags.Count > 0);
@@ -402,7 +402,7 @@ public class StateCommon : SceneState
 		}
 		
 		GameObject buttonsign = GenericHelper.FindChildByName(mUIRoot, "Signin");
-		GameObject button02 = GenericHelper.FindChildByName(buttonsign, "RedPot");
+		GameObject button02 = GenericHelper.FindChildByName(buttonsign, "RedPot", true);
 		if (button02)
 		{
 			button02.SetActive(bTodaySigned || bHaveSignBoxCanFetch);
@@ -593,7 +593,7 @@ public class StateCommon : SceneState
 	public void SetFriendRedpot(bool flag)
 	{
 		GameObject btn_friend = GenericHelper.FindChildByName(mUIRoot, "btn_friend");
-		GameObject btn_RedPot = GenericHelper.FindChildByName(btn_friend, "RedPot");
+		GameObject btn_RedPot = GenericHelper.FindChildByName(btn_friend, "RedPot", true);
 		if (btn_RedPot)
 		{
 			btn_RedPot.SetActive(flag);
@@ -621,7 +621,7 @@ public class StateCommon : SceneState
 	public void SetHuodongRedpoint()
 	{
 		GameObject btn_huodong = GenericHelper.FindChildByName (mUIRoot, "btn_huodong2");
-		GameObject btn_RedPot = GenericHelper.FindChildByName (btn_huodong, "RedPot");
+		GameObject btn_RedPot = GenericHelper.FindChildByName (btn_huodong, "RedPot", true);
 		btn_RedPot.SetActive (false);
 		
 		bool bHaveFirstBuyReward = BattleStatus.isFirstBuyDiamond && !BattleStatus.hasDrawnFirstBuyReward;
