@@ -1,0 +1,208 @@
+using System;
+using System.Collections.Generic;
+using GameServerStandIn;
+using ProtoLib;
+using Xunit;
+
+// Shared steps: reaching the city, waiting on the log, and the log's exceptions.
+public static class City
+{
+	// logs the account in and waits for the HUD
+	public static PlayerProcess Enter(GameSession session, string user)
+	{
+		PlayerProcess player = session.StartPlayer(user);
+		player.WaitFor("ui_scene_home");
+		return player;
+	}
+
+	// the city opens the activity screen by itself after login; a round trip through the settings closes it,
+	// and then the buildings answer taps
+	public static void Free(PlayerProcess player)
+	{
+		WaitForLog(player, "StateHuodong start!");
+		player.Run("click Settings");
+		player.Run("click ButtonReturn");
+		player.Run("wait 0.3");
+	}
+
+	public static void WaitForLog(PlayerProcess player, string text, int seconds = 15)
+	{
+		for (int i = 0; i < seconds * 4 && !player.Log.Contains(text); i++)
+			player.Run("wait 0.25");
+	}
+
+	// the log's exceptions, leaving out a screen of another issue whose view is not in the project yet
+	public static string Exceptions(PlayerProcess player)
+	{
+		List<string> found = new List<string>();
+		bool missingView = false;
+		foreach (string line in player.Log.Split('\n'))
+		{
+			if (line.StartsWith("[Exception]") && !missingView)
+				found.Add(line);
+			if (line.StartsWith("["))
+				missingView = line.StartsWith("[Warning] can not load res : ui_");
+		}
+		return string.Join("\n", found);
+	}
+}
+
+public class MainCityTests
+{
+	[Fact]
+	public void HudShowsTheCharactersValuesFromTheServer()
+	{
+		using (GameSession session = new GameSession())
+		{
+			Character c = session.World.CreatePlayer("vet", tutorialDone: true);
+			c.Name = "Captain";
+			c.Coin = 4321;
+			c.Diamond = 87;
+			c.Star = 25;
+			using (PlayerProcess player = City.Enter(session, "vet"))
+			{
+				string ui = player.Run("ui");
+				Assert.Contains("name [UILabel \"Captain\"]", ui);
+				Assert.Contains("grade [UILabel \"段位   Bronze III   25/60\"]", ui);
+				Assert.Contains("Label [UILabel \"25\"]", ui);
+				Assert.Contains("Label [UILabel \"4321\"]", ui);
+				Assert.Contains("Label [UILabel \"87\"]", ui);
+				Assert.Equal("", City.Exceptions(player));
+			}
+		}
+	}
+
+	[Fact]
+	public void ScreenOpenedFromTheHudAndClosedTwiceReturnsToTheCity()
+	{
+		using (GameSession session = new GameSession())
+		{
+			session.World.CreatePlayer("vet", tutorialDone: true);
+			using (PlayerProcess player = City.Enter(session, "vet"))
+			{
+				City.Free(player);
+				for (int i = 0; i < 2; i++)
+				{
+					player.Run("click Settings");
+					Assert.Contains("ui_setting", player.Run("ui"));
+					player.Run("click ButtonReturn");
+					string ui = player.Run("ui");
+					Assert.DoesNotContain("ui_setting", ui);
+					Assert.Contains("ui_scene_home", ui);
+				}
+				player.Run("wait 0.3");
+				player.Run("tap pvp");
+				Assert.Contains(StaticString.PropConditon, player.Run("ui"));
+				Assert.Equal("", City.Exceptions(player));
+			}
+		}
+	}
+
+	[Fact]
+	public void ItemBattleAndGiftTempleRefuseBelowFiftyStars()
+	{
+		using (GameSession session = new GameSession())
+		{
+			session.World.CreatePlayer("vet", tutorialDone: true).Star = 49;
+			using (PlayerProcess player = City.Enter(session, "vet"))
+			{
+				City.Free(player);
+				player.Run("tap pvp");
+				Assert.Contains("tips_text [UILabel \"" + StaticString.PropConditon + "\"]", player.Run("ui"));
+				player.Run("tap Map_Zhucheng_liwuhe");
+				Assert.Contains("tips_text [UILabel \"" + StaticString.superGiftConditon + "\"]", player.Run("ui"));
+				Assert.DoesNotContain("StateProp", player.Log);
+				Assert.Equal("", City.Exceptions(player));
+			}
+		}
+	}
+
+	[Fact]
+	public void HudButtonsCollapseAndExpand()
+	{
+		using (GameSession session = new GameSession())
+		{
+			session.World.CreatePlayer("vet", tutorialDone: true);
+			using (PlayerProcess player = City.Enter(session, "vet"))
+			{
+				Assert.Contains("btn_shousuo [UISprite homebtn_jian]", player.Run("ui"));
+				player.Run("click btn_shousuo");
+				Assert.Contains("btn_shousuo [UISprite homebtn_jia]", player.Run("ui"));
+				player.Run("wait 0.5");
+				player.Run("click btn_shousuo");
+				Assert.Contains("btn_shousuo [UISprite homebtn_jian]", player.Run("ui"));
+			}
+		}
+	}
+
+	[Fact]
+	public void RedDotsFollowTheServersData()
+	{
+		using (GameSession session = new GameSession())
+		{
+			Character friend = session.World.CreatePlayer("friend", tutorialDone: true);
+			Character c = session.World.CreatePlayer("vet", tutorialDone: true);
+			session.World.AddChat(friend.Pid, c.Pid, "hello");
+			c.SignMonth = session.World.MonthKey(session.World.Now);
+			c.SignFlag = 1 << session.World.Now.ToLocalTime().Day;
+			c.ChestCount[11] = 3;
+			using (PlayerProcess player = City.Enter(session, "vet"))
+			{
+				string ui = player.WaitFor("jinjichang_title_root\n  redball");
+				Assert.Contains("PrivateChat [UISprite ]\n        RedPot", ui);
+				Assert.Contains("Signin [UISprite ]\n      btn_friend", ui);
+				Assert.Contains("jinjichang_title_root\n  redball", ui);
+
+				// a new fan, pushed on the chat socket
+				ByteBuffer b = ByteBuffer.Allocate(16);
+				b.WriteInt((int)MessageID.S2C_RED_POINT_NOTIFY);
+				b.WriteInt(0);
+				b.WriteInt(1);
+				Assert.True(session.Server.Chat.Push(c.Pid, b.ToArray()).Result);
+				Assert.Contains("btn_friend [UISprite ]\n        RedPot", player.WaitFor("btn_friend [UISprite ]\n        RedPot"));
+				Assert.Equal("", City.Exceptions(player));
+			}
+		}
+	}
+
+	[Fact]
+	public void RoomInviteShowsTheAcceptOrRefuseBox()
+	{
+		using (GameSession session = new GameSession())
+		{
+			Character c = session.World.CreatePlayer("vet", tutorialDone: true);
+			using (PlayerProcess player = City.Enter(session, "vet"))
+			{
+				City.WaitForLog(player, "StateHuodong start!");
+				Assert.True(session.Server.Chat.SendRoomInvite(c.Pid, 7, 8, "Judge", "Final").Result);
+				string ui = player.WaitFor("msgbox_text");
+				Assert.Contains("msgbox_text [UILabel \"Judge邀请你进入 Final 房间\"]", ui);
+				Assert.Contains("Label [UILabel \"" + StaticString.accept + "\"]", ui);
+				Assert.Contains("Label [UILabel \"" + StaticString.unaccept + "\"]", ui);
+				player.Run("click msgbox_no");
+				ui = player.Run("ui");
+				Assert.DoesNotContain("msgbox_text", ui);
+				Assert.Contains("ui_scene_home", ui);
+				Assert.Equal("", City.Exceptions(player));
+			}
+		}
+	}
+
+	[Fact]
+	public void MatchWeekShowsTheMatchButtonAndTheRefereeCreatesRooms()
+	{
+		using (GameSession session = new GameSession())
+		{
+			session.World.Match = MatchSchedule.From(DateTime.UtcNow.Date.AddDays(-1));
+			session.World.CreatePlayer("judge", tutorialDone: true);
+			session.World.FindChannelAccount("quickSdk", "judge").Type = CharacterBaseInfoType.Referee;
+			using (PlayerProcess player = City.Enter(session, "judge"))
+			{
+				string ui = player.WaitFor("btn_MatchNotic");
+				Assert.Contains("btn_MatchNotic", ui);
+				Assert.Contains("btn_CreateRoom", player.WaitFor("btn_CreateRoom"));
+				Assert.Equal("", City.Exceptions(player));
+			}
+		}
+	}
+}
