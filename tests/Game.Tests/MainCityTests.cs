@@ -146,12 +146,18 @@ public class MainCityTests
 			c.SignMonth = session.World.MonthKey(session.World.Now);
 			c.SignFlag = 1 << session.World.Now.ToLocalTime().Day;
 			c.ChestCount[11] = 3;
+			c.ServerFlag = 1 << 5;
 			using (PlayerProcess player = City.Enter(session, "vet"))
 			{
 				string ui = player.WaitFor("jinjichang_title_root\n  redball");
 				Assert.Contains("PrivateChat [UISprite ]\n        RedPot", ui);
 				Assert.Contains("Signin [UISprite ]\n      btn_friend", ui);
 				Assert.Contains("jinjichang_title_root\n  redball", ui);
+				Assert.Contains("liwuhe_title_root\n  redball", ui);
+
+				// an unclaimed first-purchase reward: the activity dot, set again on coming back to the city
+				City.Free(player);
+				Assert.Contains("btn_huodong2 [UISprite ]\n        RedPot", player.Run("ui"));
 
 				// a new fan, pushed on the chat socket
 				ByteBuffer b = ByteBuffer.Allocate(16);
