@@ -195,18 +195,20 @@ public class MainCityTests
 	}
 
 	[Fact]
-	public void MatchWeekShowsTheMatchButtonAndTheRefereeCreatesRooms()
+	public void MatchWeekShowsTheMatchButtonWithItsCountdownAndTheRefereeCreatesRooms()
 	{
 		using (GameSession session = new GameSession())
 		{
-			session.World.Match = MatchSchedule.From(DateTime.UtcNow.Date.AddDays(-1));
+			// the knock-out rounds start in twenty minutes
+			session.World.Match = MatchSchedule.From(DateTime.UtcNow.AddDays(-2).AddMinutes(-40));
 			session.World.CreatePlayer("judge", tutorialDone: true);
 			session.World.FindChannelAccount("quickSdk", "judge").Type = CharacterBaseInfoType.Referee;
 			using (PlayerProcess player = City.Enter(session, "judge"))
 			{
-				string ui = player.WaitFor("btn_MatchNotic");
-				Assert.Contains("btn_MatchNotic", ui);
-				Assert.Contains("btn_CreateRoom", player.WaitFor("btn_CreateRoom"));
+				string ui = player.WaitFor("btn_CreateRoom");
+				Assert.Contains("btn_CreateRoom", ui);
+				Assert.Contains("btn_MatchNotic [UISprite ]\n        saishikaiqi", ui);
+				Assert.Contains("timekaiqilabel [UILabel \"00:19:", ui);
 				Assert.Equal("", City.Exceptions(player));
 			}
 		}
