@@ -1,0 +1,287 @@
+using System;
+using GameServerStandIn;
+using Xunit;
+
+// Shared steps of the tutorial: the guide's lines and the battle joypad as a finger uses it.
+public static class Tutorial
+{
+	// steps already done, as TutorialManager saves them: bit (step + 7) of ConfigFlag
+	public static Character NewPlayerAtStep(GameSession session, string user, int stepsDone)
+	{
+		Character c = session.World.CreatePlayer(user);
+		for (int i = 0; i < stepsDone; ++i)
+			c.ConfigFlag |= 1 << (i + 7);
+		return c;
+	}
+
+	// waits for the guide's first line, then taps it through until the guide stops talking
+	public static void Talk(PlayerProcess player, string firstLine)
+	{
+		string ui = player.WaitFor(firstLine, 20);
+		Assert.Contains(firstLine, ui);
+		for (int i = 0; i < 8 && ui.Contains("BgBoxCollider"); i++)
+		{
+			player.Run("click BgBoxCollider");
+			ui = player.Run("ui");
+		}
+	}
+
+	public static int SavedStep(GameSession session, string user)
+	{
+		lock (session.World.Lock)
+			return session.World.CharacterOf(session.World.FindChannelAccount("quickSdk", user)).TutorialStep;
+	}
+
+	public static void WaitForSavedStep(GameSession session, PlayerProcess player, string user, int step)
+	{
+		for (int i = 0; i < 20 && SavedStep(session, user) != step; i++)
+			player.Run("wait 0.25");
+		Assert.Equal(step, SavedStep(session, user));
+	}
+}
+
+// The offline joypad (BattleJoyPadOffLine): a press puts the pad where the knob was left, so the knob keeps
+// pointing the old way until the finger moves; the angle on screen less the camera's 50 degrees is the ball's heading.
+public sealed class Joypad
+{
+	const float PressX = 300f;
+	const float PressY = 200f;
+	const float CameraYaw = 50f;
+	const float KnobRadius = 60f;
+
+	readonly PlayerProcess m_player;
+	float m_knobX;
+	float m_knobY;
+
+	public Joypad(PlayerProcess player)
+	{
+		m_player = player;
+	}
+
+	// the heading of the last move (world degrees, 0 = +z, 90 = +x)
+	public float Heading { get; private set; }
+
+	// turns the ball in place toward the heading, then drags the knob out by the radius (60 = full speed)
+	public void Move(float heading, float radius)
+	{
+		float originX = PressX - m_knobX;
+		float originY = PressY - m_knobY;
+		m_player.Run("release");
+		m_player.Run(Point("press", PressX, PressY));
+		Drag(originX, originY, heading, 2f);
+		m_player.Run("wait 0.3");
+		Drag(originX, originY, heading, radius);
+		Heading = heading;
+	}
+
+	// a slow walk over a distance: the ball goes 0.1 x the knob's share of its radius a frame, 60 frames a second
+	public void Walk(float heading, float distance)
+	{
+		Move(heading, 15f);
+		float k = (float)Math.Sqrt(m_knobX * m_knobX + m_knobY * m_knobY) / KnobRadius;
+		m_player.Run(FormattableString.Invariant($"wait {distance / (6f * k):0.###}"));
+		Move(heading, 2f);
+	}
+
+	// moves leg after leg (heading, seconds) until the ui shows the text; false when the legs are over
+	public bool MoveUntil(string text, int rounds, params float[] legs)
+	{
+		return Legs(text, rounds, 120f, legs);
+	}
+
+	// the same at a walk
+	public bool WalkUntil(string text, params float[] legs)
+	{
+		return Legs(text, 1, 15f, legs);
+	}
+
+	bool Legs(string text, int rounds, float radius, float[] legs)
+	{
+		for (int round = 0; round < rounds; round++)
+		{
+			for (int i = 0; i + 1 < legs.Length; i += 2)
+			{
+				Move(legs[i], radius);
+				for (float t = 0f; t < legs[i + 1]; t += 0.25f)
+				{
+					if (m_player.Run("ui").Contains(text))
+						return true;
+					m_player.Run("wait 0.25");
+				}
+			}
+		}
+		return m_player.Run("ui").Contains(text);
+	}
+
+	// the game measures the angle from a point one pixel above the pad's centre (MoveHelper.CalacAngle2)
+	void Drag(float originX, float originY, float heading, float radius)
+	{
+		double a = (heading + CameraYaw) * Math.PI / 180.0;
+		float dx = (float)(radius * Math.Sin(a));
+		float dy = (float)(radius * Math.Cos(a)) + 1f;
+		float len = (float)Math.Sqrt(dx * dx + dy * dy);
+		float k = len < KnobRadius ? 1f : KnobRadius / len;
+		m_knobX = dx * k;
+		m_knobY = dy * k;
+		m_player.Run(Point("drag", originX + dx, originY + dy));
+	}
+
+	static string Point(string verb, float x, float y)
+	{
+		return FormattableString.Invariant($"{verb} {x:0.###} {y:0.###}");
+	}
+}
+
+public class TutorialTests
+{
+	[Fact]
+	public void TutorialBattleStepsAdvanceOnThePlayersInputToTheReward()
+	{
+		using (GameSession session = new GameSession())
+		using (PlayerProcess player = session.StartPlayer("newbie"))
+		{
+			Joypad pad = new Joypad(player);
+
+			// TS_1: the arrow straight ahead
+			Tutorial.Talk(player, "Hi! I am Bubu, your guide.");
+			Assert.True(pad.MoveUntil("Well done!", 1, 0f, 6f));
+
+			// TS_2: the food heaped to the left of the arrow
+			Tutorial.Talk(player, "Well done!");
+			Assert.True(pad.MoveUntil("A smaller ball is wandering around.", 1, 270f, 6f));
+
+			// TS_3: the rival wanders around the guide point up and to the right; to and fro through it
+			Tutorial.Talk(player, "A smaller ball is wandering around.");
+			Assert.True(pad.MoveUntil("You can split your ball in two.", 1, 63.1f, 1.2f)
+				|| pad.MoveUntil("You can split your ball in two.", 10, 63.1f, 0.75f, 243.1f, 1.5f, 63.1f, 0.75f));
+
+			// TS_4: split once
+			Tutorial.Talk(player, "You can split your ball in two.");
+			Assert.Contains("Btn_Split [UISprite skill_01]", player.Run("ui"));
+			player.Run("click Btn_Split");
+			Assert.Contains("Btn_Split [UISprite skill_01_black]", player.Run("ui"));
+			Assert.Equal("disabled Btn_Split", player.Run("click Btn_Split").Trim());
+
+			// TS_5: both halves to the top-left corner, then along the diagonal through the food and the rival's
+			// ground to the middle of the map and back (turning far from them, so the heading at the end is known)
+			Tutorial.Talk(player, "Two balls eat faster than one.");
+			Assert.True(pad.MoveUntil("You can also shoot.", 1, 270f, 7f, 0f, 5f)
+				|| pad.MoveUntil("You can also shoot.", 8, 135f, 8.5f, 315f, 9f));
+
+			// TS_6: one shot; the rival drops two foods
+			Tutorial.Talk(player, "You can also shoot.");
+			player.Run("click Btn_Fire");
+			Assert.Equal("disabled Btn_Fire", player.Run("click Btn_Fire").Trim());
+
+			// TS_7: the foods lie five ahead, two to each side: ahead, then sideways through both
+			Tutorial.Talk(player, "Your shot knocked food out of the rival.");
+			float h = pad.Heading;
+			pad.Move(h, 2f);
+			pad.Walk(h, 5f);
+			Assert.True(pad.WalkUntil("Great job! Here is your reward.", h + 90f, 2f, h - 90f, 5f));
+
+			// TS_8: the reward
+			Tutorial.Talk(player, "Great job! Here is your reward.");
+			string ui = player.WaitFor("RewardSprite");
+			Assert.Contains("RewardSprite", ui);
+			Tutorial.WaitForSavedStep(session, player, "newbie", 7);
+			Assert.Equal("", City.Exceptions(player));
+		}
+	}
+
+	[Fact]
+	public void GuideHintShowsWhileTheBallIdlesAndHidesWhenItMoves()
+	{
+		using (GameSession session = new GameSession())
+		using (PlayerProcess player = session.StartPlayer("newbie"))
+		{
+			Tutorial.Talk(player, "Hi! I am Bubu, your guide.");
+			Assert.DoesNotContain("TutorialNPC", player.Run("ui"));
+
+			// idle: the guide arrow at once, the hint line after three seconds, without the tap target
+			string ui = player.WaitFor("Drag on the screen to move to the arrow.");
+			Assert.Contains("Label [UILabel \"Drag on the screen to move to the arrow.\"]", ui);
+			Assert.Contains("ui_tutorialAnimation(Clone)", ui);
+			Assert.DoesNotContain("BgBoxCollider", ui);
+
+			new Joypad(player).Move(90f, 120f);
+			player.Run("wait 0.1");
+			ui = player.Run("ui");
+			Assert.DoesNotContain("TutorialNPC", ui);
+			Assert.DoesNotContain("ui_tutorialAnimation(Clone)", ui);
+		}
+	}
+
+	[Fact]
+	public void SavedStepSurvivesANewLogin()
+	{
+		using (GameSession session = new GameSession())
+		{
+			using (PlayerProcess player = session.StartPlayer("newbie"))
+			{
+				Tutorial.Talk(player, "Hi! I am Bubu, your guide.");
+				Assert.True(new Joypad(player).MoveUntil("Well done!", 1, 0f, 6f));
+				Tutorial.WaitForSavedStep(session, player, "newbie", 1);
+			}
+			using (PlayerProcess player = session.StartPlayer("newbie"))
+			{
+				string ui = player.WaitFor("Well done!", 20);
+				Assert.Contains("Label [UILabel \"Well done!\"]", ui);
+				Assert.Contains("ToTutorial", player.Log);
+				Assert.DoesNotContain("Hi! I am Bubu", player.Log + ui);
+				Assert.Equal(1, Tutorial.SavedStep(session, "newbie"));
+			}
+		}
+	}
+
+	[Fact]
+	public void RewardAndPetLeadToTheMainCityWithTheGuideAndANewLoginStaysThere()
+	{
+		using (GameSession session = new GameSession())
+		{
+			Tutorial.NewPlayerAtStep(session, "newbie", 7);
+			using (PlayerProcess player = session.StartPlayer("newbie"))
+			{
+				Tutorial.Talk(player, "Great job! Here is your reward.");
+				player.WaitFor("RewardSprite");
+				player.Run("click RewardSprite");
+				string ui = player.WaitFor("You got a pet!");
+				Assert.Contains("PetName [UILabel \"Bird\"]", ui);
+				Assert.DoesNotContain("AddPet", ui);
+				Tutorial.WaitForSavedStep(session, player, "newbie", 8);
+
+				Tutorial.Talk(player, "You got a pet!");
+				Assert.Contains("AddPet", player.Run("ui"));
+				player.Run("click AddPet");
+				ui = player.WaitFor("Welcome to the city!", 20);
+				Assert.Contains("ui_tutorial_inCity(Clone)", ui);
+				Assert.Contains("ui_scene_home(Clone)", ui);
+				Tutorial.WaitForSavedStep(session, player, "newbie", 9);
+				Assert.Equal("", City.Exceptions(player));
+			}
+			using (PlayerProcess player = session.StartPlayer("newbie"))
+			{
+				string ui = player.WaitFor("Welcome to the city!", 20);
+				Assert.Contains("ui_scene_home(Clone)", ui);
+				Assert.Contains("ToMainCity", player.Log);
+				Assert.DoesNotContain("StateTutorial start!", player.Log);
+			}
+		}
+	}
+
+	[Fact]
+	public void RewardOpensByItselfAfterTwoSeconds()
+	{
+		using (GameSession session = new GameSession())
+		{
+			Tutorial.NewPlayerAtStep(session, "newbie", 7);
+			using (PlayerProcess player = session.StartPlayer("newbie"))
+			{
+				Tutorial.Talk(player, "Great job! Here is your reward.");
+				Assert.Contains("RewardSprite", player.Run("ui"));
+				player.Run("wait 2.5");
+				Assert.Contains("You got a pet!", player.Run("ui"));
+			}
+		}
+	}
+}
