@@ -253,16 +253,18 @@ public class TutorialTests
 				Tutorial.Talk(player, "You got a pet!");
 				Assert.Contains("AddPet", player.Run("ui"));
 				player.Run("click AddPet");
-				ui = player.WaitFor("Welcome to the city!", 20);
+				player.WaitFor("Welcome to the city!", 20);
+				ui = player.WaitFor("ui_scene_home(Clone)");
 				Assert.Contains("ui_tutorial_inCity(Clone)", ui);
-				Assert.Contains("ui_scene_home(Clone)", ui);
+				Assert.Contains("Welcome to the city!", ui);
 				Tutorial.WaitForSavedStep(session, player, "newbie", 9);
 				Assert.Equal("", City.Exceptions(player));
 			}
 			using (PlayerProcess player = session.StartPlayer("newbie"))
 			{
-				string ui = player.WaitFor("Welcome to the city!", 20);
-				Assert.Contains("ui_scene_home(Clone)", ui);
+				player.WaitFor("Welcome to the city!", 20);
+				string ui = player.WaitFor("ui_scene_home(Clone)");
+				Assert.Contains("Welcome to the city!", ui);
 				Assert.Contains("ToMainCity", player.Log);
 				Assert.DoesNotContain("StateTutorial start!", player.Log);
 			}
