@@ -205,7 +205,7 @@ public class MainCityTests
 			session.World.FindChannelAccount("quickSdk", "judge").Type = CharacterBaseInfoType.Referee;
 			using (PlayerProcess player = City.Enter(session, "judge"))
 			{
-				string ui = player.WaitFor("btn_CreateRoom");
+				string ui = player.WaitFor("timekaiqilabel [UILabel \"00:");
 				Assert.Contains("btn_CreateRoom", ui);
 				Assert.Contains("btn_MatchNotic [UISprite ]\n        saishikaiqi", ui);
 				Assert.Contains("timekaiqilabel [UILabel \"00:19:", ui);
