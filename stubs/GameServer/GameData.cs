@@ -37,6 +37,7 @@ namespace GameServerStandIn
 		public int Id;
 		public int Price;
 		public int Type;
+		public int CostType;    // EResourceType: 1 gold, 2 diamonds
 		public string Effect;
 		public string Icon;
 		public string Name;
@@ -140,6 +141,7 @@ namespace GameServerStandIn
 					Id = Int(row, "Id", 0),
 					Price = Int(row, "Price", 0),
 					Type = Int(row, "Type", 0),
+					CostType = Int(row, "Cost_type", 1),
 					Effect = Str(row, "Effect", string.Empty),
 					Icon = Str(row, "Icon", string.Empty),
 					Name = Str(row, "Name", string.Empty),

@@ -25,6 +25,7 @@ namespace GameServerStandIn
 			Console.WriteLine("chat   ws://127.0.0.1:" + server.ChatPort + "/client");
 			Console.WriteLine("battle ws://127.0.0.1:" + server.BattlePort + "/");
 			Console.WriteLine("config " + server.World.Data.Folder + " (version " + server.World.Version + ")");
+			Console.WriteLine("gift codes " + string.Join(", ", server.World.CdKeys.Keys));
 			Console.WriteLine("Ctrl+C stops.");
 
 			ManualResetEventSlim stop = new ManualResetEventSlim();

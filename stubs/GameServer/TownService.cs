@@ -319,7 +319,7 @@ namespace GameServerStandIn
 				bought[kv.Key.ToString()] = kv.Value;
 			JsonArray onSale = new JsonArray();
 			foreach (ItemRow row in m_World.Data.Items)
-				onSale.Add(new JsonObject { ["Id"] = row.Id, ["Price"] = row.Price, ["Type"] = row.Type, ["Time"] = -1, ["Cost_type"] = 0, ["Effect"] = row.Effect, ["Icon"] = row.Icon, ["Name"] = row.Name });
+				onSale.Add(new JsonObject { ["Id"] = row.Id, ["Price"] = row.Price, ["Type"] = row.Type, ["Time"] = -1, ["Cost_type"] = row.CostType, ["Effect"] = row.Effect, ["Icon"] = row.Icon, ["Name"] = row.Name });
 			JsonObject j = Answer.Rt(0);
 			j["BuyItems"] = bought;
 			j["UsedItems"] = Answer.Ints(c.UsedItems);

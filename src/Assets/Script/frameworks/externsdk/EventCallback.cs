@@ -259,6 +259,7 @@ public class EventCallback : quicksdk.QuickSDKListener
 
     public override void onPayFailed(quicksdk.PayResult payResult)
     {
+        MessageBox.Create(StaticString.buyappleproductfail, StaticString.yes);
     }
 
     public override void onExitSuccess()
