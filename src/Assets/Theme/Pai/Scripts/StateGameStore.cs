@@ -417,7 +417,7 @@ public class StateGameStore : SceneState
                 uiLabelName.text = cfgList[i].Des;
 
                 UISprite uiSpriteSprite = GenericHelper.FindChildWidgetByName<UISprite>(objItem, "Sprite", true);
-                UILabel uiLabelSale = uiSpriteSprite.GetComponentInChildren<UILabel>();
+                UILabel uiLabelSale = uiSpriteSprite.GetComponentInChildren<UILabel>(true);
                 uiLabelSale.text = string.Format(StaticString.saleProductName, (int)(cfgList[i].Sale * 100));
                 if (cfgList[i].Sale == 0)
                 {
@@ -476,7 +476,7 @@ public class StateGameStore : SceneState
                 uiLabelName.text = cfgList[i].Des;
 
                 UISprite uiSpriteSprite = GenericHelper.FindChildWidgetByName<UISprite>(objItem, "Sprite", true);
-                UILabel uiLabelSale = uiSpriteSprite.GetComponentInChildren<UILabel>();
+                UILabel uiLabelSale = uiSpriteSprite.GetComponentInChildren<UILabel>(true);
                 uiLabelSale.text = string.Format(StaticString.saleProductName, (int)(cfgList[i].Sale * 100));
                 if (cfgList[i].Sale == 0)
                 {
