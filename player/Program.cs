@@ -21,5 +21,8 @@ public static class Program
 	public static void Boot()
 	{
 		SceneManager.LoadScene("Start");
+		string message;
+		if (Player.Settings.TryGetValue("ldsdk_msg", out message) && message.Length > 0)
+			LauncherMessage.Create(message);
 	}
 }

@@ -16,15 +16,15 @@ public sealed class GameSession : IDisposable
 
 	public World World { get { return Server.World; } }
 
-	// a player signed in as sdkUser; each player keeps its own data folder under the session
-	public PlayerProcess StartPlayer(string sdkUser)
+	// a player signed in as sdkUser (more setting lines may follow); each player keeps its own data folder under the session
+	public PlayerProcess StartPlayer(string sdkUser, string settings = "")
 	{
 		string hosts = "203.0.113.10=127.0.0.1,192.168.0.27=127.0.0.1"
 			+ ",127.0.0.1:8080=127.0.0.1:" + Server.LoginPort
 			+ ",203.0.113.10:8888=127.0.0.1:" + Server.TownPort
 			+ ",192.168.0.27:8083=127.0.0.1:" + Server.TownPort
 			+ ",192.168.0.27:12004=127.0.0.1:" + Server.ChatPort;
-		return new PlayerProcess(Path.Combine(m_dir, sdkUser), "hosts=" + hosts + "\nsdk_user=" + sdkUser + "\n");
+		return new PlayerProcess(Path.Combine(m_dir, sdkUser), "hosts=" + hosts + "\nsdk_user=" + sdkUser + "\n" + settings);
 	}
 
 	public void Dispose()

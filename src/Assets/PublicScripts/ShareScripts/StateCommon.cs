@@ -204,11 +204,11 @@ public class StateCommon : SceneState
 		
 		if (BattleStatus.isObbelorUser)
 		{
-			GameObject getHuodongButton = GenericHelper.FindChildByName(mUIRoot, "btn_jifeng");
+			GameObject getHuodongButton = GenericHelper.FindChildByName(mUIRoot, "btn_jifeng", true);
 			getHuodongButton.SetActive(true);
 			GenericHelper.NGUIOnClickSound(getHuodongButton, ToBtnHuodong);
 
-			GameObject GetGiftRewardButton = GenericHelper.FindChildByName(mUIRoot, "btn_huodong");
+			GameObject GetGiftRewardButton = GenericHelper.FindChildByName(mUIRoot, "btn_huodong", true);
 			GetGiftRewardButton.SetActive(true);
 			GenericHelper.NGUIOnClickSound(GetGiftRewardButton, OnBtnGetGiftReward);
 		}
