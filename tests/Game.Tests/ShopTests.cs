@@ -89,6 +89,35 @@ public class ShopTests
 	}
 
 	[Fact]
+	public void TabsListTheirItemsAndAPreviewOnThePetRollsBack()
+	{
+		using (GameSession session = new GameSession())
+		{
+			session.World.CreatePlayer("browser", tutorialDone: true);
+			using (PlayerProcess player = ShopSteps.EnterCity(session, "browser"))
+			{
+				string ui = ShopSteps.Do(player, "tap shop", "Blue Halo");
+				Assert.Contains("petName [UILabel \"Classic Bird\"]", ui);
+				Assert.Contains("Effects/ring_green", ui);
+				Assert.Contains("jiage [UILabel \"   60\"]\n              Sprite_icon [UISprite diamond]", ui.Replace("\r", ""));
+
+				ui = ShopSteps.Do(player, "click Template_Item(Clone)", "Effects/ring_blue");
+				Assert.DoesNotContain("Effects/ring_green", ui);
+				ui = ShopSteps.Do(player, "click RollBackBtn", "Effects/ring_green");
+				Assert.DoesNotContain("Effects/ring_blue", ui);
+
+				ui = ShopSteps.Do(player, "click Button_guiji", "Smoke Trail");
+				Assert.Contains("Rainbow Trail", ui);
+				Assert.DoesNotContain("Blue Halo", ui);
+				Assert.Contains("btn_on [UISprite tab_guiji_on]", ui);
+				ui = ShopSteps.Do(player, "click Button_zidang", "Bubble Shot");
+				Assert.Contains("Ice Shot", ui);
+				Assert.DoesNotContain("Smoke Trail", ui);
+			}
+		}
+	}
+
+	[Fact]
 	public void BuyingWithoutEnoughGoldOffersTheTopUpStoreAndComesBackToTheShop()
 	{
 		using (GameSession session = new GameSession())
@@ -360,6 +389,12 @@ public class GiftTests
 				string ui = ShopSteps.Do(player, "tap Map_Zhucheng_baoxiang", "vip_tequan");
 				Assert.Contains("vip_tequan [UILabel \"Silver VIP privileges\"]", ui);
 				Assert.Contains("DrawReward [UILabel \"" + StaticString.buickrewardget + "\"]", ui);
+
+				ui = ShopSteps.Do(player, "click btn_right", "Gold VIP privileges");
+				Assert.Contains(string.Format(StaticString.buickrewarddesc1, StaticString.buickuser1), ui);
+				Assert.DoesNotContain("DrawReward", ui);
+				Assert.Contains("RewardItem [UISprite pet_dustpan]", ui);
+				ShopSteps.Do(player, "click btn_left", "Silver VIP privileges");
 
 				ui = ShopSteps.Do(player, "click DrawReward", "ui_scene_petReward");
 				Assert.Equal(1, c.ServerFlag & 7);

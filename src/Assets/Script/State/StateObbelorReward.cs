@@ -251,7 +251,7 @@ public class StateObbelorReward : SceneState
             break;
         case 2:
             rewardItem.gameObject.SetActive(true);
-            rewardItem.spriteName = ConfigInfoManager.CfgInfoMgr.GetPetModelName(value);
+            rewardItem.spriteName = ConfigInfoManager.CfgInfoMgr.GetPetIcon(value);
             roleTag.SetActive(true);
             break;
         case 3:
