@@ -708,6 +708,10 @@ public class StatePrivateChat : SceneState
             BattleStatus.chatFlags.Add(chatInfo.PlayerID);
             StateCommon.share.SetAllRedPot();
         }
+        if(mUIRoot == null)
+        {
+            return;
+        }
         if(selectedTarget != null && selectedTarget.ID == chatInfo.PlayerID)
         {
             long lastTime = GetLastChatInfoTimeCountByID(chatInfo.PlayerID);
@@ -1241,7 +1245,7 @@ public class StatePrivateChat : SceneState
             JsonData jd = JsonMapper.ToObject(mWwwGetStateInfo.text);
             if( GameEntry.CheckLoginAnotherPlace(jd) )
                 yield break;
-            int state = (int)jd["State"];
+            int state = (int)jd["State"][0];
             if(state == 0)
             {
                 TipsBox.Create(StaticString.inviteFailForOffline, 1.5f);
@@ -1346,6 +1350,7 @@ public class StatePrivateChat : SceneState
         {
             return;
         }
+        friendInfoPanel.SetActive(true);
         GameObject gradeInfo = GenericHelper.FindChildByName( friendInfoPanel, "GradeInfo", false);
         if( gradeInfo != null)
         {
@@ -1400,13 +1405,7 @@ public class StatePrivateChat : SceneState
         if( locationInfo != null)
         {
             UILabel Label = GenericHelper.FindChildWidgetByName<UILabel>(locationInfo, "Label", false);
-            string locationStr = string.Empty;
-            locationStr +=  ConfigInfoManager.CfgInfoMgr.GetProvinceName( (int)jd["Location"] ) + " ";
-            if( ConfigInfoManager.CfgInfoMgr.GetProvinceName( (int)jd["Location"]) != ConfigInfoManager.CfgInfoMgr.GetCityName((int)jd["Location"]))
-            {
-                locationStr += ConfigInfoManager.CfgInfoMgr.GetCityName((int)jd["Location"])+ " ";
-            }
-            locationStr += ConfigInfoManager.CfgInfoMgr.GetDistrictName((int)jd["Location"]);
+            string locationStr = (jd["Location"] != null) ? (string)jd["Location"] : string.Empty;
             if(Label != null)
             {
                 Label.text = locationStr;
@@ -1423,7 +1422,6 @@ public class StatePrivateChat : SceneState
             }
             Label.text = str;
         }
-        friendInfoPanel.SetActive(true);
     }
 
     private void CheckPlayerNameForChangeName()

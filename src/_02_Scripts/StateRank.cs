@@ -242,6 +242,7 @@ public class StateRank : SceneState
         title = GenericHelper.FindChildWidgetByName<UILabel>(rankInfo, "Title");
         grid = GenericHelper.FindChildByName(mUIRoot, "UIGrid");
         template = GenericHelper.FindChildByName(grid, "Template_Item");
+        template.SetActive(false);
         myTemplate = GenericHelper.FindChildByName(rankInfo, "MyTemplate");
         GameObject scrollView = GenericHelper.FindChildByName(rankInfo, "Scroll View");
         panelInRankInfo = scrollView.GetComponent<UIPanel>();
@@ -286,12 +287,14 @@ public class StateRank : SceneState
         GenericHelper.NGUIOnClickSound(btnItem, ((GameObject tem) => { ShowGameItemScore(); }));
         GenericHelper.NGUIOnClickSound(btnPerson, ((GameObject tem) => { ShowGamePersonScore(); }));
         GenericHelper.NGUIOnClickSound(tips5Collider, HideTips5);
+        HideTips5(null);
         #endregion
 
         //设置遮罩
         friendInfoPanel = GenericHelper.FindChildByName(mUIRoot, "FriendInfoPanel");
         blackBG = GenericHelper.FindChildByName(friendInfoPanel, "BlackBG");
         GenericHelper.NGUIOnClickSound(blackBG, HideFriendInfoPanel);
+        HideFriendInfoPanel(null);
 
         //默认进来为段位，如果是从战力榜过来的请求
         if (isFromPve)
@@ -313,6 +316,7 @@ public class StateRank : SceneState
     //好友信息的弹窗
     void ShowFriendInfoPanel(PlayerInfo info)
     {
+        friendInfoPanel.SetActive(true);
         GameObject gradeInfo = GenericHelper.FindChildByName(friendInfoPanel, "GradeInfo");
         if (gradeInfo != null)
         {
@@ -399,7 +403,6 @@ public class StateRank : SceneState
                 }
             }
         }
-        friendInfoPanel.SetActive(true);
     }
 
     //关掉弹窗
@@ -436,7 +439,7 @@ public class StateRank : SceneState
         }
         if (go != null)
         {
-            GameObject obj = GenericHelper.FindChildByName(go, "Selected");
+            GameObject obj = GenericHelper.FindChildByName(go, "Selected", true);
             obj.SetActive(true);
         }
     }

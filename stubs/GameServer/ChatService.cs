@@ -192,8 +192,9 @@ namespace GameServerStandIn
 			}
 		}
 
-		// a private chat line: kept in the world, answered to the sender (S2CMsgChatRtn, Result 0 = delivered or kept,
-		// 1 = no such player, 2 = the target blocked the sender), pushed to the target when he is bound
+		// a private chat line: kept in the world and pushed to the target when he is bound (his do-not-disturb
+		// only keeps the red dot off); a refused line is answered to the sender (S2CMsgChatRtn, Result 1 = the
+		// target blocked the sender, 2 = the target does not follow the sender or is gone)
 		private async Task FriendChat(ChatClient client, int targetId, string content)
 		{
 			if (client.PlayerID == 0)
@@ -202,23 +203,25 @@ namespace GameServerStandIn
 			Character to = m_World.FindCharacter(targetId);
 			int result = 0;
 			if (to == null || from == null)
-				result = 1;
+				result = 2;
 			else if (to.Bans.ContainsKey(from.Pid))
+				result = 1;
+			else if (!to.Attentions.Contains(from.Pid))
 				result = 2;
 
-			ChatMessage m = null;
-			if (result == 0)
-				m = m_World.AddChat(from.Pid, to.Pid, content);
+			if (result != 0)
+			{
+				ByteBuffer rtn = ByteBuffer.Allocate(64);
+				rtn.WriteInt((int)MessageID.S2C_CHAT_RTN);
+				rtn.WriteInt(result);
+				rtn.WriteInt(targetId);
+				rtn.WriteString(content ?? string.Empty);
+				await Send(client, rtn.ToArray());
+				return;
+			}
 
-			ByteBuffer rtn = ByteBuffer.Allocate(64);
-			rtn.WriteInt((int)MessageID.S2C_CHAT_RTN);
-			rtn.WriteInt(result);
-			rtn.WriteInt(targetId);
-			rtn.WriteString(content ?? string.Empty);
-			await Send(client, rtn.ToArray());
-
-			if (m != null && !to.ChatIgnore.Contains(from.Pid))
-				await Push(to.Pid, FriendChatFrame(from, m));
+			ChatMessage m = m_World.AddChat(from.Pid, to.Pid, content);
+			await Push(to.Pid, FriendChatFrame(from, m));
 		}
 
 		public static byte[] FriendChatFrame(Character from, ChatMessage m)

@@ -81,6 +81,9 @@ namespace GameServerStandIn
 			JsonNode json;
 			lock (m_World.Lock)
 				json = answer(req, a, c);
+			// no answer at all: an empty body
+			if (json == null)
+				return Answer.Text(ctx, string.Empty);
 			return Answer.Json(ctx, json);
 		}
 
@@ -190,18 +193,14 @@ namespace GameServerStandIn
 
 		// ---------- profile ----------
 
-		// GET: myself; POST id=<pid>: anyone. {rt, BaseInfo, IsBan}
+		// GET: myself; POST id=<pid>: anyone. {rt, BaseInfo, IsBan}; an empty body for no such player
 		private JsonNode GetGeneralInfo(WebRequest req, Account a, Character me)
 		{
 			Character c = me;
 			if (req.Has("id"))
 				c = m_World.FindCharacter(req.GetInt("id", -1));
 			if (c == null)
-			{
-				JsonObject none = Answer.Rt(1, "no such player");
-				none["BaseInfo"] = null;
-				return none;
-			}
+				return null;
 			JsonArray pets = new JsonArray();
 			foreach (KeyValuePair<int, PetState> kv in c.Pets.OrderBy(kv => kv.Key))
 				pets.Add(new JsonObject { ["ID"] = kv.Key, ["SkinChoice"] = kv.Value.SkinChoice, ["AllSkins"] = kv.Value.AllSkins });
@@ -342,7 +341,7 @@ namespace GameServerStandIn
 			return m_World.Characters.Values.Where(o => o.Pid != c.Pid && o.Attentions.Contains(c.Pid));
 		}
 
-		private JsonObject FriendInfo(Character me, Character o)
+		public JsonObject FriendInfo(Character me, Character o)
 		{
 			return new JsonObject
 			{
@@ -361,7 +360,8 @@ namespace GameServerStandIn
 			};
 		}
 
-		// type 0 followed (bfans=1: mutual only), 1 fans, 2 blocked; offset pages of 8; order 1/3 by stars, 2/4 by name
+		// type 0 followed (bfans=1: mutual only), 1 fans, 2 blocked; offset pages of 8;
+		// order 1 online first, 2 by stars, 3 by how many they follow, 4 by their fans
 		private JsonNode GetSocialList(WebRequest req, Account a, Character c)
 		{
 			int type = req.GetInt("type");
@@ -373,10 +373,14 @@ namespace GameServerStandIn
 			List<Character> eachOther = attentions.Where(o => Follows(o, c)).ToList();
 
 			List<Character> list = type == 1 ? fans : (req.GetInt("bfans") == 1 ? eachOther : attentions);
-			if (order == 1 || order == 3)
+			if (order == 1)
+				list = list.OrderBy(o => StateOf(o) == 1 ? 0 : (StateOf(o) == 0 ? 2 : 1)).ToList();
+			else if (order == 2)
 				list = list.OrderByDescending(o => o.Star).ToList();
-			else if (order == 2 || order == 4)
-				list = list.OrderBy(o => o.Name, StringComparer.Ordinal).ToList();
+			else if (order == 3)
+				list = list.OrderByDescending(o => o.Attentions.Count).ToList();
+			else if (order == 4)
+				list = list.OrderByDescending(o => FansOf(o).Count()).ToList();
 
 			JsonArray page = new JsonArray();
 			JsonArray bans = new JsonArray();
@@ -413,11 +417,11 @@ namespace GameServerStandIn
 			JsonArray list = new JsonArray();
 			foreach (ChatMessage m in m_World.Chats)
 			{
-				if (m.From != c.Pid && m.To != c.Pid)
+				if ((m.From != c.Pid && m.To != c.Pid) || c.HiddenChats.Contains(m))
 					continue;
 				bool mine = m.From == c.Pid;
 				Character partner = m_World.FindCharacter(mine ? m.To : m.From);
-				if (partner == null || (!mine && c.ChatIgnore.Contains(partner.Pid)))
+				if (partner == null)
 					continue;
 				Character author = mine ? c : partner;
 				list.Add(new JsonObject
@@ -488,9 +492,9 @@ namespace GameServerStandIn
 					["Score"] = score(o),
 					["bFriend"] = c.Bans.ContainsKey(o.Pid) ? 2 : (Follows(c, o) ? 1 : 0),
 					["Star"] = o.Star,
-					["Halo"] = 0,
-					["Trail"] = 0,
-					["Bullet"] = 0,
+					["Halo"] = o.UsedItems.FirstOrDefault(id => id >= 1000 && id < 2000),
+					["Trail"] = o.UsedItems.FirstOrDefault(id => id >= 2000 && id < 3000),
+					["Bullet"] = o.UsedItems.FirstOrDefault(id => id >= 3000 && id < 4000),
 					["Pet"] = o.BattlePet,
 					["Skin"] = pet == null ? 0 : pet.SkinChoice,
 					["Desc"] = o.Desc,

@@ -19,6 +19,9 @@ namespace LitJson
                 throw new ArgumentNullException("json");
             if (json.Length > 0 && json[0] == '\uFEFF')
                 json = json.Substring(1);
+            // LitJson reads no text as an empty value
+            if (json.Trim().Length == 0)
+                return JsonData.NewObject();
             using (JsonTextReader reader = new JsonTextReader(new StringReader(json)))
             {
                 reader.DateParseHandling = DateParseHandling.None;
