@@ -881,7 +881,7 @@ public class StatePrivateChat : SceneState
             timeTemplate.SetActive(true);
             chatItemObjs.Add(timeTemplate);
             chatUiGrid.repositionNow = true;
-            UILabel date = GenericHelper.FindChildWidgetByName<UILabel>(timeTemplate, "Label", false);
+            UILabel date = GenericHelper.FindChildWidgetByName<UILabel>(timeTemplate, "Label", true);
             string currentDate = string.Empty;
             currentDate = GetSpecificDate(currentTime);
             if(!currentDate.Contains(":"))
