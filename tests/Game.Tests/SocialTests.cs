@@ -1,0 +1,421 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using GameServerStandIn;
+using Xunit;
+
+// Friends, private chat, rank and role info: two accounts on one server stand-in.
+public class SocialTests
+{
+	// a player whose tutorial is done, logged in and standing in the main city
+	static PlayerProcess InCity(GameSession s, string user)
+	{
+		PlayerProcess p = s.StartPlayer(user);
+		Assert.Contains("btn_friend", p.WaitFor("btn_friend", 30));
+		return p;
+	}
+
+	static Character Player(GameSession s, string user)
+	{
+		return s.World.CreatePlayer(user, true);
+	}
+
+	static void Follow(GameSession s, Character who, Character whom)
+	{
+		lock (s.World.Lock)
+			who.Attentions.Add(whom.Pid);
+	}
+
+	// the names of the rows in the order the ui shows them
+	static List<string> RowNames(string ui, string section)
+	{
+		List<string> names = new List<string>();
+		bool inSection = false;
+		foreach (string line in ui.Split('\n'))
+		{
+			if (line.Trim().StartsWith(section))
+				inSection = true;
+			else if (inSection && line.Trim().StartsWith("Name [UILabel \""))
+				names.Add(line.Trim().Split('"')[1]);
+			else if (inSection && (line.Trim().StartsWith("MyTemplate") || line.Trim().StartsWith("page")))
+				break;
+		}
+		return names;
+	}
+
+	// lets the game run until the server's world shows the change (10 s at most)
+	static void Eventually(PlayerProcess p, Func<bool> done)
+	{
+		for (int i = 0; i < 40 && !done(); i++)
+			p.Run("wait 0.25");
+		Assert.True(done());
+	}
+
+	// no exception thrown from that screen's code
+	static void AssertNoException(PlayerProcess p, string state)
+	{
+		Assert.DoesNotContain("at " + state + ".", p.Log);
+	}
+
+	// ---------- friends ----------
+
+	[Fact]
+	public void FollowingAPlayerShowsHimInMyListAndMeInHisFans()
+	{
+		using (GameSession s = new GameSession())
+		{
+			Character alice = Player(s, "alice");
+			Character bob = Player(s, "bob");
+			using (PlayerProcess a = InCity(s, "alice"))
+			using (PlayerProcess b = InCity(s, "bob"))
+			{
+				a.Run("click btn_friend");
+				a.Run("click find_off");
+				a.Run("type input_name " + bob.Pid);
+				a.Run("click FindPlayer");
+				Assert.Contains("PlayerName [UILabel \"bob\"]", a.WaitFor("PlayerName [UILabel \"bob\"]"));
+				a.Run("click Attention");
+				string love = a.WaitFor("amount_num [UILabel \"1\"]");
+				Assert.Contains("Name [UILabel \"bob\"]", love);
+				Assert.Contains("status [UILabel \"Online\"]", love);
+				Assert.Contains(bob.Pid, alice.Attentions);
+
+				b.Run("click btn_friend");
+				b.Run("click fans_off");
+				string fans = b.WaitFor("Name [UILabel \"alice\"]");
+				Assert.Contains("Info [UILabel \"Following 1  Fans 0\"]", fans);
+				AssertNoException(a, "StateFriend");
+				AssertNoException(b, "StateFriend");
+			}
+		}
+	}
+
+	[Fact]
+	public void FindingAnUnknownIdSaysNotFoundAndABlockedPlayerCannotBeFollowed()
+	{
+		using (GameSession s = new GameSession())
+		{
+			Character alice = Player(s, "alice");
+			Character bob = Player(s, "bob");
+			lock (s.World.Lock)
+				alice.Bans[bob.Pid] = s.World.NowMs;
+			using (PlayerProcess a = InCity(s, "alice"))
+			{
+				a.Run("click btn_friend");
+				a.Run("click find_off");
+				a.Run("type input_name 999999");
+				a.Run("click FindPlayer");
+				Assert.Contains("Player not found.", a.WaitFor("Player not found."));
+
+				a.Run("type input_name " + bob.Pid);
+				a.Run("click FindPlayer");
+				Assert.Contains("Attention [UILabel \"Blocked\"]", a.WaitFor("Attention [UILabel \"Blocked\"]"));
+				a.Run("click Attention");
+				a.Run("wait 0.5");
+				Assert.DoesNotContain(bob.Pid, alice.Attentions);
+			}
+		}
+	}
+
+	[Fact]
+	public void BlockingAFollowedPlayerMovesHimToTheBlacklistAndUnblockingClearsIt()
+	{
+		using (GameSession s = new GameSession())
+		{
+			Character alice = Player(s, "alice");
+			Character bob = Player(s, "bob");
+			Follow(s, alice, bob);
+			using (PlayerProcess a = InCity(s, "alice"))
+			{
+				a.Run("click btn_friend");
+				a.WaitFor("Name [UILabel \"bob\"]");
+				a.Run("click btn_more");
+				a.Run("click btn_4");
+				a.Run("click msgbox_yes");
+				Assert.Contains("amount_num [UILabel \"0\"]", a.WaitFor("amount_num [UILabel \"0\"]"));
+				Assert.True(alice.Bans.ContainsKey(bob.Pid));
+				Assert.DoesNotContain(bob.Pid, alice.Attentions);
+
+				a.Run("click black_off");
+				a.WaitFor("Name [UILabel \"bob\"]");
+				a.Run("click btn_del");
+				Eventually(a, () => !alice.Bans.ContainsKey(bob.Pid));
+				a.Run("wait 0.5");
+				Assert.DoesNotContain("Name [UILabel \"bob\"]", a.Run("ui"));
+			}
+		}
+	}
+
+	// ---------- private chat ----------
+
+	[Fact]
+	public void AChatMessageSentByOneAccountReachesTheOther()
+	{
+		using (GameSession s = new GameSession())
+		{
+			Character alice = Player(s, "alice");
+			Character bob = Player(s, "bob");
+			Follow(s, alice, bob);
+			Follow(s, bob, alice);
+			using (PlayerProcess a = InCity(s, "alice"))
+			using (PlayerProcess b = InCity(s, "bob"))
+			{
+				foreach ((PlayerProcess p, string other) in new[] { (a, "bob"), (b, "alice") })
+				{
+					p.Run("click btn_friend");
+					p.WaitFor("siliao");
+					p.Run("click siliao");
+					p.WaitFor("ChatName [UILabel \"" + other + "\"]");
+				}
+				a.Run("type talk_bar/input_rs Hello bob");
+				a.Run("click ButtonSend");
+				Assert.Contains("Content [UILabel \"Hello bob\"]", b.WaitFor("Content [UILabel \"Hello bob\"]"));
+
+				b.Run("type talk_bar/input_rs Hi alice");
+				b.Run("click ButtonSend");
+				string ui = a.WaitFor("Content [UILabel \"Hi alice\"]");
+				Assert.Contains("Template_OtherChat(Clone)", ui);
+				Assert.DoesNotContain("！", ui);
+				Assert.Equal(2, s.World.Chats.Count);
+				AssertNoException(a, "StatePrivateChat");
+				AssertNoException(b, "StatePrivateChat");
+			}
+		}
+	}
+
+	[Fact]
+	public void AMessageToAPlayerWhoBlockedMeIsMarkedRefused()
+	{
+		using (GameSession s = new GameSession())
+		{
+			Character alice = Player(s, "alice");
+			Character bob = Player(s, "bob");
+			s.World.AddChat(bob.Pid, alice.Pid, "hello");
+			lock (s.World.Lock)
+				bob.Bans[alice.Pid] = s.World.NowMs;
+			using (PlayerProcess a = InCity(s, "alice"))
+			{
+				a.Run("click PrivateChat");
+				a.WaitFor("Content [UILabel \"hello\"]");
+				a.Run("type talk_bar/input_rs are you there");
+				a.Run("click ButtonSend");
+				string ui = a.WaitFor("The other player has blocked you.");
+				Assert.Contains("Content [UILabel \"[ff0000]！[-]are you there\"]", ui);
+				Assert.Single(s.World.Chats);
+			}
+		}
+	}
+
+	[Fact]
+	public void PinAndDoNotDisturbAreKeptOnTheServerAndClearingHidesTheHistory()
+	{
+		using (GameSession s = new GameSession())
+		{
+			Character alice = Player(s, "alice");
+			Character bob = Player(s, "bob");
+			s.World.AddChat(bob.Pid, alice.Pid, "hello");
+			using (PlayerProcess a = InCity(s, "alice"))
+			{
+				a.Run("click PrivateChat");
+				a.WaitFor("Content [UILabel \"hello\"]");
+				a.Run("click ButtonDetails");
+				Assert.Contains("PlayerID [UILabel \"" + bob.Pid + "\"]", a.Run("ui"));
+				a.Run("click ButtonTopChat");
+				a.Run("click ButtonDisturb");
+				a.Run("click ClearChat");
+				a.Run("click msgbox_yes");
+				Assert.DoesNotContain("Content [UILabel \"hello\"]", a.WaitFor("ChatScrollView"));
+				Assert.Single(alice.HiddenChats);
+				a.Run("click btn_close");
+				Eventually(a, () => alice.ChatTop.Contains(bob.Pid) && alice.ChatIgnore.Contains(bob.Pid));
+			}
+		}
+	}
+
+	// ---------- rank ----------
+
+	[Fact]
+	public void TheRankListOrdersPlayersByTheServersValues()
+	{
+		using (GameSession s = new GameSession())
+		{
+			Character alice = Player(s, "alice");
+			Character bob = Player(s, "bob");
+			Character carol = Player(s, "carol");
+			lock (s.World.Lock)
+			{
+				alice.Star = 30; bob.Star = 100; carol.Star = 60;
+				alice.TotalGame = 5; bob.TotalGame = 1; carol.TotalGame = 9;
+			}
+			using (PlayerProcess a = InCity(s, "alice"))
+			{
+				a.Run("click btn_rank");
+				string level = a.WaitFor("Name [UILabel \"carol\"]");
+				Assert.Equal(new[] { "bob", "carol", "alice" }, RowNames(level, "UIGrid"));
+				Assert.Contains("Title [UILabel \"段位\"]", level);
+
+				a.Run("click GameTimes");
+				string games = a.WaitFor("Label [UILabel \"9场\"]");
+				Assert.Equal(new[] { "carol", "alice", "bob" }, RowNames(games, "UIGrid"));
+				Assert.Contains("Rank [UILabel \"2\"]\n", games.Substring(games.IndexOf("MyTemplate")));
+				AssertNoException(a, "StateRank");
+			}
+		}
+	}
+
+	[Fact]
+	public void FollowingFromAPlayersCardInTheRankList()
+	{
+		using (GameSession s = new GameSession())
+		{
+			Character alice = Player(s, "alice");
+			Character bob = Player(s, "bob");
+			lock (s.World.Lock)
+				bob.Star = 100;
+			using (PlayerProcess a = InCity(s, "alice"))
+			{
+				a.Run("click btn_rank");
+				a.WaitFor("Name [UILabel \"bob\"]");
+				a.Run("click UIGrid/Template_Item(Clone)/HeadIcon");
+				Assert.Contains("NickName [UILabel \"bob\"]", a.WaitFor("NickName"));
+				a.Run("click FollowButton");
+				Assert.Contains("Followed.", a.WaitFor("Followed."));
+				Assert.Contains(bob.Pid, alice.Attentions);
+				a.Run("click BlackBG");
+				Assert.DoesNotContain("NickName", a.Run("ui"));
+			}
+		}
+	}
+
+	// ---------- role info ----------
+
+	[Fact]
+	public void RenamingChangesTheNameTheServerReturnsAndAnEmptyNameIsRefused()
+	{
+		using (GameSession s = new GameSession())
+		{
+			Character alice = Player(s, "alice");
+			Player(s, "bob");
+			using (PlayerProcess a = InCity(s, "alice"))
+			{
+				OpenProfile(a);
+				a.Run("type AllInfo/Name");
+				a.Run("click AllInfo/Name");
+				a.Run("key Return");
+				a.Run("wait 0.5");
+				Assert.Equal("alice", alice.Name);
+
+				a.Run("type AllInfo/Name Alicia");
+				a.Run("click AllInfo/Name");
+				a.Run("key Return");
+				Eventually(a, () => alice.Name == "Alicia");
+				Assert.Contains("Name [UILabel \"Alicia\"]", a.Run("ui"));
+			}
+			using (PlayerProcess b = InCity(s, "bob"))
+			{
+				b.Run("click btn_friend");
+				b.Run("click find_off");
+				b.Run("type input_name " + alice.Pid);
+				b.Run("click FindPlayer");
+				Assert.Contains("PlayerName [UILabel \"Alicia\"]", b.WaitFor("PlayerName"));
+			}
+		}
+	}
+
+	[Fact]
+	public void ChoosingAnotherPetSendsItToBattle()
+	{
+		using (GameSession s = new GameSession())
+		{
+			Character alice = Player(s, "alice");
+			lock (s.World.Lock)
+				alice.Pets[10001] = new PetState();
+			using (PlayerProcess a = InCity(s, "alice"))
+			{
+				OpenProfile(a);
+				a.Run("click ButtonPet");
+				a.WaitFor("PetItem1");
+				a.Run("click PetItem1");
+				Assert.Contains("PetName [UILabel \"Panda\"]", a.Run("ui"));
+				a.Run("click ButtonToBattle");
+				Assert.Contains("SpriteStatus [UISprite chuzhanbiaoqian]", a.WaitFor("SpriteStatus [UISprite chuzhanbiaoqian]"));
+				Assert.Equal(10001, alice.BattlePet);
+			}
+		}
+	}
+
+	[Fact]
+	public void BuyingAPetSkinNeedsEnoughCoinsThenItCanBeChosen()
+	{
+		using (GameSession s = new GameSession())
+		{
+			Character alice = Player(s, "alice");
+			using (PlayerProcess a = InCity(s, "alice"))
+			{
+				OpenProfile(a);
+				a.Run("click ButtonPet");
+				a.WaitFor("PetItem0");
+				a.Run("click ChoosePetModel");
+				a.WaitFor("PetSkin1");
+				a.Run("click PetSkin1/1");
+				Assert.Contains("Not enough gold to buy this skin.", a.WaitFor("msgbox_text"));
+				a.Run("click msgbox_no");
+				a.Run("click ButtonAllInChooseModel");
+				a.Run("click ButtonReturn");
+				lock (s.World.Lock)
+					alice.Coin = 5000;
+
+				OpenProfile(a);
+				a.Run("click ButtonPet");
+				a.WaitFor("PetItem0");
+				a.Run("click ChoosePetModel");
+				a.WaitFor("PetSkin1");
+				a.Run("click PetSkin1/1");
+				a.Run("click msgbox_yes");
+				Assert.Contains("Skin bought!", a.WaitFor("Skin bought!"));
+				Assert.Equal(3000, alice.Coin);
+				a.Run("click msgbox_yes");
+				a.Run("click PetSkin1/1");
+				Assert.Contains("Skin changed.", a.WaitFor("Skin changed."));
+				Assert.Equal(1, alice.Pets[10000].SkinChoice);
+			}
+		}
+	}
+
+	[Fact]
+	public void AnotherPlayersProfileFollowsAndChatsOnlyWhenWeFollowEachOther()
+	{
+		using (GameSession s = new GameSession())
+		{
+			Character alice = Player(s, "alice");
+			Character bob = Player(s, "bob");
+			Follow(s, alice, bob);
+			using (PlayerProcess a = InCity(s, "alice"))
+			{
+				a.Run("click btn_friend");
+				a.WaitFor("Name [UILabel \"bob\"]");
+				a.Run("click UIGrid/Template_Item(Clone)");
+				string ui = a.WaitFor("Label [UILabel \"Following\"]");
+				Assert.Contains("PlayerID [UILabel \"" + bob.Pid + "\"]", ui);
+				a.Run("click LookUpOther/PrivateChat");
+				Assert.Contains("You can only chat privately", a.WaitFor("You can only chat privately"));
+
+				Follow(s, bob, alice);
+				a.Run("click ButtonReturn");
+				a.WaitFor("Name [UILabel \"bob\"]");
+				a.Run("click UIGrid/Template_Item(Clone)");
+				a.WaitFor("Label [UILabel \"Following\"]");
+				a.Run("click LookUpOther/PrivateChat");
+				Assert.Contains("ChatName [UILabel \"bob\"]", a.WaitFor("ChatName [UILabel \"bob\"]"));
+			}
+		}
+	}
+
+	// my own profile, from the head in the city's corner (it opens on the head picker)
+	static void OpenProfile(PlayerProcess p)
+	{
+		p.Run("click kuang");
+		p.WaitFor("ButtonAllInRoleInfo");
+		p.Run("click ButtonAllInRoleInfo");
+	}
+}
