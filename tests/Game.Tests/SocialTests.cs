@@ -323,6 +323,30 @@ public class SocialTests
 	}
 
 	[Fact]
+	public void ChoosingAnOwnedHeadChangesIt()
+	{
+		using (GameSession s = new GameSession())
+		{
+			Character alice = Player(s, "alice");
+			lock (s.World.Lock)
+			{
+				alice.Items[20002] = 1;
+				alice.Icon = 20002;
+			}
+			using (PlayerProcess a = InCity(s, "alice"))
+			{
+				a.Run("click kuang");
+				a.WaitFor("NotGet [UILabel \"Owned\"]");
+				a.Run("click UIGrid/Template_Item(Clone)");
+				Assert.Contains("Equipped.", a.WaitFor("Equipped."));
+				Assert.Equal(20001, alice.Icon);
+				string ui = a.Run("ui");
+				Assert.Contains("HeadIcon [UISprite head_bird]", ui.Substring(ui.IndexOf("HeadSculpture")));
+			}
+		}
+	}
+
+	[Fact]
 	public void ChoosingAnotherPetSendsItToBattle()
 	{
 		using (GameSession s = new GameSession())
