@@ -7,11 +7,11 @@ using Xunit;
 // Friends, private chat, rank and role info: two accounts on one server stand-in.
 public class SocialTests
 {
-	// a player whose tutorial is done, logged in and standing in the main city
+	// a player whose tutorial is done, logged in and free in the main city
 	static PlayerProcess InCity(GameSession s, string user)
 	{
-		PlayerProcess p = s.StartPlayer(user);
-		Assert.Contains("btn_friend", p.WaitFor("btn_friend", 30));
+		PlayerProcess p = City.Enter(s, user);
+		City.Free(p);
 		return p;
 	}
 
@@ -335,7 +335,7 @@ public class SocialTests
 			}
 			using (PlayerProcess a = InCity(s, "alice"))
 			{
-				a.Run("click kuang");
+				a.Run("click player_kuan");
 				a.WaitFor("NotGet [UILabel \"Owned\"]");
 				a.Run("click UIGrid/Template_Item(Clone)");
 				Assert.Contains("Equipped.", a.WaitFor("Equipped."));
@@ -438,7 +438,7 @@ public class SocialTests
 	// my own profile, from the head in the city's corner (it opens on the head picker)
 	static void OpenProfile(PlayerProcess p)
 	{
-		p.Run("click kuang");
+		p.Run("click player_kuan");
 		p.WaitFor("ButtonAllInRoleInfo");
 		p.Run("click ButtonAllInRoleInfo");
 	}
