@@ -184,6 +184,34 @@ public class SocialTests
 	}
 
 	[Fact]
+	public void AMessageReceivedInTheCityLightsTheChatRedDotAndWaitsInTheChat()
+	{
+		using (GameSession s = new GameSession())
+		{
+			Character alice = Player(s, "alice");
+			Character bob = Player(s, "bob");
+			Follow(s, alice, bob);
+			using (PlayerProcess a = InCity(s, "alice"))
+			using (PlayerProcess b = InCity(s, "bob"))
+			{
+				b.Run("click btn_friend");
+				b.Run("click fans_off");
+				b.WaitFor("siliao ");
+				b.Run("click \"siliao \"");
+				b.WaitFor("ChatName [UILabel \"alice\"]");
+				b.Run("type talk_bar/input_rs Are you there");
+				b.Run("click ButtonSend");
+
+				string city = a.WaitFor("PrivateChat [UISprite ]\n        RedPot");
+				Assert.Contains("PrivateChat [UISprite ]\n        RedPot", city);
+				a.Run("click PrivateChat");
+				Assert.Contains("Content [UILabel \"Are you there\"]", a.WaitFor("Content [UILabel \"Are you there\"]"));
+				AssertNoException(a, "StatePrivateChat");
+			}
+		}
+	}
+
+	[Fact]
 	public void AMessageToAPlayerWhoBlockedMeIsMarkedRefused()
 	{
 		using (GameSession s = new GameSession())
@@ -220,6 +248,9 @@ public class SocialTests
 				a.WaitFor("Content [UILabel \"hello\"]");
 				a.Run("click ButtonDetails");
 				Assert.Contains("PlayerID [UILabel \"" + bob.Pid + "\"]", a.Run("ui"));
+				a.Run("click ChatSettings/PlayerHead");
+				Assert.Contains("NickName [UILabel \"bob\"]", a.WaitFor("NickName [UILabel \"bob\"]"));
+				a.Run("click BlackBG");
 				a.Run("click ButtonTopChat");
 				a.Run("click ButtonDisturb");
 				a.Run("click ClearChat");
@@ -228,6 +259,32 @@ public class SocialTests
 				Assert.Single(alice.HiddenChats);
 				a.Run("click btn_close");
 				Eventually(a, () => alice.ChatTop.Contains(bob.Pid) && alice.ChatIgnore.Contains(bob.Pid));
+				AssertNoException(a, "StatePrivateChat");
+			}
+		}
+	}
+
+	[Fact]
+	public void InvitingThePartnerToATeamBattleNeedsHimOnline()
+	{
+		using (GameSession s = new GameSession())
+		{
+			Character alice = Player(s, "alice");
+			Character bob = Player(s, "bob");
+			s.World.AddChat(bob.Pid, alice.Pid, "hello");
+			using (PlayerProcess a = InCity(s, "alice"))
+			{
+				a.Run("click PrivateChat");
+				a.WaitFor("Content [UILabel \"hello\"]");
+				a.Run("click StartGame");
+				Assert.Contains("The player is offline and cannot be invited.", a.WaitFor("cannot be invited"));
+
+				using (PlayerProcess b = InCity(s, "bob"))
+				{
+					a.Run("click StartGame");
+					Assert.Contains("Invitation sent.", a.WaitFor("Invitation sent."));
+				}
+				AssertNoException(a, "StatePrivateChat");
 			}
 		}
 	}
