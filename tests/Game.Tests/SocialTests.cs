@@ -91,6 +91,42 @@ public class SocialTests
 	}
 
 	[Fact]
+	public void TheFollowListSortsByStarsShowsMutualFollowsOnlyAndTurnsPages()
+	{
+		using (GameSession s = new GameSession())
+		{
+			Character alice = Player(s, "alice");
+			for (int i = 1; i <= 9; i++)
+			{
+				Character o = Player(s, "p" + i);
+				lock (s.World.Lock)
+					o.Star = i * 10;
+				Follow(s, alice, o);
+			}
+			Follow(s, s.World.FindCharacter("p2"), alice);
+			using (PlayerProcess a = InCity(s, "alice"))
+			{
+				a.Run("click btn_friend");
+				string first = a.WaitFor("amount_num [UILabel \"9\"]");
+				Assert.Equal(new[] { "p1", "p2", "p3", "p4", "p5", "p6", "p7", "p8" }, RowNames(first, "UIGrid"));
+				Assert.Contains("Label [UILabel \"1/2\"]", first);
+
+				a.Run("click popup_list");
+				string byStars = a.WaitFor("Name [UILabel \"p9\"]");
+				Assert.Equal(new[] { "p9", "p8", "p7", "p6", "p5", "p4", "p3", "p2" }, RowNames(byStars, "UIGrid"));
+				a.Run("click btn_right");
+				string next = a.WaitFor("Label [UILabel \"2/2\"]");
+				Assert.Equal(new[] { "p1" }, RowNames(next, "UIGrid"));
+
+				a.Run("click Sprite_btn");
+				string mutual = a.WaitFor("amount_num [UILabel \"1\"]");
+				Assert.Equal(new[] { "p2" }, RowNames(mutual, "UIGrid"));
+				Assert.Contains("siliao", mutual);
+			}
+		}
+	}
+
+	[Fact]
 	public void FindingAnUnknownIdSaysNotFoundAndABlockedPlayerCannotBeFollowed()
 	{
 		using (GameSession s = new GameSession())
@@ -347,7 +383,7 @@ public class SocialTests
 	// ---------- role info ----------
 
 	[Fact]
-	public void RenamingChangesTheNameTheServerReturnsAndAnEmptyNameIsRefused()
+	public void RenamingChangesTheNameTheServerReturnsAnEmptyNameIsRefusedAndTheBioIsKept()
 	{
 		using (GameSession s = new GameSession())
 		{
@@ -367,6 +403,11 @@ public class SocialTests
 				a.Run("key Return");
 				Eventually(a, () => alice.Name == "Alicia");
 				Assert.Contains("Name [UILabel \"Alicia\"]", a.Run("ui"));
+
+				a.Run("type AllInfo/SelfDescription Eats everything");
+				a.Run("click AllInfo/SelfDescription");
+				a.Run("key Return");
+				Eventually(a, () => alice.Desc == "Eats everything");
 			}
 			using (PlayerProcess b = InCity(s, "bob"))
 			{
