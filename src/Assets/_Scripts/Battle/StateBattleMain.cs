@@ -842,7 +842,7 @@ public class StateBattleMain : SceneState {
     float delay2StartGame = 0.01f;
     IEnumerator StartGame(){
 
-        LoadingUI.SetProgress(1);
+        LoadingUI.SetProgress(1f);
         StartCoroutine(LoadingUI.Clear());
         while(!LoadingUI.IsOver()) yield return null;
 
@@ -1537,11 +1537,9 @@ public class StateBattleMain : SceneState {
     {
         int count = 0;
         if (!isTeam) {
-            leaderRanks.Clear();
             leaderRanks = BattleManager.share.leaderInfo;
             count = leaderRanks.Count;
         } else {
-            teamRanks.Clear();
             teamRanks = BattleManager.share.teamInfo;
             count = teamRanks.Count;
         }
@@ -1671,7 +1669,6 @@ public class StateBattleMain : SceneState {
     private void UpdateGzAllPlayerRank()
     {
         int count = 0;
-        gzleaderRanks.Clear();
         gzleaderRanks = BattleManager.share.leaderInfo;
         count = gzleaderRanks.Count;
 
