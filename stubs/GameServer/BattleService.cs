@@ -86,6 +86,7 @@ namespace GameServerStandIn
 			server.Town.Route("/game/town/startbattle", StartBattle);
 			server.Town.Route("/game/town/buybattleitem", BuyBattleItem);
 			server.Town.Route("/game/town/openslot", OpenSlot);
+			server.Town.Route("/game/friend/getsocialid", GetSocialId);
 			m_Timer = new Timer(OnTimer, null, (int)(BattleRoom.Tick * 1000), (int)(BattleRoom.Tick * 1000));
 		}
 
@@ -107,6 +108,15 @@ namespace GameServerStandIn
 			BattleRoom room = CreateRoom(type, new[] { c });
 			JsonObject j = Answer.Rt(0);
 			j["BattleUrl"] = c.BattleUrl;
+			return j;
+		}
+
+		// the settle screen: whom he follows and whom he blocked, to hide their follow buttons
+		private JsonNode GetSocialId(WebRequest req, Account a, Character c)
+		{
+			JsonObject j = Answer.Rt(0);
+			j["Attention"] = Answer.Ints(c.Attentions.OrderBy(i => i));
+			j["Ban"] = Answer.Ints(c.Bans.Keys.OrderBy(i => i));
 			return j;
 		}
 
