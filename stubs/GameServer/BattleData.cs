@@ -30,8 +30,22 @@ namespace GameServerStandIn
 	public class GradeRow
 	{
 		public string Name;
+		public int Group;
+		public int Order;
 		public int NeedStar;
 		public List<int> Ranking = new List<int>();
+	}
+
+	// a chest of the arena: opened after so many personal battles in its grade (Group * 10 + Order)
+	public class ChestRow
+	{
+		public int Id;
+		public int Grade;
+		public int Battles;          // geren_time
+		public int DiamondMin;       // Crystal
+		public int DiamondMax;
+		public int CoinMin;          // Dimensity
+		public int CoinMax;
 	}
 
 	public class PropRow
@@ -50,6 +64,7 @@ namespace GameServerStandIn
 		public List<SceneRow> Scenes = new List<SceneRow>();
 		public List<GradeRow> Grades = new List<GradeRow>();
 		public List<PropRow> Props = new List<PropRow>();
+		public List<ChestRow> Chests = new List<ChestRow>();
 		public Dictionary<string, float> Settings = new Dictionary<string, float>();
 		public List<string> Names = new List<string>();
 
@@ -96,7 +111,20 @@ namespace GameServerStandIn
 				d.Scenes.Add(s);
 			}
 			foreach (JsonElement row in Rows(folder, "Grade.json"))
-				d.Grades.Add(new GradeRow { Name = Str(row, "GradeName", string.Empty), NeedStar = Int(row, "NeedStar", 0), Ranking = Ints(row, "Ranking") });
+				d.Grades.Add(new GradeRow { Name = Str(row, "GradeName", string.Empty), Group = Int(row, "Group", 0), Order = Int(row, "Order", 0), NeedStar = Int(row, "NeedStar", 0), Ranking = Ints(row, "Ranking") });
+			foreach (JsonElement row in Rows(folder, "chest_reward.json"))
+			{
+				d.Chests.Add(new ChestRow
+				{
+					Id = Int(row, "Id", 0),
+					Grade = Int(row, "Grade", 0),
+					Battles = Int(row, "geren_time", 1),
+					DiamondMin = Int(row, "Crystal_min", 0),
+					DiamondMax = Int(row, "Crystal_max", 0),
+					CoinMin = Int(row, "Dimensity_min", 0),
+					CoinMax = Int(row, "Dimensity_max", 0),
+				});
+			}
 			foreach (JsonElement row in Rows(folder, "Item_battle.json"))
 			{
 				d.Props.Add(new PropRow
@@ -147,6 +175,18 @@ namespace GameServerStandIn
 					return g;
 			}
 			return Grades.Count > 0 ? Grades[Grades.Count - 1] : null;
+		}
+
+		// Group * 10 + Order of the grade a star count has reached (the grade's stars count from the one below it)
+		public int GradeIdOf(int star)
+		{
+			for (int i = Grades.Count - 1; i >= 0; --i)
+			{
+				int need = i == 0 ? 0 : Grades[i - 1].NeedStar;
+				if (star >= need)
+					return Grades[i].Group * 10 + Grades[i].Order;
+			}
+			return 0;
 		}
 
 		// stars a rank (1 = first) is worth in the grade of the star count

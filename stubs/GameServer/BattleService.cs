@@ -26,6 +26,7 @@ namespace GameServerStandIn
 		public int BattleBots = 4;
 		// the running rooms by id
 		public readonly Dictionary<int, BattleRoom> BattleRooms = new Dictionary<int, BattleRoom>();
+		public BattleService Battle;
 	}
 
 	// a socket on the battle port: frames go out in order through its own queue
@@ -75,6 +76,7 @@ namespace GameServerStandIn
 		private int m_Ticking;
 
 		public List<int> PetIds { get; private set; }
+		public BattleData Data { get { return m_Data; } }
 
 		public BattleService(GameServer server)
 		{
@@ -82,11 +84,13 @@ namespace GameServerStandIn
 			m_World = server.World;
 			m_Data = BattleData.Load(m_World.Data.Folder);
 			PetIds = m_World.Data.Pets.Select(p => p.Id).ToList();
+			m_World.Battle = this;
 			server.BattleHandler = Handle;
 			server.Town.Route("/game/town/startbattle", StartBattle);
 			server.Town.Route("/game/town/buybattleitem", BuyBattleItem);
 			server.Town.Route("/game/town/openslot", OpenSlot);
 			server.Town.Route("/game/friend/getsocialid", GetSocialId);
+			server.Town.Route("/game/town/chestreward", ChestReward);
 			m_Timer = new Timer(OnTimer, null, (int)(BattleRoom.Tick * 1000), (int)(BattleRoom.Tick * 1000));
 		}
 
@@ -95,17 +99,11 @@ namespace GameServerStandIn
 		// POST type=<battle type>: a new room for the character (or his running one) and its BattleUrl
 		private JsonNode StartBattle(WebRequest req, Account a, Character c)
 		{
-			BattleRoom running = RoomOf(c);
-			if (running != null)
-			{
-				JsonObject again = Answer.Rt(0);
-				again["BattleUrl"] = c.BattleUrl;
-				return again;
-			}
 			int type = req.GetInt("type", 0);
 			if (type < 0 || type > 4)
 				return Answer.Rt(1, "bad type");
-			BattleRoom room = CreateRoom(type, new[] { c });
+			if (RoomOf(c) == null)
+				CreateRoom(type, new[] { c });
 			JsonObject j = Answer.Rt(0);
 			j["BattleUrl"] = c.BattleUrl;
 			return j;
@@ -117,6 +115,30 @@ namespace GameServerStandIn
 			JsonObject j = Answer.Rt(0);
 			j["Attention"] = Answer.Ints(c.Attentions.OrderBy(i => i));
 			j["Ban"] = Answer.Ints(c.Bans.Keys.OrderBy(i => i));
+			return j;
+		}
+
+		// id=<chest>: the chest of the arena, once its battles are fought (or any battle was, for a grade left behind)
+		private JsonNode ChestReward(WebRequest req, Account a, Character c)
+		{
+			ChestRow chest = m_Data.Chests.FirstOrDefault(r => r.Id == req.GetInt("id", 0));
+			if (chest == null)
+				return Answer.Rt(1, "no such chest");
+			int count;
+			c.ChestCount.TryGetValue(chest.Id, out count);
+			bool below = chest.Grade < m_Data.GradeIdOf(c.Star);
+			if (c.ChestReward.Contains(chest.Id) || (count < chest.Battles && !(below && count > 0)))
+				return Answer.Rt(2, "chest not ready");
+			int addDiamond = m_Random.Next(chest.DiamondMin, chest.DiamondMax + 1);
+			int addCoin = m_Random.Next(chest.CoinMin, chest.CoinMax + 1);
+			c.Diamond += addDiamond;
+			c.Coin += addCoin;
+			c.ChestReward.Add(chest.Id);
+			JsonObject j = Answer.Rt(0);
+			j["Diamond"] = c.Diamond;
+			j["Coin"] = c.Coin;
+			j["AddDiamond"] = addDiamond;
+			j["AddCoin"] = addCoin;
 			return j;
 		}
 
@@ -436,6 +458,8 @@ namespace GameServerStandIn
 			BattleRoom room = client.Room;
 			client.Send(room.ReadyFrame());
 			client.Ready = true;
+			// no one eats him while his screen is still loading
+			client.Fighter.SafeUntil = Math.Max(client.Fighter.SafeUntil, room.Now + 5);
 			byte[] enter = room.PlayerEnterFrame(client.Fighter);
 			foreach (Fighter o in room.Fighters)
 			{
@@ -492,6 +516,14 @@ namespace GameServerStandIn
 					c.Ticket += mine.Ticket;
 					if (room.Type == 0)
 					{
+						// the battle counts for the chest of his grade
+						ChestRow chest = m_Data.Chests.FirstOrDefault(r => r.Grade == m_Data.GradeIdOf(c.Star));
+						if (chest != null && !c.ChestReward.Contains(chest.Id))
+						{
+							int done;
+							c.ChestCount.TryGetValue(chest.Id, out done);
+							c.ChestCount[chest.Id] = Math.Min(done + 1, chest.Battles);
+						}
 						c.Star += m_Data.StarsFor(c.Star, rank);
 						c.TopStar = Math.Max(c.TopStar, c.Star);
 						c.TopSinglePoint = Math.Max(c.TopSinglePoint, score);
