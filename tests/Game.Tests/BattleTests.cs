@@ -40,7 +40,7 @@ public class BattleTests
 					Assert.True(me.Rate > 0, "the joystick's move reached the server");
 					Assert.True(BattleRoom.Dist(x, y, me.Cells[0].X, me.Cells[0].Y) > 3, "the cell moved on the server");
 				}
-				Assert.DoesNotContain("[Exception]", player.Log);
+				Assert.Equal(string.Empty, City.Exceptions(player));
 			}
 		}
 	}
@@ -109,7 +109,7 @@ public class BattleTests
 				player.Run("click btn_close");
 				ui = player.WaitFor("ui_scene_home", 15);
 				Assert.Contains("ui_scene_home", ui);
-				Assert.DoesNotContain("[Exception]", player.Log);
+				Assert.Equal(string.Empty, City.Exceptions(player));
 			}
 		}
 	}
@@ -138,9 +138,9 @@ public class BattleTests
 				Assert.Equal(400, c.Diamond);
 
 				player.Run("click MatchBattle");
-				string ui = player.WaitFor("40100_0", 20);
+				string ui = Playing(player);
+				Assert.Contains("40100_0", ui);
 				Assert.Contains("Image [UISprite djicon_mushroom]", ui);
-				player.WaitFor("label_battletime");
 				player.Run("click 40100_0");
 				ui = player.WaitFor("DJ_icon_disappear");
 				Assert.DoesNotContain("40100_0", ui);
@@ -149,7 +149,7 @@ public class BattleTests
 					Assert.Equal(0, Me(session).Slots[0]);
 					Assert.Contains(Room(session).Viruses.Values, v => v.Class == 3003 && v.OwnerID == c.Pid);
 				}
-				Assert.DoesNotContain("[Exception]", player.Log);
+				Assert.Equal(string.Empty, City.Exceptions(player));
 			}
 		}
 	}
@@ -441,19 +441,11 @@ public class BattleTests
 		return user;
 	}
 
-	// logs in and closes the activity screen that opens over the city
-	static string ToCity(PlayerProcess player)
+	// logs in and frees the city's buildings from the activity screen
+	static void ToCity(PlayerProcess player)
 	{
-		player.WaitFor("btn_enter");
-		player.Run("click btn_enter");
-		string ui = player.WaitFor("ui_scene_home", 20);
-		ui = player.WaitFor("ui_scene_huodong", 5);
-		if (ui.Contains("ui_scene_huodong"))
-		{
-			player.Run("click btn_close");
-			ui = player.Run("ui");
-		}
-		return ui;
+		player.WaitFor("ui_scene_home", 20);
+		City.Free(player);
 	}
 
 	static string StartSoloBattle(PlayerProcess player)
@@ -462,7 +454,15 @@ public class BattleTests
 		player.Run("tap pve");
 		player.WaitFor("btn_mathfight");
 		player.Run("click btn_mathfight");
-		return player.WaitFor("label_battletime", 20);
+		return Playing(player);
+	}
+
+	// the loading is over once the rank list shows; the cell's birth takes a second more
+	static string Playing(PlayerProcess player)
+	{
+		player.WaitFor("Template_MyItem", 20);
+		player.Run("wait 1");
+		return player.Run("ui");
 	}
 
 	// the score label of the battle screen, in grams
