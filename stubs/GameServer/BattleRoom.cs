@@ -83,6 +83,7 @@ namespace GameServerStandIn
 		public int Weight;
 		public int Class;            // 1001..1003 food, 1004 food from a bullet
 		public int CellID;           // a bullet's food: the cell it came from
+		public bool Told;            // the clients know of it: it may be eaten from now on
 	}
 
 	public class MapItem
@@ -92,6 +93,7 @@ namespace GameServerStandIn
 		public float X;
 		public float Y;
 		public double ExpireAt;
+		public bool Told;
 	}
 
 	public class MapBullet
@@ -428,15 +430,17 @@ namespace GameServerStandIn
 			Bullets[bullet.ID] = bullet;
 		}
 
-		// an item of a slot: the slot empties and everyone hears of it
+		// an item of a slot (Index is the client's slot; items picked in one tick may sit in other slots here):
+		// the slot empties and everyone hears of it
 		public void UseItem(Fighter f, C2SPlayerUseItem m)
 		{
-			if (f.Dead || m.Index < 0 || m.Index >= f.Slots.Length || f.Slots[m.Index] != m.ItemID || m.ItemID == 0)
+			int slot = m.Index >= 0 && m.Index < f.Slots.Length && f.Slots[m.Index] == m.ItemID ? m.Index : Array.IndexOf(f.Slots, m.ItemID);
+			if (f.Dead || m.ItemID == 0 || slot < 0)
 				return;
 			PropRow prop = m_Data.Prop(m.ItemID);
 			if (prop == null)
 				return;
-			f.Slots[m.Index] = 0;
+			f.Slots[slot] = 0;
 			FighterCell first = f.Cells[0];
 			float range = prop.Range > 0 ? prop.Range : 5f;
 
@@ -896,7 +900,7 @@ namespace GameServerStandIn
 						continue;
 					foreach (MapFood fd in Foods.Values.ToList())
 					{
-						if (Dist(fd.X, fd.Y, c.X, c.Y) >= r)
+						if (!fd.Told || Dist(fd.X, fd.Y, c.X, c.Y) >= r)
 							continue;
 						Foods.Remove(fd.ID);
 						c.Mass += fd.Weight;
@@ -909,7 +913,7 @@ namespace GameServerStandIn
 						continue;
 					foreach (MapItem item in Items.Values.ToList())
 					{
-						if (Dist(item.X, item.Y, c.X, c.Y) >= r + 1)
+						if (!item.Told || Dist(item.X, item.Y, c.X, c.Y) >= r + 1)
 							continue;
 						PropRow prop = m_Data.Prop(item.Type);
 						if (prop != null && prop.Type == 0)
@@ -1064,6 +1068,7 @@ namespace GameServerStandIn
 					Y = 1 + (float)m_Random.NextDouble() * (Height - 2),
 					Weight = weight,
 					Class = cls,
+					Told = !announce,
 				};
 				Foods[fd.ID] = fd;
 				if (announce)
@@ -1081,16 +1086,28 @@ namespace GameServerStandIn
 			if (props.Count == 0)
 				return;
 			PropRow prop = props[m_Random.Next(props.Count)];
-			MapItem item = new MapItem
-			{
-				ID = NextId(),
-				Type = prop.Id,
-				X = 3 + (float)m_Random.NextDouble() * (Width - 6),
-				Y = 3 + (float)m_Random.NextDouble() * (Height - 6),
-				ExpireAt = now + prop.LiveTime,
-			};
+			DropItem(prop.Id, 3 + (float)m_Random.NextDouble() * (Width - 6), 3 + (float)m_Random.NextDouble() * (Height - 6));
+		}
+
+		// an item of Item_battle on the map, for its live time
+		public MapItem DropItem(int type, float x, float y)
+		{
+			PropRow prop = m_Data.Prop(type);
+			float live = prop != null ? prop.LiveTime : 30;
+			MapItem item = new MapItem { ID = NextId(), Type = type, X = x, Y = y, ExpireAt = Now + live };
 			Items[item.ID] = item;
-			m_NewItems.Add(new Food { ID = item.ID, x = item.X, y = item.Y, Type = item.Type, Class = item.Type, TimeLeft = (int)(prop.LiveTime * 1000) });
+			m_NewItems.Add(new Food { ID = item.ID, x = item.X, y = item.Y, Type = item.Type, Class = item.Type, TimeLeft = (int)(live * 1000) });
+			return item;
+		}
+
+		// a food of that weight on the map (1, 5 and 10 are the scene's three kinds)
+		public MapFood DropFood(int weight, float x, float y)
+		{
+			int cls = weight >= Scene.FoodMass3 ? 1003 : weight >= Scene.FoodMass2 ? 1002 : 1001;
+			MapFood fd = new MapFood { ID = NextId(), X = x, Y = y, Weight = weight, Class = cls };
+			Foods[fd.ID] = fd;
+			m_NewFoods.Add(new Food { ID = fd.ID, x = fd.X, y = fd.Y, Radius = FoodRadius(weight), Class = cls, Weight = weight });
+			return fd;
 		}
 
 		// ---------- what goes out ----------
@@ -1170,6 +1187,17 @@ namespace GameServerStandIn
 				client.Send(board);
 			}
 
+			MapFood told;
+			foreach (Food fd in m_NewFoods)
+				if (Foods.TryGetValue(fd.ID, out told))
+					told.Told = true;
+			foreach (BulletFood fd in m_BulletFoods)
+				if (Foods.TryGetValue(fd.ID, out told))
+					told.Told = true;
+			MapItem toldItem;
+			foreach (Food i in m_NewItems)
+				if (Items.TryGetValue(i.ID, out toldItem))
+					toldItem.Told = true;
 			m_DeleteCells.Clear();
 			m_DeleteFoods.Clear();
 			m_NewFoods.Clear();

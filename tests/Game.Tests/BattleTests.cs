@@ -63,8 +63,7 @@ public class BattleTests
 				{
 					FighterCell cell = Me(session).Cells[0];
 					mass = cell.Mass;
-					MapFood food = new MapFood { ID = room.NextId(), X = cell.X, Y = cell.Y, Weight = 10, Class = 1003 };
-					room.Foods[food.ID] = food;
+					room.DropFood(10, cell.X, cell.Y);
 				}
 				string ui = player.Run("ui");
 				for (int i = 0; i < 20 && Score(ui) <= before; i++)
@@ -300,22 +299,23 @@ public class BattleTests
 		Fighter f = AddAt(room, 1, 50, 50, 10);
 		f.SlotCount = 2;
 		f.Slots[0] = 40101;
-		MapItem item = new MapItem { ID = room.NextId(), Type = 40104, X = 50, Y = 50, ExpireAt = room.Now + 30 };
-		room.Items[item.ID] = item;
+		room.DropItem(40104, 50, 50);
+		room.Step();
+		Assert.Equal(0, f.Slots[1]);
 		room.Step();
 		Assert.Equal(40104, f.Slots[1]);
 		Assert.Empty(room.Items);
 
 		// both slots full: a second item stays on the map
-		MapItem more = new MapItem { ID = room.NextId(), Type = 40105, X = 50, Y = 50, ExpireAt = room.Now + 30 };
-		room.Items[more.ID] = more;
+		room.DropItem(40105, 50, 50);
+		room.Step();
 		room.Step();
 		Assert.Single(room.Items);
 
+		room.UseItem(f, new C2SPlayerUseItem { ItemID = 40105, Index = 0 });
+		Assert.Equal(new[] { 40101, 40104 }, f.Slots.Take(2));
 		room.UseItem(f, new C2SPlayerUseItem { ItemID = 40101, Index = 1 });
-		Assert.Equal(40101, f.Slots[0]);
-		room.UseItem(f, new C2SPlayerUseItem { ItemID = 40101, Index = 0 });
-		Assert.Equal(0, f.Slots[0]);
+		Assert.Equal(new[] { 0, 40104 }, f.Slots.Take(2));
 		Assert.True(f.SpeedUntil > room.Now);
 	}
 
