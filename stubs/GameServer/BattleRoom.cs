@@ -320,10 +320,11 @@ namespace GameServerStandIn
 			foreach (FighterCell c in f.Cells)
 				Aim(f, c);
 
-			S2CMsgMoveRtnFrame(f);
+			SendMoves(f);
 		}
 
-		private void S2CMsgMoveRtnFrame(Fighter f)
+		// BATTLE_MOVE_ACK: the mover's cells to everyone
+		private void SendMoves(Fighter f)
 		{
 			ByteBuffer b = ByteBuffer.Allocate(16 + f.Cells.Count * 24);
 			b.WriteInt((int)EMsgID.BATTLE_MOVE_ACK);

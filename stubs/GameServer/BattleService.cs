@@ -198,10 +198,7 @@ namespace GameServerStandIn
 			double seconds = m_World.BattleSeconds > 0 ? m_World.BattleSeconds : scene.Seconds;
 			BattleRoom room;
 			lock (m_World.BattleRooms)
-			{
 				room = new BattleRoom(this, m_Data, m_NextRoom++, type, scene, seconds);
-				m_World.BattleRooms[room.ID] = room;
-			}
 			lock (room.Lock)
 			{
 				foreach (Character c in list)
@@ -243,6 +240,9 @@ namespace GameServerStandIn
 					room.AddFighter(bot);
 				}
 			}
+			// the timer runs it from now on
+			lock (m_World.BattleRooms)
+				m_World.BattleRooms[room.ID] = room;
 			return room;
 		}
 
@@ -257,6 +257,12 @@ namespace GameServerStandIn
 				}
 			}
 			return null;
+		}
+
+		// the rooms stop with the server
+		public void Stop()
+		{
+			m_Timer.Dispose();
 		}
 
 		private void OnTimer(object state)

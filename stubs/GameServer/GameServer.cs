@@ -75,6 +75,8 @@ namespace GameServerStandIn
 		{
 			if (Chat != null)
 				Chat.CloseAll();
+			if (World.Battle != null)
+				World.Battle.Stop();
 			foreach (HttpHost h in new[] { m_Login, m_Town, m_Chat, m_Battle })
 			{
 				if (h != null)
