@@ -49,6 +49,7 @@ namespace GameServerStandIn
 			Town = new TownService(this);
 			Chat = new ChatService(this);
 			new BattleService(this);
+			ShopService.Register(this);
 		}
 
 		public void Start()
