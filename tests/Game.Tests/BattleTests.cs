@@ -216,10 +216,13 @@ public class BattleTests
 		Assert.False(same.Dead || twin.Dead, "equal cells do not eat each other");
 		Assert.False(born.Dead, "a new-born cell is not eaten");
 
+		// back at once: before the free count-down, so for diamonds
+		small.Character.Diamond = 50;
 		room.Respawn(small);
 		Assert.False(small.Dead);
 		Assert.Equal(BattleRoom.StartMass, small.TotalMass);
 		Assert.True(small.SafeUntil > room.Now);
+		Assert.Equal(40, small.Character.Diamond);
 	}
 
 	[Fact]
@@ -247,7 +250,7 @@ public class BattleTests
 	}
 
 	[Fact]
-	public void SplitHalvesTheBigCellsOnlyAndTheHalvesStopBeingPushed()
+	public void SplitHalvesTheBigCellsOnlyAndATrapSplitsToo()
 	{
 		GameServer server = new GameServer(0, 0, 0, 0);
 		BattleRoom room = NewRoom(server, 0);
@@ -266,6 +269,13 @@ public class BattleTests
 		room.Step();
 		Assert.True(f.Cells[1].Y > 53, "the new half flew toward the target");
 		Assert.Equal(0, f.Cells[1].PushEnd);
+
+		// a big cell on a trap is split in pieces
+		MapVirus trap = room.Viruses.Values.First(v => v.Class < 3003);
+		Fighter big = AddAt(room, 3, trap.X, trap.Y, 60);
+		room.Step();
+		Assert.True(big.Cells.Count > 1);
+		Assert.True(big.TotalMass >= 60f);
 	}
 
 	[Fact]
