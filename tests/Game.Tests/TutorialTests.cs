@@ -26,6 +26,28 @@ public static class Tutorial
 		}
 	}
 
+	// a city step: the guide's line is up, the overlay's collider runs the step; the next line or screen follows
+	public static string CityStep(PlayerProcess player, string line, string next)
+	{
+		Assert.Contains(line, player.WaitFor(line, 20));
+		player.Run("click ClickCollider");
+		string ui = player.WaitFor(next, 20);
+		Assert.Contains(next, ui);
+		return ui;
+	}
+
+	// the settle screen of a short battle, its list of players, and back to the city
+	public static void LeaveTheSettle(PlayerProcess player)
+	{
+		player.WaitFor("FinalRank", 30);
+		player.Run("press 640 360");
+		player.Run("release");
+		player.Run("wait 0.3");
+		player.Run("click bg_texture");
+		player.WaitFor("ui_scene_rank");
+		player.Run("click btn_close");
+	}
+
 	public static int SavedStep(GameSession session, string user)
 	{
 		lock (session.World.Lock)
@@ -283,6 +305,86 @@ public class TutorialTests
 				Assert.Contains("RewardSprite", player.Run("ui"));
 				player.Run("wait 2.5");
 				Assert.Contains("You got a pet!", player.Run("ui"));
+			}
+		}
+	}
+
+	[Fact]
+	public void CityGuideOpensTheScreensOfItsStepsUpToTheFirstArenaBattle()
+	{
+		using (GameSession session = new GameSession())
+		{
+			session.World.BattleSeconds = 6;
+			Tutorial.NewPlayerAtStep(session, "newbie", 9);
+			using (PlayerProcess player = session.StartPlayer("newbie"))
+			{
+				// TS_10 role info, TS_11 its pet tab, TS_12 the pet to battle, TS_13 back to the city
+				string ui = Tutorial.CityStep(player, "Welcome to the city!", "This is your profile.");
+				Assert.Contains("ui_scene_roleInfo(Clone)", ui);
+				Tutorial.WaitForSavedStep(session, player, "newbie", 10);
+				Tutorial.CityStep(player, "This is your profile.", "Choose your pet for battle.");
+				Tutorial.CityStep(player, "Choose your pet for battle.", "Your pet is ready. Go back to the city.");
+				ui = Tutorial.CityStep(player, "Your pet is ready. Go back to the city.", "The Arena is where ranked battles happen.");
+				Assert.DoesNotContain("ui_scene_roleInfo(Clone)", ui);
+
+				// TS_14 the arena, TS_15 its first battle; the guide is back in the city after the settle
+				ui = Tutorial.CityStep(player, "The Arena is where ranked battles happen.", "Tap Fight to find a match.");
+				Assert.Contains("ui_scene_pve2(Clone)", ui);
+				ui = Tutorial.CityStep(player, "Tap Fight to find a match.", "ui_battle(Clone)");
+				Assert.DoesNotContain("ui_tutorial_inCity(Clone)", ui);
+				Tutorial.WaitForSavedStep(session, player, "newbie", 15);
+				Tutorial.LeaveTheSettle(player);
+				ui = player.WaitFor("Sign in every day for rewards.", 20);
+				Assert.Contains("ui_tutorial_inCity(Clone)", ui);
+				Assert.Equal("", City.Exceptions(player));
+			}
+		}
+	}
+
+	[Fact]
+	public void ItemBattleGuideAtFiftyStarsEndsTheTutorial()
+	{
+		using (GameSession session = new GameSession())
+		{
+			session.World.BattleSeconds = 6;
+			Tutorial.NewPlayerAtStep(session, "newbie", 17).Star = 60;
+			using (PlayerProcess player = session.StartPlayer("newbie"))
+			{
+				// TS_18 the item arena, TS_19 its tips (four pages), TS_20 an item battle, TS_21 a last line
+				string ui = Tutorial.CityStep(player, "You have enough stars for item battles!", "Items help you in battle.");
+				Assert.Contains("ui_scene_prop(Clone)", ui);
+				ui = Tutorial.CityStep(player, "Items help you in battle.", "ItemBattleTutorialTips");
+				Assert.DoesNotContain("Items help you in battle.", ui);
+				for (int i = 0; i < 4; i++)
+					player.Run("click NextButton");
+				Tutorial.CityStep(player, "Tap Match to start an item battle.", "ui_battle(Clone)");
+				Tutorial.LeaveTheSettle(player);
+				player.WaitFor("Collect your reward and enjoy!", 20);
+				player.Run("click BgBoxCollider");
+				player.Run("wait 0.5");
+				Assert.DoesNotContain("ui_tutorial_inCity(Clone)", player.Run("ui"));
+				Tutorial.WaitForSavedStep(session, player, "newbie", 22);
+				Assert.Equal("", City.Exceptions(player));
+			}
+			using (PlayerProcess player = City.Enter(session, "newbie"))
+			{
+				player.Run("wait 1");
+				Assert.DoesNotContain("ui_tutorial_inCity(Clone)", player.Run("ui"));
+			}
+		}
+	}
+
+	[Fact]
+	public void PastTheCityStepsBelowFiftyStarsThereIsNoGuide()
+	{
+		using (GameSession session = new GameSession())
+		{
+			Tutorial.NewPlayerAtStep(session, "newbie", 17).Star = 49;
+			using (PlayerProcess player = City.Enter(session, "newbie"))
+			{
+				player.Run("wait 1");
+				Assert.DoesNotContain("ui_tutorial_inCity(Clone)", player.Run("ui"));
+				Assert.Equal(17, Tutorial.SavedStep(session, "newbie"));
 			}
 		}
 	}
