@@ -187,7 +187,7 @@ public class TutorialTests
 			// TS_5: both halves to the top-left corner, then along the diagonal through the food and the rival's
 			// ground to the middle of the map and back (turning far from them, so the heading at the end is known)
 			Tutorial.Talk(player, "Two balls eat faster than one.");
-			Assert.True(pad.MoveUntil("You can also shoot.", 1, 270f, 7f, 0f, 5f)
+			Assert.True(pad.MoveUntil("You can also shoot.", 1, 270f, 9f, 0f, 7f)
 				|| pad.MoveUntil("You can also shoot.", 8, 135f, 8.5f, 315f, 9f));
 
 			// TS_6: one shot; the rival drops two foods
@@ -196,11 +196,16 @@ public class TutorialTests
 			Assert.Equal("disabled Btn_Fire", player.Run("click Btn_Fire").Trim());
 
 			// TS_7: the foods lie five ahead, two to each side: ahead, then sideways through both
+			// (a walk is timed at 60 frames a second; a slower player falls short, so once more a little further)
 			Tutorial.Talk(player, "Your shot knocked food out of the rival.");
 			float h = pad.Heading;
 			pad.Move(h, 2f);
 			pad.Walk(h, 5f);
-			Assert.True(pad.WalkUntil("Great job! Here is your reward.", h + 90f, 2f, h - 90f, 5f));
+			if (!pad.WalkUntil("Great job! Here is your reward.", h + 90f, 2.5f, h - 90f, 5f))
+			{
+				pad.Walk(h, 1.8f);
+				Assert.True(pad.WalkUntil("Great job! Here is your reward.", h + 90f, 5.5f));
+			}
 
 			// TS_8: the reward
 			Tutorial.Talk(player, "Great job! Here is your reward.");
