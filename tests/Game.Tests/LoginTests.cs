@@ -15,8 +15,7 @@ public class LoginTests
 			session.World.CreatePlayer("vet", tutorialDone: true);
 			using (PlayerProcess player = session.StartPlayer("vet"))
 			{
-				player.WaitFor("btn_enter");
-				player.Run("click btn_enter");
+				// the sign-in SDK signs in by itself once the version check passes
 				string ui = player.WaitFor("ui_scene_home");
 				Assert.Contains("ui_scene_home", ui);
 				Assert.DoesNotContain("[Exception]", player.Log);
