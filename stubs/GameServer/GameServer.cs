@@ -48,6 +48,7 @@ namespace GameServerStandIn
 			Login = new LoginService(this);
 			Town = new TownService(this);
 			Chat = new ChatService(this);
+			ActivityService.Register(this);
 		}
 
 		public void Start()

@@ -280,6 +280,7 @@ namespace GameServerStandIn
 		// daily tasks and seven-day goals: {rt, Missions: [{MissionID, State, Schedule}]}
 		private JsonNode GetMissions(WebRequest req, Account a, Character c)
 		{
+			m_World.NewMissionDay(c);
 			JsonArray missions = new JsonArray();
 			foreach (MissionRow row in m_World.Data.Missions)
 			{
