@@ -150,8 +150,9 @@ namespace GameServerStandIn
 			JsonObject shop = new JsonObject();
 			foreach (KeyValuePair<int, long> kv in c.ShopItems)
 				shop[kv.Key.ToString()] = kv.Value;
+			// the bag: expendable items only (heads and frames come with getitems)
 			JsonObject items = new JsonObject();
-			foreach (KeyValuePair<int, int> kv in c.Items.OrderBy(kv => kv.Key))
+			foreach (KeyValuePair<int, int> kv in c.Items.Where(kv => kv.Key >= StaticInt.item2ID).OrderBy(kv => kv.Key))
 				items[kv.Key.ToString()] = kv.Value;
 			JsonObject data = new JsonObject
 			{

@@ -201,7 +201,7 @@ public class StateQuest: SceneState
             m_objArrow.transform.localPosition = Vector3.zero;
             m_objArrow.transform.localScale = new Vector3(1, 1, 1);
             m_objArrow.SetActive(false);
-            m_fArrowSpriteHight = m_objArrow.GetComponentInChildren<UISprite>().localSize.y;
+            m_fArrowSpriteHight = m_objArrow.GetComponentInChildren<UISprite>(true).localSize.y;
         }
     }
 

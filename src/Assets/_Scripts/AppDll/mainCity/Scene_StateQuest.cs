@@ -1316,10 +1316,10 @@ public class StateHuodong : SceneState
     {
         GameObject _GetRewardTipsObj = GenericHelper.FindChildByName(mUIRoot, "GetRewardTips", true);
         _GetRewardTipsObj.SetActive(false);
-        m_7dayInfoDict[curday][0].DailyTaskState = DailyTaskInfo.DAILY_TASK_STATE.DTS_GETREWARD;
         GameObject _Season7Day = GenericHelper.FindChildByName(mUIRoot, "7day", true);
         if (_Season7Day != null && _Season7Day.activeSelf)
         {
+            m_7dayInfoDict[curday][0].DailyTaskState = DailyTaskInfo.DAILY_TASK_STATE.DTS_GETREWARD;
             Init7day();
         }
         Set7DayRedpoint();
@@ -1724,7 +1724,7 @@ public class StateHuodong : SceneState
                 return;
             }
 
-            string svrTime = System.DateTime.Now.ToString("s");
+            string svrTime = StateLogin.ConvertLongDateTime(GameEntry.m_sServerTime).ToString("s");
             int isnotstart = string.Compare(svrTime, "2017-01-22T23:59:59");
             int isactivityover = string.Compare(svrTime, "2017-02-28T23:59:59");
             if(isnotstart <= 0 || isactivityover > 0)
