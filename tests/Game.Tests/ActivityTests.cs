@@ -1,0 +1,536 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Text;
+using System.Text.Json;
+using System.Text.Json.Nodes;
+using GameServerStandIn;
+using Xunit;
+
+// Sign-in, daily tasks, activities, bag and settings, from the city's HUD.
+public class ActivityTests
+{
+	// logs in and closes the activities the city opens after login
+	static PlayerProcess EnterCity(GameSession session, string user)
+	{
+		PlayerProcess player = session.StartPlayer(user);
+		player.WaitFor("btn_enter");
+		player.Run("click btn_enter");
+		player.WaitFor("shouchong", 20);
+		player.Run("click btn_close");
+		player.WaitFor("Huodong_Item_0");
+		player.Run("click btn_close");
+		player.WaitFor("ui_scene_home");
+		return player;
+	}
+
+	// a town request as the character's client would send it; the answer's JSON
+	static JsonNode Town(GameSession session, Character c, string path, string body)
+	{
+		Account a = session.World.AccountOf(c);
+		string sid = session.World.NewSession(a);
+		using (HttpClient http = new HttpClient())
+		{
+			HttpRequestMessage msg = new HttpRequestMessage(HttpMethod.Post, "http://127.0.0.1:" + session.Server.TownPort + path);
+			msg.Headers.Add("Cookie", "JSESSIONID=" + sid);
+			msg.Content = new ByteArrayContent(Encoding.UTF8.GetBytes(body));
+			return JsonNode.Parse(http.Send(msg).Content.ReadAsStringAsync().Result);
+		}
+	}
+
+	static int Rt(JsonNode answer)
+	{
+		return (int)answer["rt"];
+	}
+
+	// today's row of the sign-in config: coin and diamonds
+	static int[] TodaysSignReward(GameSession session)
+	{
+		DateTime now = DateTime.Now;
+		using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(Path.Combine(session.World.Data.Folder, "RewardDaily.json"))))
+		{
+			JsonElement row = doc.RootElement.EnumerateArray().First(r => r.GetProperty("Month").GetInt32() == now.Month && r.GetProperty("Day").GetInt32() == now.Day);
+			return new[] { row.GetProperty("Coin_Count").GetInt32(), row.GetProperty("Jewel_Count").GetInt32() };
+		}
+	}
+
+	static void Done(Character c, GameSession session, int missionId)
+	{
+		MissionRow row = session.World.Data.Missions.First(m => m.Id == missionId);
+		c.Missions[missionId].State = 2;
+		c.Missions[missionId].Schedule = row.Param1;
+	}
+
+	// ---------- sign-in ----------
+
+	[Fact]
+	public void SigningInTodayCreditsTheDaysRewardAndIsRefusedTheSecondTime()
+	{
+		using (GameSession session = new GameSession())
+		{
+			Character c = session.World.CreatePlayer("signer", tutorialDone: true);
+			int[] reward = TodaysSignReward(session);
+			using (PlayerProcess player = EnterCity(session, "signer"))
+			{
+				player.Run("click Signin");
+				player.WaitFor("ui_scene_signin");
+				player.Run("click ui_scene_signin(Clone)/Signin");
+				string ui = player.WaitFor("Signed in: 1 days");
+
+				Assert.Contains("Signed in: 1 days", ui);
+				Assert.Equal(1000 + reward[0], c.Coin);
+				Assert.Equal(100 + reward[1], c.Diamond);
+				Assert.Contains("Label [UILabel \"" + c.Coin + "\"]", ui);
+				Assert.Equal(1, c.SignFlag >> DateTime.Now.Day & 1);
+
+				player.Run("click ButtonAll");
+				Assert.StartsWith("disabled", player.Run("click ui_scene_signin(Clone)/Signin"));
+				Assert.Equal(1, Rt(Town(session, c, "/game/town/signin", "id=" + DateTime.Now.Day)));
+				Assert.Equal(1000 + reward[0], c.Coin);
+
+				player.Run("click ButtonReturn");
+				Assert.DoesNotContain("ui_scene_signin", player.WaitFor("ScalePanel"));
+				Assert.DoesNotContain("[Exception]", player.Log);
+			}
+		}
+	}
+
+	[Fact]
+	public void ADaySignedStaysSignedAfterLoggingInAgain()
+	{
+		using (GameSession session = new GameSession())
+		{
+			Character c = session.World.CreatePlayer("again", tutorialDone: true);
+			Assert.Equal(0, Rt(Town(session, c, "/game/town/signin", "id=" + DateTime.Now.Day)));
+			using (PlayerProcess player = EnterCity(session, "again"))
+			{
+				player.Run("click Signin");
+				string ui = player.WaitFor("Signed in: 1 days");
+
+				Assert.Contains("Signed in: 1 days", ui);
+				Assert.StartsWith("disabled", player.Run("click ui_scene_signin(Clone)/Signin"));
+			}
+		}
+	}
+
+	[Fact]
+	public void ReSigningAMissedDayCostsItsDiamonds()
+	{
+		if (DateTime.Now.Day == 1)
+			return;   // no day of this month is missed yet
+		using (GameSession session = new GameSession())
+		{
+			Character c = session.World.CreatePlayer("late", tutorialDone: true);
+			using (PlayerProcess player = EnterCity(session, "late"))
+			{
+				player.Run("click Signin");
+				player.WaitFor("ui_scene_signin");
+				player.Run("click ui_signin_template(Clone)");   // day 1
+				player.Run("click ui_scene_signin(Clone)/Signin");
+				Assert.Contains("Re-signing costs 10 diamonds", player.WaitFor("ReSignin"));
+				player.Run("click ResigninAtOnce");
+				string ui = player.WaitFor("Signed in: 1 days");
+
+				Assert.Contains("Label [UILabel \"90\"]", ui);
+				Assert.Equal(90, c.Diamond);
+				Assert.Equal(1, c.SignFlag >> 1 & 1);
+			}
+		}
+	}
+
+	[Fact]
+	public void ReSigningIsRefusedWhenDiamondsAreShort()
+	{
+		if (DateTime.Now.Day == 1)
+			return;
+		using (GameSession session = new GameSession())
+		{
+			Character c = session.World.CreatePlayer("poor", tutorialDone: true);
+			c.Diamond = 5;
+			using (PlayerProcess player = EnterCity(session, "poor"))
+			{
+				player.Run("click Signin");
+				player.WaitFor("ui_scene_signin");
+				player.Run("click ui_signin_template(Clone)");
+				player.Run("click ui_scene_signin(Clone)/Signin");
+				player.WaitFor("ResigninAtOnce");
+				player.Run("click ResigninAtOnce");
+
+				Assert.Contains("Not enough diamonds.", player.WaitFor("Not enough diamonds."));
+				Assert.Equal(3, Rt(Town(session, c, "/game/town/resignin", "date=1")));
+				Assert.Equal(5, c.Diamond);
+				Assert.Equal(0, c.SignFlag);
+			}
+		}
+	}
+
+	[Fact]
+	public void AChestOfSignedDaysOpensOnceWhenEnoughDaysAreSigned()
+	{
+		using (GameSession session = new GameSession())
+		{
+			Character c = session.World.CreatePlayer("chest", tutorialDone: true);
+			c.SignMonth = session.World.MonthKey(session.World.Now);
+			for (int d = 1; d <= 6; d++)
+				c.SignFlag |= 1 << d;
+
+			Assert.Equal(3, Rt(Town(session, c, "/game/town/getsignbox", "day=7")));
+			c.SignFlag |= 1 << 7;
+			Assert.Equal(0, Rt(Town(session, c, "/game/town/getsignbox", "day=7")));
+			Assert.Equal(5, c.Items[50001]);
+			Assert.Equal(1, Rt(Town(session, c, "/game/town/getsignbox", "day=7")));
+			Assert.Equal(5, c.Items[50001]);
+			Assert.Equal(2, Rt(Town(session, c, "/game/town/getsignbox", "day=8")));
+		}
+	}
+
+	[Fact]
+	public void TheChestIsClaimedFromTheSignInScreen()
+	{
+		using (GameSession session = new GameSession())
+		{
+			Character c = session.World.CreatePlayer("box", tutorialDone: true);
+			c.SignMonth = session.World.MonthKey(session.World.Now);
+			for (int d = 1; d <= 7; d++)
+				c.SignFlag |= 1 << d;
+			using (PlayerProcess player = EnterCity(session, "box"))
+			{
+				player.Run("click Signin");
+				player.WaitFor("ui_scene_signin");
+				player.Run("click Reward1");
+				Assert.Contains("Label [UILabel \"Claim\"]", player.WaitFor("DrawReward"));
+				player.Run("click DrawReward");
+				string ui = player.WaitFor("qiandao-dandan_open");
+
+				Assert.Contains("Title [UISprite gongxini]", ui);
+				Assert.Equal(1, c.SignBox);
+				Assert.Equal(5, c.Items[50001]);
+			}
+		}
+	}
+
+	// ---------- daily tasks ----------
+
+	[Fact]
+	public void AClaimedQuestRewardRaisesTheServersGoldOnce()
+	{
+		using (GameSession session = new GameSession())
+		{
+			Character c = session.World.CreatePlayer("quester", tutorialDone: true);
+			Done(c, session, 101);
+			using (PlayerProcess player = EnterCity(session, "quester"))
+			{
+				Assert.Contains("GetNewTips", player.WaitFor("GetNewTips"));
+				player.Run("click Quest");
+				player.WaitFor("renwu-lanmutiao-hong");
+				player.Run("click 101");
+				string ui = player.WaitFor("GetRewardTips");
+
+				Assert.Equal(1100, c.Coin);
+				Assert.Equal(3, c.Missions[101].State);
+				Assert.Contains("Label [UILabel \"1100\"]", ui);
+				Assert.Contains("Label [UILabel \"X100\"]", ui);
+
+				player.Run("click BlackSprite");
+				player.Run("click 101");
+				Assert.Equal(1, Rt(Town(session, c, "/game/town/missionreward", "id=101")));
+				Assert.Equal(1100, c.Coin);
+
+				player.Run("click CloseButton/sprite");
+				Assert.DoesNotContain("ui_scene_quest", player.WaitFor("ScalePanel"));
+				Assert.DoesNotContain("[Exception]", player.Log);
+			}
+		}
+	}
+
+	[Fact]
+	public void SigningInFinishesTheSignInTaskAndOnlyDoneTasksPay()
+	{
+		using (GameSession session = new GameSession())
+		{
+			Character c = session.World.CreatePlayer("task", tutorialDone: true);
+			Assert.Equal(1, Rt(Town(session, c, "/game/town/missionreward", "id=104")));
+			Assert.Equal(0, Rt(Town(session, c, "/game/town/signin", "id=" + DateTime.Now.Day)));
+			int coin = c.Coin;
+			JsonNode answer = Town(session, c, "/game/town/missionreward", "id=104");
+
+			Assert.Equal(0, Rt(answer));
+			Assert.Equal(coin + 50, (int)answer["Coin"]);
+			Assert.Equal(coin + 50, c.Coin);
+		}
+	}
+
+	[Fact]
+	public void TheOtherQuestTabsAreNotThere()
+	{
+		using (GameSession session = new GameSession())
+		{
+			session.World.CreatePlayer("tabs", tutorialDone: true);
+			using (PlayerProcess player = EnterCity(session, "tabs"))
+			{
+				player.Run("click Quest");
+				player.WaitFor("ui_scene_quest");
+				player.Run("click AchiMark");
+
+				Assert.Contains("Coming soon.", player.WaitFor("Coming soon."));
+			}
+		}
+	}
+
+	// ---------- activities ----------
+
+	[Fact]
+	public void ADoneSevenDayGoalPaysOnce()
+	{
+		using (GameSession session = new GameSession())
+		{
+			Character c = session.World.CreatePlayer("week", tutorialDone: true);
+			Done(c, session, 201);
+			using (PlayerProcess player = EnterCity(session, "week"))
+			{
+				player.Run("click btn_huodong2");
+				player.WaitFor("Huodong_Item_1");
+				player.Run("click Huodong_Item_1");
+				Assert.Contains("shuzi [UILabel \"Completed\"]", player.WaitFor("task_title"));
+				player.Run("click 7day/btnget");
+				string ui = player.WaitFor("GetRewardTips");
+
+				Assert.Equal(1200, c.Coin);
+				Assert.Equal(1, c.Items[50001]);
+				Assert.Contains("Label [UILabel \"1200\"]", ui);
+				Assert.Equal(1, Rt(Town(session, c, "/game/town/sevendayaward", "day=1")));
+				Assert.Equal(1200, c.Coin);
+
+				player.Run("click BlackSprite");
+				Assert.Contains("btn_1 [UISprite gouxuan]", player.WaitFor("gouxuan"));
+			}
+		}
+	}
+
+	[Fact]
+	public void SevenDayGoalsWaitForTheirDay()
+	{
+		using (GameSession session = new GameSession())
+		{
+			Character c = session.World.CreatePlayer("early", tutorialDone: true);
+			Done(c, session, 202);
+
+			Assert.Equal(4, Rt(Town(session, c, "/game/town/sevendayaward", "day=2")));
+			Assert.Equal(3, Rt(Town(session, c, "/game/town/sevendayaward", "day=1")));
+			Assert.Equal(1000, c.Coin);
+		}
+	}
+
+	[Fact]
+	public void TheFirstTopUpGiftIsClaimedAfterATopUpOnly()
+	{
+		using (GameSession session = new GameSession())
+		{
+			Character c = session.World.CreatePlayer("payer", tutorialDone: true);
+			Assert.Equal(3, Rt(Town(session, c, "/game/town/firstrechargeaward", "")));
+			c.ServerFlag |= 1 << 5;
+			using (PlayerProcess player = session.StartPlayer("payer"))
+			{
+				player.WaitFor("btn_enter");
+				player.Run("click btn_enter");
+				Assert.Contains("btnget [UILabel \"领取\"]", player.WaitFor("领取", 20));
+				player.Run("click shouchong/btnget");
+				player.Run("wait 1");
+
+				Assert.Equal(2000, c.Coin);
+				Assert.Equal(200, c.Diamond);
+				Assert.True(c.Pets.ContainsKey(10003));
+				Assert.Equal(1, Rt(Town(session, c, "/game/town/firstrechargeaward", "")));
+				Assert.Equal(2000, c.Coin);
+			}
+		}
+	}
+
+	[Fact]
+	public void TheSpringFestivalExchangeTakesTheTokensForTheReward()
+	{
+		using (GameSession session = new GameSession())
+		{
+			DateTime start = DateTime.UtcNow;
+			session.World.Clock = () => new DateTime(2017, 2, 20, 10, 0, 0) + (DateTime.UtcNow - start);
+			Character c = session.World.CreatePlayer("spring", tutorialDone: true);
+			c.Items[50004] = 1;
+			c.Items[50005] = 1;
+			using (PlayerProcess player = EnterCity(session, "spring"))
+			{
+				player.Run("click btn_huodong2");
+				player.WaitFor("Huodong_Item_2");
+				player.Run("click Huodong_Item_2");
+				player.WaitFor("btnget2Sprite");
+				player.Run("click btnget2Sprite");
+				string ui = player.WaitFor("GetRewardTips");
+
+				Assert.Equal(1500, c.Coin);
+				Assert.False(c.Items.ContainsKey(50004));
+				Assert.False(c.Items.ContainsKey(50005));
+				Assert.Contains("Label [UILabel \"1500\"]", ui);
+
+				player.Run("click BlackSprite");
+				player.Run("click btnget2Sprite");
+				Assert.Contains("Event goal not reached yet.", player.WaitFor("Event goal not reached yet."));
+				Assert.Equal(3, Rt(Town(session, c, "/game/town/springaward", "id=102")));
+				Assert.DoesNotContain("[Exception]", player.Log);
+			}
+		}
+	}
+
+	[Fact]
+	public void TheSpringFestivalExchangeIsClosedOutsideItsDays()
+	{
+		using (GameSession session = new GameSession())
+		{
+			Character c = session.World.CreatePlayer("late", tutorialDone: true);
+			c.Items[50004] = 1;
+			c.Items[50005] = 1;
+
+			Assert.Equal(2, Rt(Town(session, c, "/game/town/springaward", "id=102")));
+			Assert.Equal(1, c.Items[50004]);
+		}
+	}
+
+	[Fact]
+	public void ALeonDollGoesToAPhoneNumberForAllTheWords()
+	{
+		using (GameSession session = new GameSession())
+		{
+			DateTime start = DateTime.UtcNow;
+			session.World.Clock = () => new DateTime(2017, 2, 20, 10, 0, 0) + (DateTime.UtcNow - start);
+			Character c = session.World.CreatePlayer("leon", tutorialDone: true);
+			for (int id = 50020; id <= 50023; id++)
+				c.Items[id] = 1;
+			using (PlayerProcess player = EnterCity(session, "leon"))
+			{
+				player.Run("click btn_huodong2");
+				player.WaitFor("Huodong_Item_3");
+				player.Run("click Huodong_Item_3");
+				Assert.Contains("shu [UILabel \"100\"]", player.WaitFor("obbelor"));
+				player.Run("type tel 2381234567");
+				player.Run("click obbelor/btnget");
+				Assert.Contains("Please enter a valid 11-digit phone number.", player.WaitFor("valid 11-digit"));
+				player.Run("type tel 13812345678");
+				player.Run("click obbelor/btnget");
+				player.WaitFor("msgbox_yes");
+				player.Run("click msgbox_yes");
+				player.WaitFor("buickinfo");
+
+				Assert.Equal(99, session.World.LionDolls);
+				Assert.Equal(1, c.LionDolls);
+				Assert.Equal("13812345678", c.LionPhone);
+				Assert.False(c.Items.ContainsKey(50020));
+				Assert.Equal(4, Rt(Town(session, c, "/game/town/getbuicklion", "phoneno=13812345678")));
+			}
+		}
+	}
+
+	// ---------- bag ----------
+
+	[Fact]
+	public void SellingAnItemLowersItsCount()
+	{
+		using (GameSession session = new GameSession())
+		{
+			Character c = session.World.CreatePlayer("seller", tutorialDone: true);
+			c.Items[50001] = 3;
+			using (PlayerProcess player = EnterCity(session, "seller"))
+			{
+				player.Run("click btn_bag");
+				Assert.Contains("ItemName [UILabel \"Small Bean\"]", player.WaitFor("ItemName"));
+				player.Run("click ButtonAdd");
+				player.Run("click ButtonAdd");
+				player.Run("click ButtonSell");
+				Assert.Contains("100", player.WaitFor("msgbox_yes"));
+				player.Run("click msgbox_yes");
+				string ui = player.WaitFor("成功卖出。");
+
+				Assert.Equal(1, c.Items[50001]);
+				Assert.Equal(1100, c.Coin);
+				Assert.Contains("ItemAmount [UILabel \"1\"]", ui);
+
+				player.Run("click ButtonReturn");
+				Assert.DoesNotContain("ui_scene_bag", player.WaitFor("ScalePanel"));
+				Assert.DoesNotContain("[Exception]", player.Log);
+			}
+		}
+	}
+
+	[Fact]
+	public void ATypedAmountIsHeldToWhatTheBagHasAndTheLastOneEmptiesIt()
+	{
+		using (GameSession session = new GameSession())
+		{
+			Character c = session.World.CreatePlayer("typer", tutorialDone: true);
+			c.Items[50001] = 2;
+			using (PlayerProcess player = EnterCity(session, "typer"))
+			{
+				player.Run("click btn_bag");
+				player.WaitFor("ItemName");
+				player.Run("click SellAmount");
+				player.Run("type SellAmount 9");
+				player.Run("key Return");
+				Assert.Contains("SellAmount [UILabel \"2\"]", player.Run("ui"));
+				player.Run("click ButtonSell");
+				player.WaitFor("msgbox_yes");
+				player.Run("click msgbox_yes");
+				player.WaitFor("lionImage");
+
+				Assert.False(c.Items.ContainsKey(50001));
+				Assert.Equal(1100, c.Coin);
+				Assert.Equal(1, Rt(Town(session, c, "/game/town/sellitem", "id=50001&count=1")));
+			}
+		}
+	}
+
+	// ---------- settings ----------
+
+	[Fact]
+	public void ASettingsSwitchSurvivesARestartOfThePlayer()
+	{
+		using (GameSession session = new GameSession())
+		{
+			session.World.CreatePlayer("tuner", tutorialDone: true);
+			using (PlayerProcess player = EnterCity(session, "tuner"))
+			{
+				player.Run("click Settings");
+				player.WaitFor("ui_setting");
+				player.Run("wait 1");
+				player.Run("click SoundBGMOff");
+				Assert.Contains("SoundBGMOn [UISprite ] [UIToggle off]", player.Run("ui"));
+				player.Run("click ButtonReturn");
+				Assert.DoesNotContain("ui_setting", player.WaitFor("ScalePanel"));
+			}
+			using (PlayerProcess player = EnterCity(session, "tuner"))
+			{
+				player.Run("click Settings");
+				string ui = player.WaitFor("ui_setting");
+
+				Assert.Contains("SoundBGMOff [UISprite ] [UIToggle on]", ui);
+				Assert.Contains("SoundEffectOn [UISprite ] [UIToggle on]", ui);
+			}
+		}
+	}
+
+	[Fact]
+	public void LoggingOutReturnsToTheLoginScreen()
+	{
+		using (GameSession session = new GameSession())
+		{
+			session.World.CreatePlayer("leaver", tutorialDone: true);
+			using (PlayerProcess player = EnterCity(session, "leaver"))
+			{
+				player.Run("click Settings");
+				player.WaitFor("ui_setting");
+				player.Run("click btn_no");
+				string ui = player.WaitFor("ui_login");
+
+				Assert.Contains("btn_enter", ui);
+				Assert.DoesNotContain("ui_scene_home", ui);
+			}
+		}
+	}
+}
