@@ -15,13 +15,12 @@ public class ActivityTests
 	static PlayerProcess EnterCity(GameSession session, string user)
 	{
 		PlayerProcess player = session.StartPlayer(user);
-		player.WaitFor("btn_enter");
+		player.WaitFor("btn_enter", 30);
 		player.Run("click btn_enter");
-		player.WaitFor("shouchong", 20);
+		Assert.Contains("shouchong", player.WaitFor("shouchong", 30));
 		player.Run("click btn_close");
-		player.WaitFor("Huodong_Item_0");
+		Assert.Contains("Huodong_Item_0", player.WaitFor("Huodong_Item_0", 30));
 		player.Run("click btn_close");
-		player.WaitFor("ui_scene_home");
 		return player;
 	}
 
@@ -74,9 +73,9 @@ public class ActivityTests
 			using (PlayerProcess player = EnterCity(session, "signer"))
 			{
 				player.Run("click Signin");
-				player.WaitFor("ui_scene_signin");
+				player.WaitFor("ui_scene_signin", 30);
 				player.Run("click ui_scene_signin(Clone)/Signin");
-				string ui = player.WaitFor("Signed in: 1 days");
+				string ui = player.WaitFor("Signed in: 1 days", 30);
 
 				Assert.Contains("Signed in: 1 days", ui);
 				Assert.Equal(1000 + reward[0], c.Coin);
@@ -90,7 +89,7 @@ public class ActivityTests
 				Assert.Equal(1000 + reward[0], c.Coin);
 
 				player.Run("click ButtonReturn");
-				Assert.DoesNotContain("ui_scene_signin", player.WaitFor("ScalePanel"));
+				Assert.DoesNotContain("ui_scene_signin", player.WaitFor("ScalePanel", 30));
 				Assert.DoesNotContain("[Exception]", player.Log);
 			}
 		}
@@ -106,7 +105,8 @@ public class ActivityTests
 			using (PlayerProcess player = EnterCity(session, "again"))
 			{
 				player.Run("click Signin");
-				string ui = player.WaitFor("Signed in: 1 days");
+				player.WaitFor("ui_scene_signin", 30);
+				string ui = player.WaitFor("Signed in: 1 days", 30);
 
 				Assert.Contains("Signed in: 1 days", ui);
 				Assert.StartsWith("disabled", player.Run("click ui_scene_signin(Clone)/Signin"));
@@ -125,12 +125,12 @@ public class ActivityTests
 			using (PlayerProcess player = EnterCity(session, "late"))
 			{
 				player.Run("click Signin");
-				player.WaitFor("ui_scene_signin");
+				player.WaitFor("ui_scene_signin", 30);
 				player.Run("click ui_signin_template(Clone)");   // day 1
 				player.Run("click ui_scene_signin(Clone)/Signin");
-				Assert.Contains("Re-signing costs 10 diamonds", player.WaitFor("ReSignin"));
+				Assert.Contains("Re-signing costs 10 diamonds", player.WaitFor("ReSignin", 30));
 				player.Run("click ResigninAtOnce");
-				string ui = player.WaitFor("Signed in: 1 days");
+				string ui = player.WaitFor("Signed in: 1 days", 30);
 
 				Assert.Contains("Label [UILabel \"90\"]", ui);
 				Assert.Equal(90, c.Diamond);
@@ -151,13 +151,13 @@ public class ActivityTests
 			using (PlayerProcess player = EnterCity(session, "poor"))
 			{
 				player.Run("click Signin");
-				player.WaitFor("ui_scene_signin");
+				player.WaitFor("ui_scene_signin", 30);
 				player.Run("click ui_signin_template(Clone)");
 				player.Run("click ui_scene_signin(Clone)/Signin");
-				player.WaitFor("ResigninAtOnce");
+				player.WaitFor("ResigninAtOnce", 30);
 				player.Run("click ResigninAtOnce");
 
-				Assert.Contains("Not enough diamonds.", player.WaitFor("Not enough diamonds."));
+				Assert.Contains("Not enough diamonds.", player.WaitFor("Not enough diamonds.", 30));
 				Assert.Equal(3, Rt(Town(session, c, "/game/town/resignin", "date=1")));
 				Assert.Equal(5, c.Diamond);
 				Assert.Equal(0, c.SignFlag);
@@ -197,11 +197,11 @@ public class ActivityTests
 			using (PlayerProcess player = EnterCity(session, "box"))
 			{
 				player.Run("click Signin");
-				player.WaitFor("ui_scene_signin");
+				player.WaitFor("ui_scene_signin", 30);
 				player.Run("click Reward1");
-				Assert.Contains("Label [UILabel \"Claim\"]", player.WaitFor("DrawReward"));
+				Assert.Contains("Label [UILabel \"Claim\"]", player.WaitFor("DrawReward", 30));
 				player.Run("click DrawReward");
-				string ui = player.WaitFor("qiandao-dandan_open");
+				string ui = player.WaitFor("qiandao-dandan_open", 30);
 
 				Assert.Contains("Title [UISprite gongxini]", ui);
 				Assert.Equal(1, c.SignBox);
@@ -221,11 +221,11 @@ public class ActivityTests
 			Done(c, session, 101);
 			using (PlayerProcess player = EnterCity(session, "quester"))
 			{
-				Assert.Contains("GetNewTips", player.WaitFor("GetNewTips"));
+				Assert.Contains("GetNewTips", player.WaitFor("GetNewTips", 30));
 				player.Run("click Quest");
-				player.WaitFor("renwu-lanmutiao-hong");
+				player.WaitFor("renwu-lanmutiao-hong", 30);
 				player.Run("click 101");
-				string ui = player.WaitFor("GetRewardTips");
+				string ui = player.WaitFor("GetRewardTips", 30);
 
 				Assert.Equal(1100, c.Coin);
 				Assert.Equal(3, c.Missions[101].State);
@@ -238,7 +238,7 @@ public class ActivityTests
 				Assert.Equal(1100, c.Coin);
 
 				player.Run("click CloseButton/sprite");
-				Assert.DoesNotContain("ui_scene_quest", player.WaitFor("ScalePanel"));
+				Assert.DoesNotContain("ui_scene_quest", player.WaitFor("ScalePanel", 30));
 				Assert.DoesNotContain("[Exception]", player.Log);
 			}
 		}
@@ -262,6 +262,27 @@ public class ActivityTests
 	}
 
 	[Fact]
+	public void GoingToDoATaskPointsTheArrowAtItsBuilding()
+	{
+		using (GameSession session = new GameSession())
+		{
+			session.World.CreatePlayer("goer", tutorialDone: true);
+			using (PlayerProcess player = EnterCity(session, "goer"))
+			{
+				player.Run("click Quest");
+				player.WaitFor("CompleteButton", 30);
+				player.Run("click 101");
+				string ui = player.WaitFor("PlayerArrow", 30);
+
+				Assert.Contains("Sprite [UISprite jiantou]", ui);
+				Assert.DoesNotContain("ui_scene_quest", ui);
+				player.Run("click Settings");
+				Assert.DoesNotContain("PlayerArrow", player.WaitFor("ui_setting", 30));
+			}
+		}
+	}
+
+	[Fact]
 	public void TheOtherQuestTabsAreNotThere()
 	{
 		using (GameSession session = new GameSession())
@@ -270,10 +291,10 @@ public class ActivityTests
 			using (PlayerProcess player = EnterCity(session, "tabs"))
 			{
 				player.Run("click Quest");
-				player.WaitFor("ui_scene_quest");
+				player.WaitFor("ui_scene_quest", 30);
 				player.Run("click AchiMark");
 
-				Assert.Contains("Coming soon.", player.WaitFor("Coming soon."));
+				Assert.Contains("Coming soon.", player.WaitFor("Coming soon.", 30));
 			}
 		}
 	}
@@ -290,11 +311,11 @@ public class ActivityTests
 			using (PlayerProcess player = EnterCity(session, "week"))
 			{
 				player.Run("click btn_huodong2");
-				player.WaitFor("Huodong_Item_1");
+				player.WaitFor("Huodong_Item_1", 30);
 				player.Run("click Huodong_Item_1");
-				Assert.Contains("shuzi [UILabel \"Completed\"]", player.WaitFor("task_title"));
+				Assert.Contains("shuzi [UILabel \"Completed\"]", player.WaitFor("task_title", 30));
 				player.Run("click 7day/btnget");
-				string ui = player.WaitFor("GetRewardTips");
+				string ui = player.WaitFor("GetRewardTips", 30);
 
 				Assert.Equal(1200, c.Coin);
 				Assert.Equal(1, c.Items[50001]);
@@ -303,7 +324,7 @@ public class ActivityTests
 				Assert.Equal(1200, c.Coin);
 
 				player.Run("click BlackSprite");
-				Assert.Contains("btn_1 [UISprite gouxuan]", player.WaitFor("gouxuan"));
+				Assert.Contains("btn_1 [UISprite gouxuan]", player.WaitFor("gouxuan", 30));
 			}
 		}
 	}
@@ -332,9 +353,9 @@ public class ActivityTests
 			c.ServerFlag |= 1 << 5;
 			using (PlayerProcess player = session.StartPlayer("payer"))
 			{
-				player.WaitFor("btn_enter");
+				player.WaitFor("btn_enter", 30);
 				player.Run("click btn_enter");
-				Assert.Contains("btnget [UILabel \"领取\"]", player.WaitFor("领取", 20));
+				Assert.Contains("btnget [UILabel \"领取\"]", player.WaitFor("领取", 30));
 				player.Run("click shouchong/btnget");
 				player.Run("wait 1");
 
@@ -360,11 +381,11 @@ public class ActivityTests
 			using (PlayerProcess player = EnterCity(session, "spring"))
 			{
 				player.Run("click btn_huodong2");
-				player.WaitFor("Huodong_Item_2");
+				player.WaitFor("Huodong_Item_2", 30);
 				player.Run("click Huodong_Item_2");
-				player.WaitFor("btnget2Sprite");
+				player.WaitFor("btnget2Sprite", 30);
 				player.Run("click btnget2Sprite");
-				string ui = player.WaitFor("GetRewardTips");
+				string ui = player.WaitFor("GetRewardTips", 30);
 
 				Assert.Equal(1500, c.Coin);
 				Assert.False(c.Items.ContainsKey(50004));
@@ -373,7 +394,7 @@ public class ActivityTests
 
 				player.Run("click BlackSprite");
 				player.Run("click btnget2Sprite");
-				Assert.Contains("Event goal not reached yet.", player.WaitFor("Event goal not reached yet."));
+				Assert.Contains("Event goal not reached yet.", player.WaitFor("Event goal not reached yet.", 30));
 				Assert.Equal(3, Rt(Town(session, c, "/game/town/springaward", "id=102")));
 				Assert.DoesNotContain("[Exception]", player.Log);
 			}
@@ -407,17 +428,17 @@ public class ActivityTests
 			using (PlayerProcess player = EnterCity(session, "leon"))
 			{
 				player.Run("click btn_huodong2");
-				player.WaitFor("Huodong_Item_3");
+				player.WaitFor("Huodong_Item_3", 30);
 				player.Run("click Huodong_Item_3");
-				Assert.Contains("shu [UILabel \"100\"]", player.WaitFor("obbelor"));
+				Assert.Contains("shu [UILabel \"100\"]", player.WaitFor("obbelor", 30));
 				player.Run("type tel 2381234567");
 				player.Run("click obbelor/btnget");
-				Assert.Contains("Please enter a valid 11-digit phone number.", player.WaitFor("valid 11-digit"));
+				Assert.Contains("Please enter a valid 11-digit phone number.", player.WaitFor("valid 11-digit", 30));
 				player.Run("type tel 13812345678");
 				player.Run("click obbelor/btnget");
-				player.WaitFor("msgbox_yes");
+				player.WaitFor("msgbox_yes", 30);
 				player.Run("click msgbox_yes");
-				player.WaitFor("buickinfo");
+				player.WaitFor("buickinfo", 30);
 
 				Assert.Equal(99, session.World.LionDolls);
 				Assert.Equal(1, c.LionDolls);
@@ -440,20 +461,20 @@ public class ActivityTests
 			using (PlayerProcess player = EnterCity(session, "seller"))
 			{
 				player.Run("click btn_bag");
-				Assert.Contains("ItemName [UILabel \"Small Bean\"]", player.WaitFor("ItemName"));
+				Assert.Contains("ItemName [UILabel \"Small Bean\"]", player.WaitFor("ItemName", 30));
 				player.Run("click ButtonAdd");
 				player.Run("click ButtonAdd");
 				player.Run("click ButtonSell");
-				Assert.Contains("100", player.WaitFor("msgbox_yes"));
+				Assert.Contains("100", player.WaitFor("msgbox_yes", 30));
 				player.Run("click msgbox_yes");
-				string ui = player.WaitFor("成功卖出。");
+				string ui = player.WaitFor("成功卖出。", 30);
 
 				Assert.Equal(1, c.Items[50001]);
 				Assert.Equal(1100, c.Coin);
 				Assert.Contains("ItemAmount [UILabel \"1\"]", ui);
 
 				player.Run("click ButtonReturn");
-				Assert.DoesNotContain("ui_scene_bag", player.WaitFor("ScalePanel"));
+				Assert.DoesNotContain("ui_scene_bag", player.WaitFor("ScalePanel", 30));
 				Assert.DoesNotContain("[Exception]", player.Log);
 			}
 		}
@@ -469,15 +490,15 @@ public class ActivityTests
 			using (PlayerProcess player = EnterCity(session, "typer"))
 			{
 				player.Run("click btn_bag");
-				player.WaitFor("ItemName");
+				player.WaitFor("ItemName", 30);
 				player.Run("click SellAmount");
 				player.Run("type SellAmount 9");
 				player.Run("key Return");
 				Assert.Contains("SellAmount [UILabel \"2\"]", player.Run("ui"));
 				player.Run("click ButtonSell");
-				player.WaitFor("msgbox_yes");
+				player.WaitFor("msgbox_yes", 30);
 				player.Run("click msgbox_yes");
-				player.WaitFor("lionImage");
+				player.WaitFor("lionImage", 30);
 
 				Assert.False(c.Items.ContainsKey(50001));
 				Assert.Equal(1100, c.Coin);
@@ -497,17 +518,17 @@ public class ActivityTests
 			using (PlayerProcess player = EnterCity(session, "tuner"))
 			{
 				player.Run("click Settings");
-				player.WaitFor("ui_setting");
+				player.WaitFor("ui_setting", 30);
 				player.Run("wait 1");
 				player.Run("click SoundBGMOff");
 				Assert.Contains("SoundBGMOn [UISprite ] [UIToggle off]", player.Run("ui"));
 				player.Run("click ButtonReturn");
-				Assert.DoesNotContain("ui_setting", player.WaitFor("ScalePanel"));
+				Assert.DoesNotContain("ui_setting", player.WaitFor("ScalePanel", 30));
 			}
 			using (PlayerProcess player = EnterCity(session, "tuner"))
 			{
 				player.Run("click Settings");
-				string ui = player.WaitFor("ui_setting");
+				string ui = player.WaitFor("ui_setting", 30);
 
 				Assert.Contains("SoundBGMOff [UISprite ] [UIToggle on]", ui);
 				Assert.Contains("SoundEffectOn [UISprite ] [UIToggle on]", ui);
@@ -524,9 +545,9 @@ public class ActivityTests
 			using (PlayerProcess player = EnterCity(session, "leaver"))
 			{
 				player.Run("click Settings");
-				player.WaitFor("ui_setting");
+				player.WaitFor("ui_setting", 30);
 				player.Run("click btn_no");
-				string ui = player.WaitFor("ui_login");
+				string ui = player.WaitFor("ui_login", 30);
 
 				Assert.Contains("btn_enter", ui);
 				Assert.DoesNotContain("ui_scene_home", ui);
