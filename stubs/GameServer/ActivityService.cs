@@ -212,10 +212,12 @@ namespace GameServerStandIn
 			}
 		}
 
+		// a day's reward; gold and diamonds are worth more to Obbelor VIPs (x1.5, x2, x2.5 by tier)
 		private void GiveDay(Character c, SignDayRow row)
 		{
-			c.Coin += row.Coin;
-			c.Diamond += row.Jewel;
+			float times = c.ObbelorType >= 1 && c.ObbelorType <= 3 ? 1f + c.ObbelorType * 0.5f : 1f;
+			c.Coin += (int)(row.Coin * times);
+			c.Diamond += (int)(row.Jewel * times);
 			m_World.GiveReward(c, row.Special, row.SpecialCount);
 		}
 
