@@ -12,9 +12,9 @@ using Xunit;
 public class ActivityTests
 {
 	// logs in and closes the activities the city opens after login
-	static PlayerProcess EnterCity(GameSession session, string user)
+	static PlayerProcess EnterCity(GameSession session, string user, string settings = "")
 	{
-		PlayerProcess player = session.StartPlayer(user);
+		PlayerProcess player = session.StartPlayer(user, settings);
 		player.WaitFor("btn_enter", 30);
 		player.Run("click btn_enter");
 		Assert.Contains("shouchong", player.WaitFor("shouchong", 30));
@@ -91,6 +91,27 @@ public class ActivityTests
 				player.Run("click ButtonReturn");
 				Assert.DoesNotContain("ui_scene_signin", player.WaitFor("ScalePanel", 30));
 				Assert.DoesNotContain("[Exception]", player.Log);
+			}
+		}
+	}
+
+	[Fact]
+	public void AGoldVipGetsTwoAndAHalfTimesTheDaysGoldOnBothSides()
+	{
+		using (GameSession session = new GameSession())
+		{
+			Character c = session.World.CreatePlayer("vip", tutorialDone: true);
+			c.ObbelorType = 3;
+			int[] reward = TodaysSignReward(session);
+			using (PlayerProcess player = EnterCity(session, "vip", "ldsdk_msg=type=obbelor&level=金卡\n"))
+			{
+				player.Run("click Signin");
+				player.WaitFor("ui_scene_signin", 30);
+				player.Run("click ui_scene_signin(Clone)/Signin");
+				string ui = player.WaitFor("Signed in: 1 days", 30);
+
+				Assert.Equal(1000 + (int)(reward[0] * 2.5f), c.Coin);
+				Assert.Contains("Label [UILabel \"" + c.Coin + "\"]", ui);
 			}
 		}
 	}
