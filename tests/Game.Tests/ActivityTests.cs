@@ -378,13 +378,41 @@ public class ActivityTests
 				player.Run("click btn_enter");
 				Assert.Contains("btnget [UILabel \"领取\"]", player.WaitFor("领取", 30));
 				player.Run("click shouchong/btnget");
-				player.Run("wait 1");
+				Assert.Contains("RewardItem [UISprite pet_knight]", player.WaitFor("ui_scene_petReward", 30));
 
 				Assert.Equal(2000, c.Coin);
 				Assert.Equal(200, c.Diamond);
 				Assert.True(c.Pets.ContainsKey(10003));
 				Assert.Equal(1, Rt(Town(session, c, "/game/town/firstrechargeaward", "")));
 				Assert.Equal(2000, c.Coin);
+
+				player.Run("click ButtonAll");
+				Assert.Contains("PetName [UILabel \"Knight\"]", player.WaitFor("AddPet", 30));
+				player.Run("click AddPet");
+				Assert.Contains("btnget [UILabel \"已领取\"]", player.WaitFor("已领取", 30));
+				Assert.DoesNotContain("[Exception]", player.Log);
+			}
+		}
+	}
+
+	[Fact]
+	public void BeforeATopUpTheFirstTopUpGiftLeadsToTheStoreAndBack()
+	{
+		using (GameSession session = new GameSession())
+		{
+			session.World.CreatePlayer("shopper", tutorialDone: true);
+			using (PlayerProcess player = session.StartPlayer("shopper"))
+			{
+				player.WaitFor("btn_enter");
+				player.Run("click btn_enter");
+				Assert.Contains("btnget [UILabel \"充值\"]", player.WaitFor("充值", 30));
+				player.Run("click shouchong/btnget");
+				player.WaitFor("ui_scene_jifeishop", 30);
+				player.Run("click ButtonReturn");
+				string ui = player.WaitFor("shouchong", 30);
+
+				Assert.DoesNotContain("ui_scene_jifeishop", ui);
+				Assert.Contains("btnget [UILabel \"充值\"]", ui);
 			}
 		}
 	}
