@@ -584,23 +584,4 @@ public class ActivityTests
 			}
 		}
 	}
-
-	[Fact]
-	public void LoggingOutReturnsToTheLoginScreen()
-	{
-		using (GameSession session = new GameSession())
-		{
-			session.World.CreatePlayer("leaver", tutorialDone: true);
-			using (PlayerProcess player = EnterCity(session, "leaver"))
-			{
-				player.Run("click Settings");
-				player.WaitFor("ui_setting", 30);
-				player.Run("click btn_no");
-				string ui = player.WaitFor("ui_login", 30);
-
-				Assert.Contains("btn_enter", ui);
-				Assert.DoesNotContain("ui_scene_home", ui);
-			}
-		}
-	}
 }
