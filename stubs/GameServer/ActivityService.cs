@@ -57,10 +57,7 @@ namespace GameServerStandIn
 			else if (id < StaticInt.PetID)
 				c.ShopItems[id] = -1;
 			else if (id < StaticInt.HeadID)
-			{
-				if (!c.Pets.ContainsKey(id))
-					c.Pets[id] = new PetState();
-			}
+				GivePet(c, id);
 			else if (id < StaticInt.propID)
 				c.Items[id] = 1;
 			else
