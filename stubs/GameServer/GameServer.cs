@@ -48,7 +48,9 @@ namespace GameServerStandIn
 			Login = new LoginService(this);
 			Town = new TownService(this);
 			Chat = new ChatService(this);
+			new BattleService(this);
 			ShopService.Register(this);
+			SocialService.Register(this);
 			ActivityService.Register(this);
 		}
 
@@ -76,6 +78,8 @@ namespace GameServerStandIn
 		{
 			if (Chat != null)
 				Chat.CloseAll();
+			if (World.Battle != null)
+				World.Battle.Stop();
 			foreach (HttpHost h in new[] { m_Login, m_Town, m_Chat, m_Battle })
 			{
 				if (h != null)
