@@ -11,12 +11,10 @@ using Xunit;
 // Sign-in, daily tasks, activities, bag and settings, from the city's HUD.
 public class ActivityTests
 {
-	// logs in and closes the activities the city opens after login
+	// logs in (the sign-in SDK does it by itself) and closes the activities the city opens after login
 	static PlayerProcess EnterCity(GameSession session, string user, string settings = "")
 	{
 		PlayerProcess player = session.StartPlayer(user, settings);
-		player.WaitFor("btn_enter", 30);
-		player.Run("click btn_enter");
 		Assert.Contains("shouchong", player.WaitFor("shouchong", 30));
 		player.Run("click btn_close");
 		Assert.Contains("Huodong_Item_0", player.WaitFor("Huodong_Item_0", 30));
@@ -374,8 +372,6 @@ public class ActivityTests
 			c.ServerFlag |= 1 << 5;
 			using (PlayerProcess player = session.StartPlayer("payer"))
 			{
-				player.WaitFor("btn_enter", 30);
-				player.Run("click btn_enter");
 				Assert.Contains("btnget [UILabel \"领取\"]", player.WaitFor("领取", 30));
 				player.Run("click shouchong/btnget");
 				Assert.Contains("RewardItem [UISprite pet_knight]", player.WaitFor("ui_scene_petReward", 30));
@@ -403,8 +399,6 @@ public class ActivityTests
 			session.World.CreatePlayer("shopper", tutorialDone: true);
 			using (PlayerProcess player = session.StartPlayer("shopper"))
 			{
-				player.WaitFor("btn_enter");
-				player.Run("click btn_enter");
 				Assert.Contains("btnget [UILabel \"充值\"]", player.WaitFor("充值", 30));
 				player.Run("click shouchong/btnget");
 				player.WaitFor("ui_scene_jifeishop", 30);
