@@ -550,6 +550,26 @@ public class ActivityTests
 		}
 	}
 
+	[Fact]
+	public void UsingABeanOpensTheRoleInfo()
+	{
+		using (GameSession session = new GameSession())
+		{
+			Character c = session.World.CreatePlayer("eater", tutorialDone: true);
+			c.Items[50002] = 1;
+			using (PlayerProcess player = EnterCity(session, "eater"))
+			{
+				player.Run("click btn_bag");
+				player.WaitFor("ButtonUse", 30);
+				player.Run("click ButtonUse");
+				string ui = player.WaitFor("ui_scene_roleInfo", 30);
+
+				Assert.DoesNotContain("ui_scene_bag", ui);
+				Assert.Equal(1, c.Items[50002]);
+			}
+		}
+	}
+
 	// ---------- settings ----------
 
 	[Fact]
