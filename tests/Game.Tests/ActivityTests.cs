@@ -598,4 +598,32 @@ public class ActivityTests
 			}
 		}
 	}
+
+	[Fact]
+	public void TheHelpSlidesEndBackInTheCity()
+	{
+		using (GameSession session = new GameSession())
+		{
+			session.World.CreatePlayer("reader", tutorialDone: true);
+			using (PlayerProcess player = EnterCity(session, "reader"))
+			{
+				player.Run("click Settings");
+				player.WaitFor("btn_help", 30);
+				player.Run("click btn_help");
+				Assert.Contains("loading02", player.WaitFor("NextBtn", 30));
+				for (int i = 0; i < 5; i++)
+					player.Run("click NextBtn");
+				string ui = player.Run("ui");
+				for (int i = 0; i < 40 && ui.Contains("loading ui"); i++)
+				{
+					player.Run("wait 0.25");
+					ui = player.Run("ui");
+				}
+
+				Assert.DoesNotContain("loading ui", ui);
+				Assert.Contains("ScalePanel", ui);
+				Assert.DoesNotContain("[Exception]", player.Log);
+			}
+		}
+	}
 }

@@ -293,7 +293,10 @@ public class LoadingUI : MonoBehaviour
 				StartCoroutine (Clear());
 			}
 			GameObject subbtn = GenericHelper.FindChildByName(StateManager.share.gui_2d_root, "NextBtn", true);
-			subbtn.SetActive (false);
+			if (subbtn != null)
+			{
+				subbtn.SetActive (false);
+			}
 			GameEntry.m_bSendHttpPkgInThisFrame = true;
 		}
 		else

@@ -41,9 +41,12 @@ public class SceneState : MonoBehaviour
     {
     }
 
+    /// <summary>
+    /// 切换子状态; 同一个状态也重新进入 (回到主城时离开主城里打开的界面)
+    /// </summary>
     public void ChangeState(SceneState state)
     {
-        ChangeState(state, false);
+        ChangeState(state, true);
     }
 
     /// <summary>
