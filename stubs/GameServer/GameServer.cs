@@ -51,6 +51,7 @@ namespace GameServerStandIn
 			new BattleService(this);
 			ShopService.Register(this);
 			SocialService.Register(this);
+			ActivityService.Register(this);
 		}
 
 		public void Start()

@@ -153,8 +153,9 @@ namespace GameServerStandIn
 			JsonObject shop = new JsonObject();
 			foreach (KeyValuePair<int, long> kv in c.ShopItems)
 				shop[kv.Key.ToString()] = kv.Value;
+			// the bag: expendable items only (heads and frames come with getitems)
 			JsonObject items = new JsonObject();
-			foreach (KeyValuePair<int, int> kv in c.Items.OrderBy(kv => kv.Key))
+			foreach (KeyValuePair<int, int> kv in c.Items.Where(kv => kv.Key >= StaticInt.item2ID).OrderBy(kv => kv.Key))
 				items[kv.Key.ToString()] = kv.Value;
 			JsonObject data = new JsonObject
 			{
@@ -279,6 +280,7 @@ namespace GameServerStandIn
 		// daily tasks and seven-day goals: {rt, Missions: [{MissionID, State, Schedule}]}
 		private JsonNode GetMissions(WebRequest req, Account a, Character c)
 		{
+			m_World.NewMissionDay(c);
 			JsonArray missions = new JsonArray();
 			foreach (MissionRow row in m_World.Data.Missions)
 			{
