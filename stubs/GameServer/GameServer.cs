@@ -27,6 +27,7 @@ namespace GameServerStandIn
 		public LoginService Login { get; private set; }
 		public TownService Town { get; private set; }
 		public ChatService Chat { get; private set; }
+		public MatchService Matches { get; private set; }
 
 		// the battle socket's handler; until a battle service sets it the battle port answers 404
 		public Func<HttpListenerContext, Task> BattleHandler;
@@ -48,6 +49,7 @@ namespace GameServerStandIn
 			Login = new LoginService(this);
 			Town = new TownService(this);
 			Chat = new ChatService(this);
+			Matches = new MatchService(this);
 		}
 
 		public void Start()

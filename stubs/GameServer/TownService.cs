@@ -15,6 +15,7 @@ namespace GameServerStandIn
 		private readonly GameServer m_Server;
 		private readonly World m_World;
 		private readonly Dictionary<string, Func<WebRequest, Account, Character, JsonNode>> m_Routes;
+		private readonly Dictionary<string, Func<WebRequest, Task>> m_Files = new Dictionary<string, Func<WebRequest, Task>>();
 
 		public TownService(GameServer server)
 		{
@@ -48,6 +49,13 @@ namespace GameServerStandIn
 				m_Routes[path.ToLowerInvariant()] = answer;
 		}
 
+		// a path answered without a session (pictures the game downloads)
+		public void RouteFile(string path, Func<WebRequest, Task> answer)
+		{
+			lock (m_Files)
+				m_Files[path.ToLowerInvariant()] = answer;
+		}
+
 		public Task Handle(HttpListenerContext ctx)
 		{
 			WebRequest req = WebRequest.Read(ctx);
@@ -60,6 +68,11 @@ namespace GameServerStandIn
 				return GetMyPlayers(req);
 			if (path == "/game/startgame/newplayer")
 				return NewPlayer(req);
+			Func<WebRequest, Task> file;
+			lock (m_Files)
+				m_Files.TryGetValue(path, out file);
+			if (file != null)
+				return file(req);
 
 			Func<WebRequest, Account, Character, JsonNode> answer;
 			lock (m_Routes)
