@@ -292,6 +292,7 @@ public class StateTeamBattle : SceneState {
         if (obj == null) {
             return false;
         }
+        obj.SetActive(true);
         obj.name = playerInfo.m_nPlayerID.ToString();
         
         UILabel uilabelPlayerID = GenericHelper.FindChildWidgetByName<UILabel>(obj, "labelPlayerID");
@@ -369,6 +370,7 @@ public class StateTeamBattle : SceneState {
         if (obj == null) {
             return false;
         }
+        obj.SetActive(true);
         GenericHelper.NGUIOnClickSound(obj, new UIEventListener.VoidDelegate(OnEnableFriendInfoPanel), "sound_001");
         bool bOnline = (friendInfo.State == 1);
 

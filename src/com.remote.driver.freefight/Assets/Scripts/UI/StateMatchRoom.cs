@@ -389,6 +389,7 @@ public class StateMatchRoom : SceneState
             rp.name = data.Name;
             rp.state = (RoomPlayer.RoomPlayerState)data.State;
             rp.headid = data.Icon;
+            rp.borderid = data.Border;
             rp.index = index;
 
             Referee = rp;
@@ -411,6 +412,7 @@ public class StateMatchRoom : SceneState
         rp.name = data.Name;
         rp.state = (RoomPlayer.RoomPlayerState)data.State;
         rp.headid = data.Icon;
+        rp.borderid = data.Border;
         rp.index = index;
         rp.prefab.name = rp.id.ToString();
 
