@@ -197,7 +197,7 @@ namespace GameServerStandIn
 		public readonly Dictionary<string, int> Replaced = new Dictionary<string, int>();
 
 		private int m_nNextUid = 1000;
-		private int m_nNextPid = 100000;
+		private int m_nNextPid = 1000000;   // player ids have 7 digits (the match room invites by a 7-digit id)
 
 		public World(GameData data)
 		{

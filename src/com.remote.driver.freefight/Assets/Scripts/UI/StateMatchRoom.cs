@@ -121,7 +121,8 @@ public class StateMatchRoom : SceneState
         _labelroomrenshu.text = roomcurrentnums + "/" + roommaxnums;
 
         if (StateMatch.Instance._currentEnterRoomType == StateMatch.EnterRoomType.NULL ||
-            StateMatch.Instance._currentEnterRoomType == StateMatch.EnterRoomType.WJFROMLOBBY)
+            StateMatch.Instance._currentEnterRoomType == StateMatch.EnterRoomType.WJFROMLOBBY ||
+            StateMatch.Instance._currentEnterRoomType == StateMatch.EnterRoomType.CPFROMLLOBBY)
         {
             roomid = StateMatchLobby.Share._selectedRoomid;
             roompwd = StateMatchLobby.Share._selectedRoompwd;

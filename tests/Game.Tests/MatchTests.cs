@@ -1,0 +1,224 @@
+using System;
+using System.Linq;
+using GameServerStandIn;
+using Xunit;
+
+// Match rooms (create, lobby, enter, ready, kick, chat, leave), the match notice (sign-up, rewards).
+public class MatchTests
+{
+	// the match week with today in its final (the lobby is open)
+	static GameSession FinalWeek()
+	{
+		GameSession session = new GameSession();
+		session.World.Match = MatchSchedule.From(DateTime.UtcNow.AddDays(-5.5));
+		return session;
+	}
+
+	static Character Referee(GameSession session, string name)
+	{
+		Character c = session.World.CreatePlayer(name, tutorialDone: true);
+		session.World.AccountOf(c).Type = CharacterBaseInfoType.Referee;
+		return c;
+	}
+
+	// signed in and settled in the main city (the activities screen the city opens on its own has come)
+	static PlayerProcess EnterCity(GameSession session, string user)
+	{
+		PlayerProcess p = session.StartPlayer(user);
+		p.WaitFor("btn_enter");
+		p.Run("click btn_enter");
+		p.WaitFor("ui_scene_home");
+		for (int i = 0; i < 40 && !p.Log.Contains("StateHuodong start!"); i++)
+			p.Run("wait 0.25");
+		p.Run("wait 0.5");
+		return p;
+	}
+
+	// the referee makes a room from the city and lands in it
+	static void CreateRoom(PlayerProcess referee, string name, bool password = false)
+	{
+		referee.Run("click btn_CreateRoom");
+		referee.Run("wait 0.5");
+		referee.Run("type labelroomName " + name);
+		if (password)
+			referee.Run("click btnpwd");
+		referee.Run("click btncreate");
+		referee.WaitFor("ui_matchroom");
+	}
+
+	static string OpenLobby(PlayerProcess player)
+	{
+		player.Run("click btn_MatchNotic");
+		player.WaitFor("btnsaishi");
+		player.Run("click btnsaishi");
+		return player.WaitFor("labelrenshu");
+	}
+
+	static MatchRoom Room(GameSession session, string name)
+	{
+		lock (session.World.Lock)
+			return session.World.Rooms.Values.First(r => r.Name == name);
+	}
+
+	[Fact]
+	public void ARoomMadeByARefereeShowsInTheLobbyAndJoiningItPutsBothInTheRoster()
+	{
+		using (GameSession session = FinalWeek())
+		{
+			Referee(session, "ref");
+			session.World.CreatePlayer("pl", tutorialDone: true);
+			using (PlayerProcess referee = EnterCity(session, "ref"))
+			using (PlayerProcess player = EnterCity(session, "pl"))
+			{
+				CreateRoom(referee, "Final1");
+				string lobby = OpenLobby(player);
+				Assert.Contains("roomname [UILabel \"Final1\"]", lobby);
+				Assert.Contains("人数：0/2", lobby);
+
+				player.Run("click " + Room(session, "Final1").RoomID);
+				string mine = player.WaitFor("rolename [UILabel \"pl\"]");
+				Assert.Contains("来自“ref”的房间", mine);
+				Assert.Contains("labelroomrenshu [UILabel \"1/2\"]", mine);
+				string theirs = referee.WaitFor("rolename [UILabel \"pl\"]");
+				Assert.Contains("labelroomrenshu [UILabel \"1/2\"]", theirs);
+				Assert.DoesNotContain("[Exception]", referee.Log + player.Log);
+			}
+		}
+	}
+
+	[Fact]
+	public void ALockedRoomRefusesAWrongPasswordAndTakesTheRightOne()
+	{
+		using (GameSession session = FinalWeek())
+		{
+			Referee(session, "ref");
+			session.World.CreatePlayer("pl", tutorialDone: true);
+			using (PlayerProcess referee = EnterCity(session, "ref"))
+			using (PlayerProcess player = EnterCity(session, "pl"))
+			{
+				CreateRoom(referee, "Locked", password: true);
+				MatchRoom room = Room(session, "Locked");
+				Assert.Equal(6, room.Password.Length);
+				Assert.Contains("labelroommima [UILabel \"" + room.Password + "\"]", referee.Run("ui"));
+
+				OpenLobby(player);
+				player.Run("click " + room.RoomID);
+				Assert.Contains("mimashuru", player.WaitFor("btnok"));
+				player.Run("type labelmima " + (room.Password == "000000" ? "111111" : "000000"));
+				player.Run("click btnok");
+				string ui = player.Run("ui");
+				Assert.Contains("您输入的密码错误！", ui);
+				Assert.DoesNotContain("ui_matchroom", ui);
+				Assert.Equal(0, room.PlayerCount);
+
+				player.Run("type labelmima " + room.Password);
+				player.Run("click btnok");
+				Assert.Contains("rolename [UILabel \"pl\"]", player.WaitFor("rolename [UILabel \"pl\"]"));
+				Assert.Equal(1, room.PlayerCount);
+			}
+		}
+	}
+
+	[Fact]
+	public void ReadyShowsOnTheRefereesRosterAndTheMatchWaitsForEveryone()
+	{
+		using (GameSession session = FinalWeek())
+		{
+			Referee(session, "ref");
+			session.World.CreatePlayer("pl", tutorialDone: true);
+			using (PlayerProcess referee = EnterCity(session, "ref"))
+			using (PlayerProcess player = EnterCity(session, "pl"))
+			{
+				CreateRoom(referee, "Final1");
+				OpenLobby(player);
+				MatchRoom room = Room(session, "Final1");
+				player.Run("click " + room.RoomID);
+				referee.WaitFor("rolename [UILabel \"pl\"]");
+
+				referee.Run("click btncaipan/zhunbei");
+				Assert.Contains("所有玩家都准备后才可开始比赛哦！", referee.WaitFor("所有玩家"));
+
+				player.Run("click btnwanjia/zhunbei");
+				Assert.Contains("labelzhunbei [UILabel \"取消准备\"]", player.WaitFor("取消准备"));
+				Assert.Contains("spready", referee.WaitFor("spready"));
+				Assert.Contains(session.World.FindCharacter("pl").Pid, room.Ready);
+			}
+		}
+	}
+
+	[Fact]
+	public void RoomChatReachesEveryoneInTheRoom()
+	{
+		using (GameSession session = FinalWeek())
+		{
+			Referee(session, "ref");
+			session.World.CreatePlayer("pl", tutorialDone: true);
+			using (PlayerProcess referee = EnterCity(session, "ref"))
+			using (PlayerProcess player = EnterCity(session, "pl"))
+			{
+				CreateRoom(referee, "Final1");
+				OpenLobby(player);
+				player.Run("click " + Room(session, "Final1").RoomID);
+				referee.WaitFor("rolename [UILabel \"pl\"]");
+
+				player.Run("type input_rs good luck");
+				player.Run("click ButtonSend");
+				string theirs = referee.WaitFor("txt [UILabel \"good luck\"]");
+				Assert.Contains("Template_OtherChat(Clone)", theirs);
+				Assert.Contains("playername [UILabel \"pl\"]", theirs);
+				Assert.Contains("Template_MyChat(Clone)", player.WaitFor("txt [UILabel \"good luck\"]"));
+			}
+		}
+	}
+
+	[Fact]
+	public void TheRefereeKicksAPlayerAndDissolvingTheRoomSendsTheRestHome()
+	{
+		using (GameSession session = FinalWeek())
+		{
+			Referee(session, "ref");
+			Character pl = session.World.CreatePlayer("pl", tutorialDone: true);
+			session.World.CreatePlayer("pl2", tutorialDone: true);
+			using (PlayerProcess referee = EnterCity(session, "ref"))
+			using (PlayerProcess player = EnterCity(session, "pl"))
+			using (PlayerProcess other = EnterCity(session, "pl2"))
+			{
+				CreateRoom(referee, "Final1");
+				MatchRoom room = Room(session, "Final1");
+				foreach (PlayerProcess p in new[] { player, other })
+				{
+					OpenLobby(p);
+					p.Run("click " + room.RoomID);
+				}
+				referee.WaitFor("rolename [UILabel \"pl2\"]");
+
+				referee.Run("click " + pl.Pid);
+				referee.Run("click sptichu");
+				Assert.Contains("您被房主请出", player.WaitFor("您被房主请出"));
+				player.Run("click msgbox_yes");
+				Assert.DoesNotContain("ui_matchroom", player.WaitFor("ui_scene_home"));
+				Assert.Contains("labelroomrenshu [UILabel \"1/2\"]", referee.WaitFor("\"1/2\""));
+
+				referee.Run("click CloseButton");
+				Assert.Contains("是否解散比赛", referee.Run("ui"));
+				referee.Run("click msgbox_yes");
+				Assert.DoesNotContain("ui_matchroom", WaitGone(other, "ui_matchroom"));
+				Assert.DoesNotContain("ui_matchroom", WaitGone(referee, "ui_matchroom"));
+				lock (session.World.Lock)
+					Assert.Empty(session.World.Rooms);
+			}
+		}
+	}
+
+	// runs until the ui no longer shows the text
+	static string WaitGone(PlayerProcess p, string text)
+	{
+		string ui = p.Run("ui");
+		for (int i = 0; i < 40 && ui.Contains(text); i++)
+		{
+			p.Run("wait 0.25");
+			ui = p.Run("ui");
+		}
+		return ui;
+	}
+}
