@@ -21,16 +21,10 @@ public class MatchTests
 		return c;
 	}
 
-	// signed in and settled in the main city (the activities screen the city opens on its own has come)
 	static PlayerProcess EnterCity(GameSession session, string user)
 	{
-		PlayerProcess p = session.StartPlayer(user);
-		p.WaitFor("btn_enter");
-		p.Run("click btn_enter");
-		p.WaitFor("ui_scene_home");
-		for (int i = 0; i < 40 && !p.Log.Contains("StateHuodong start!"); i++)
-			p.Run("wait 0.25");
-		p.Run("wait 0.5");
+		PlayerProcess p = City.Enter(session, user);
+		City.Free(p);
 		return p;
 	}
 
@@ -81,7 +75,7 @@ public class MatchTests
 				Assert.Contains("labelroomrenshu [UILabel \"1/2\"]", mine);
 				string theirs = referee.WaitFor("rolename [UILabel \"pl\"]");
 				Assert.Contains("labelroomrenshu [UILabel \"1/2\"]", theirs);
-				Assert.DoesNotContain("[Exception]", referee.Log + player.Log);
+				Assert.Equal("", City.Exceptions(referee) + City.Exceptions(player));
 			}
 		}
 	}
@@ -115,6 +109,45 @@ public class MatchTests
 				player.Run("click btnok");
 				Assert.Contains("rolename [UILabel \"pl\"]", player.WaitFor("rolename [UILabel \"pl\"]"));
 				Assert.Equal(1, room.PlayerCount);
+			}
+		}
+	}
+
+	[Fact]
+	public void AnInviteOnlyRoomIsEnteredByTheRefereesInvitation()
+	{
+		using (GameSession session = FinalWeek())
+		{
+			Referee(session, "ref");
+			Character pl = session.World.CreatePlayer("pl", tutorialDone: true);
+			using (PlayerProcess referee = EnterCity(session, "ref"))
+			using (PlayerProcess player = EnterCity(session, "pl"))
+			{
+				referee.Run("click btn_CreateRoom");
+				referee.Run("wait 0.5");
+				referee.Run("type labelroomName Closed");
+				referee.Run("click btnpwd");
+				referee.Run("click btnwatch");
+				referee.Run("click btncreate");
+				referee.WaitFor("ui_matchroom");
+				MatchRoom room = Room(session, "Closed");
+				Assert.False(room.Watch);
+
+				OpenLobby(player);
+				player.Run("click " + room.RoomID);
+				Assert.Contains("该房间必须被邀请才可进入", player.Run("ui"));
+
+				referee.Run("click yaoqin");
+				referee.Run("type Labelwanjiashuru 12345");
+				referee.Run("click btn_ok");
+				Assert.Contains("玩家ID为7位！", referee.Run("ui"));
+				referee.Run("type Labelwanjiashuru " + pl.Pid);
+				referee.Run("click btn_ok");
+				Assert.Contains("ref邀请你进入 Closed 房间", player.WaitFor("msgbox_text"));
+				player.Run("click msgbox_yes");
+				Assert.Contains("rolename [UILabel \"pl\"]", player.WaitFor("rolename [UILabel \"pl\"]"));
+				Assert.Contains("rolename [UILabel \"pl\"]", referee.WaitFor("rolename [UILabel \"pl\"]"));
+				Assert.Equal("", City.Exceptions(referee) + City.Exceptions(player));
 			}
 		}
 	}
