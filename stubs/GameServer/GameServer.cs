@@ -50,6 +50,7 @@ namespace GameServerStandIn
 			Town = new TownService(this);
 			Chat = new ChatService(this);
 			Matches = new MatchService(this);
+			ShopService.Register(this);
 		}
 
 		public void Start()
