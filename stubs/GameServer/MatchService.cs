@@ -71,6 +71,7 @@ namespace GameServerStandIn
 		public readonly Dictionary<int, MatchRoom> Rooms = new Dictionary<int, MatchRoom>();
 		public int NextRoomId = 1;
 		public int NoticePages = 6;        // pages of the match notice: /1.jpg .. /6.jpg
+		public int NoticePageViews;        // pages of the notice sent out
 	}
 
 	public class MatchService
@@ -691,6 +692,8 @@ namespace GameServerStandIn
 			BitConverter.GetBytes(h).CopyTo(bmp, 22);
 			BitConverter.GetBytes((short)1).CopyTo(bmp, 26);
 			BitConverter.GetBytes((short)24).CopyTo(bmp, 28);
+			lock (m_World.Lock)
+				m_World.NoticePageViews++;
 			byte shade = (byte)(255 * page / (m_World.NoticePages + 1));
 			for (int i = 54; i < size; ++i)
 				bmp[i] = shade;

@@ -255,3 +255,112 @@ public class MatchTests
 		return ui;
 	}
 }
+
+// The match notice: its pages, signing up with a phone number, the rewards of a finished round.
+public class MatchNoticeTests
+{
+	static PlayerProcess OpenNotice(GameSession session, string user)
+	{
+		PlayerProcess p = City.Enter(session, user);
+		City.Free(p);
+		p.Run("click btn_MatchNotic");
+		p.WaitFor("btnjiangpin");
+		return p;
+	}
+
+	[Fact]
+	public void TheNoticePagesComeFromTheServerAndPageThroughToTheLast()
+	{
+		using (GameSession session = new GameSession())
+		{
+			session.World.Match = MatchSchedule.From(DateTime.UtcNow.AddDays(-1));
+			session.World.CreatePlayer("pl", tutorialDone: true);
+			using (PlayerProcess player = OpenNotice(session, "pl"))
+			{
+				for (int i = 0; i < 20 && session.World.NoticePageViews < 6; i++)
+					player.Run("wait 0.25");
+				Assert.Equal(6, session.World.NoticePageViews);
+				Assert.DoesNotContain("        left ", player.Run("ui"));
+				for (int i = 0; i < 5; i++)
+					player.Run("click right");
+				string ui = player.Run("ui");
+				Assert.Contains("        left ", ui);
+				Assert.DoesNotContain("        right ", ui);
+			}
+		}
+	}
+
+	[Fact]
+	public void SigningUpTakesAnElevenDigitNumberDuringTheSignUpDays()
+	{
+		using (GameSession session = new GameSession())
+		{
+			session.World.Match = MatchSchedule.From(DateTime.UtcNow.AddDays(-1));
+			Character c = session.World.CreatePlayer("pl", tutorialDone: true);
+			using (PlayerProcess player = OpenNotice(session, "pl"))
+			{
+				player.Run("click btnbaoming");
+				player.Run("type labelbaoming 1380013800");
+				player.Run("click btn_ok");
+				Assert.Contains("号码错误，请输入正确的11位手机号码！", player.Run("ui"));
+
+				player.Run("type labelbaoming 13800138000");
+				player.Run("click btn_ok");
+				Assert.Contains("报名成功", player.WaitFor("报名成功"));
+				string ui = player.WaitFor("btnkaishibisai");
+				Assert.DoesNotContain("btnbaoming", ui);
+				Assert.True(c.MatchEnrolled);
+				Assert.Equal("13800138000", c.MatchPhone);
+				Assert.Equal("", City.Exceptions(player));
+			}
+		}
+	}
+
+	[Fact]
+	public void SigningUpAfterTheSignUpDaysIsRefused()
+	{
+		using (GameSession session = new GameSession())
+		{
+			session.World.Match = MatchSchedule.From(DateTime.UtcNow.AddDays(-1));
+			Character c = session.World.CreatePlayer("pl", tutorialDone: true);
+			using (PlayerProcess player = OpenNotice(session, "pl"))
+			{
+				session.World.Match = MatchSchedule.From(DateTime.UtcNow.AddDays(-2.01));
+				player.Run("click btnbaoming");
+				player.Run("type labelbaoming 13800138000");
+				player.Run("click btn_ok");
+				Assert.Contains("[http]请求报名错误3", player.WaitFor("请求报名错误"));
+				Assert.False(c.MatchEnrolled);
+			}
+		}
+	}
+
+	[Fact]
+	public void TheRewardOfMyKnockOutRankIsClaimedOnceTheRoundIsOver()
+	{
+		using (GameSession session = new GameSession())
+		{
+			// in the knock-out rounds
+			session.World.Match = MatchSchedule.From(DateTime.UtcNow.AddDays(-3));
+			Character c = session.World.CreatePlayer("pl", tutorialDone: true);
+			c.MatchEnrolled = true;
+			c.MatchRank[0] = 2;
+			using (PlayerProcess player = OpenNotice(session, "pl"))
+			{
+				player.Run("click btnjiangpin");
+				player.Run("wait 0.5");
+				player.Run("click btn_linqu");
+				Assert.Contains("海选赛结束后领取！", player.WaitFor("海选赛结束后领取！"));
+
+				session.World.Match = MatchSchedule.From(DateTime.UtcNow.AddDays(-5.5));
+				player.Run("click btn_linqu");
+				string ui = player.WaitFor("Amount1 [UILabel \"3000\"]");
+				Assert.Contains("Amount2 [UILabel \"50\"]", ui);
+				Assert.Contains("Label [UILabel \"4000\"]", ui);
+				Assert.Equal(4000, c.Coin);
+				Assert.Equal(150, c.Diamond);
+				Assert.Equal(1, c.MatchAward[0]);
+			}
+		}
+	}
+}
