@@ -192,10 +192,16 @@ namespace GameServerStandIn
 			return c.TeamCaptain != 0 && m_World.Teams.TryGetValue(c.TeamCaptain, out t) ? t : null;
 		}
 
-		// the captain invites: his team starts with the first invitation; each invited player gets S2CMsgInviteGame
+		// the captain invites: his team starts with the first invitation (a member of another team leaves it for his own);
+		// each invited player gets S2CMsgInviteGame
 		private void InviteGame(Character me, List<int> ids)
 		{
 			Team team = TeamOf(me);
+			if (team != null && team.CaptainID != me.Pid)
+			{
+				LeaveGame(me, team.CaptainID);
+				team = null;
+			}
 			if (team == null)
 			{
 				team = new Team { CaptainID = me.Pid };
@@ -203,7 +209,7 @@ namespace GameServerStandIn
 				m_World.Teams[me.Pid] = team;
 				me.TeamCaptain = me.Pid;
 			}
-			if (team.CaptainID != me.Pid || ids == null)
+			if (ids == null)
 				return;
 
 			ByteBuffer b = ByteBuffer.Allocate(64);
