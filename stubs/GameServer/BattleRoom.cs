@@ -125,7 +125,7 @@ namespace GameServerStandIn
 		public double ExpireAt;      // 0: for ever
 	}
 
-	public class BattleRoom
+	public partial class BattleRoom
 	{
 		public const float StartMass = 10f;
 		public const float BaseRadius = 2f;
@@ -1000,6 +1000,8 @@ namespace GameServerStandIn
 						continue;
 					if (!same && (a.Mass < b.Mass * 1.25f || now < fb.SafeUntil || !MayEat(fa, a, now)))
 						continue;
+					if (!same && fa.TeamID != 0 && fa.TeamID == fb.TeamID)
+						continue;
 					if (Dist(a.X, a.Y, b.X, b.Y) >= ra - RadiusOf(b.Mass) * 0.4f)
 						continue;
 					eaten.Add(b);
@@ -1187,6 +1189,7 @@ namespace GameServerStandIn
 					client.Send(frame);
 				client.Send(board);
 			}
+			SendTeamsAndWatchers(u, board);
 
 			MapFood told;
 			foreach (Food fd in m_NewFoods)
@@ -1327,6 +1330,7 @@ namespace GameServerStandIn
 				if (f.Client != null && f.Client.Ready)
 					f.Client.Send(frame);
 			}
+			SendToWatchers(frame);
 		}
 
 		public static float Dist(float x1, float y1, float x2, float y2)

@@ -102,6 +102,8 @@ namespace GameServerStandIn
 			int type = req.GetInt("type", 0);
 			if (type < 0 || type > 4)
 				return Answer.Rt(1, "bad type");
+			if (type == 1 || type == (int)BattleTask.TaskLinkType.BLT_MATCH_ROOM)
+				return m_Server.Matches.StartBattle(type, a, c);
 			if (RoomOf(c) == null)
 				CreateRoom(type, new[] { c });
 			JsonObject j = Answer.Rt(0);
@@ -318,6 +320,7 @@ namespace GameServerStandIn
 					{
 						if (client.Fighter != null && client.Fighter.Client == client)
 							client.Fighter.Client = null;
+						room.Watchers.Remove(client);
 					}
 				}
 				client.Finish();
@@ -381,6 +384,8 @@ namespace GameServerStandIn
 				Enter(client, enter.PlayerID);
 				return;
 			}
+			if (m_Server.Matches.OnBattleFrame(client, id, frame))
+				return;
 			Fighter f = client.Fighter;
 			if (room == null || f == null)
 				return;
@@ -472,6 +477,7 @@ namespace GameServerStandIn
 				if (o != client.Fighter && o.Client != null && o.Client.Ready)
 					o.Client.Send(enter);
 			}
+			room.SendToWatchers(enter);
 		}
 
 		// ---------- the end ----------
@@ -547,8 +553,9 @@ namespace GameServerStandIn
 					c.InBattle = false;
 				}
 				if (f.Client != null)
-					f.Client.Send(SettleFrame(s));
+					f.Client.Send(room.Type == 1 ? room.TeamSettleFrame() : SettleFrame(s));
 			}
+			m_Server.Matches.OnSettle(room, ranking);
 			lock (m_World.BattleRooms)
 				m_World.BattleRooms.Remove(room.ID);
 		}

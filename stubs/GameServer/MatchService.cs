@@ -36,6 +36,7 @@ namespace GameServerStandIn
 		public List<int> Watchers = new List<int>();
 		public List<int> Ranking = new List<int>();   // player ids, best first, once over
 		public string BattleUrl = string.Empty;
+		public int BattleRoomID;
 
 		public int LimitPlayer { get { return Seats.Length; } }
 
@@ -63,6 +64,7 @@ namespace GameServerStandIn
 		public HashSet<int> TeamInvites = new HashSet<int>(); // captains who invited me
 		public int MatchRoomID;                              // the room I sit in or made, 0 = none
 		public string MatchPhone;
+		public int MatchScore;                               // best score of the knock-out battles
 	}
 
 	public partial class World
@@ -379,11 +381,10 @@ namespace GameServerStandIn
 			foreach (int pid in room.Seats)
 			{
 				Character c = m_World.FindCharacter(pid);
-				if (c == null)
+				if (c == null || c.MatchRoomID != room.RoomID)
 					continue;
 				Push(pid, frame);
-				if (c.MatchRoomID == room.RoomID)
-					c.MatchRoomID = 0;
+				c.MatchRoomID = 0;
 			}
 			Character referee = m_World.FindCharacter(room.CreateID);
 			if (referee != null && referee.MatchRoomID == room.RoomID)
@@ -628,6 +629,177 @@ namespace GameServerStandIn
 			b.WriteInt(me.Pid);
 			b.WriteString(content);
 			Push(RoomMembers(room), b.ToArray());
+		}
+
+		// ---------- battles of teams and rooms ----------
+
+		// startbattle type=1 (the captain's team) or BLT_MATCH_ROOM (the referee's room): {rt, BattleUrl}
+		public JsonNode StartBattle(int type, Account a, Character c)
+		{
+			return type == 1 ? StartTeamBattle(c) : StartRoomMatch(a, c);
+		}
+
+		// the team (or the captain alone) against teams of bots; the members hear S2CMsgBattleStart.
+		// rt 0, 2 not the captain, 3 the team is in a battle
+		private JsonNode StartTeamBattle(Character c)
+		{
+			Team team = TeamOf(c);
+			if (team != null && team.CaptainID != c.Pid)
+				return Answer.Rt(2, "not the captain");
+			if (team != null && team.InBattle)
+				return Answer.Rt(3, "in a battle");
+			List<Character> members = team == null ? new List<Character> { c } : team.Members.Select(id => m_World.FindCharacter(id)).Where(m => m != null).ToList();
+			BattleRoom room = m_World.Battle.CreateRoom(1, members);
+			lock (room.Lock)
+			{
+				int bot = 0;
+				foreach (Fighter f in room.Fighters)
+					f.TeamID = f.IsBot ? 1 + (bot++ % 2) : c.Pid;
+			}
+			if (team != null)
+			{
+				team.InBattle = true;
+				ByteBuffer b = ByteBuffer.Allocate(64);
+				b.WriteInt((int)MessageID.S2C_BATTLE_START);
+				b.WriteString(c.BattleUrl);
+				Push(team.Members.Where(id => id != c.Pid), b.ToArray());
+			}
+			JsonObject j = Answer.Rt(0);
+			j["BattleUrl"] = c.BattleUrl;
+			return j;
+		}
+
+		// the referee starts his room once every player is ready: the players hear S2CMsgBattleStart, the referee watches.
+		// rt 0, 2 no room of mine, 3 not everyone ready (or nobody there), 4 started or over
+		private JsonNode StartRoomMatch(Account a, Character c)
+		{
+			MatchRoom room = RoomOf(c);
+			if (!IsReferee(a) || room == null || room.CreateID != c.Pid)
+				return Answer.Rt(2, "no room of mine");
+			if (room.State != 0)
+				return Answer.Rt(4, "started or over");
+			List<Character> players = room.Seats.Where(id => id != 0).Select(id => m_World.FindCharacter(id)).Where(p => p != null).ToList();
+			if (players.Count == 0 || players.Any(p => !room.Ready.Contains(p.Pid)))
+				return Answer.Rt(3, "not everyone ready");
+			BattleRoom battle = m_World.Battle.CreateRoom(4, players);
+			battle.MatchRoomID = room.RoomID;
+			room.State = 1;
+			room.BattleRoomID = battle.ID;
+			room.BattleUrl = m_Server.BattleUrl(battle.Path);
+			ByteBuffer b = ByteBuffer.Allocate(64);
+			b.WriteInt((int)MessageID.S2C_BATTLE_START);
+			b.WriteString(room.BattleUrl);
+			Push(players.Select(p => p.Pid), b.ToArray());
+			JsonObject j = Answer.Rt(0);
+			j["BattleUrl"] = room.BattleUrl;
+			return j;
+		}
+
+		// a spectator on the battle socket: enter (the room of the URL, which must be the match room asked for), ready, switch.
+		// false for frames of players
+		public bool OnBattleFrame(BattleClient client, int id, byte[] frame)
+		{
+			BattleRoom room = client.Room;
+			switch ((EMsgID)id)
+			{
+				case EMsgID.Spectator_Enter_REQ:
+					{
+						C2SSpectatorEnter m = new C2SSpectatorEnter();
+						m.Deserialize(frame);
+						if (room != null)
+						{
+							lock (room.Lock)
+							{
+								if (!room.Over && room.MatchRoomID != 0 && room.MatchRoomID == m.RoomID)
+								{
+									if (!room.Watchers.Contains(client))
+										room.Watchers.Add(client);
+									client.Send(room.SpectatorEnterFrame(room.Watched(m.TargetID)));
+									return true;
+								}
+							}
+						}
+						ByteBuffer closed = ByteBuffer.Allocate(4);
+						closed.WriteInt((int)EMsgID.WD_SOCKET_CLOSED);
+						client.Send(closed.ToArray());
+						client.Finish();
+					}
+					return true;
+				case EMsgID.BATTLE_READY_REQ:
+				case EMsgID.Spectator_Switch_REQ:
+					if (room == null)
+						return false;
+					lock (room.Lock)
+					{
+						if (!room.Watchers.Contains(client))
+							return false;
+						if ((EMsgID)id == EMsgID.BATTLE_READY_REQ && !room.Over)
+						{
+							client.Send(room.ReadyFrame());
+							client.Ready = true;
+						}
+					}
+					return true;
+			}
+			return false;
+		}
+
+		// the end of a battle: a team ends (and keeps its best score), a room's match is over with its ranking,
+		// knock-out scores rank the players, spectators leave
+		public void OnSettle(BattleRoom battle, List<Fighter> ranking)
+		{
+			foreach (BattleClient w in battle.Watchers)
+			{
+				w.Send(BattleRoom.WatcherSettleFrame());
+			}
+			battle.Watchers.Clear();
+			lock (m_World.Lock)
+			{
+				if (battle.Type == 1)
+				{
+					List<TeamInfo> teams = battle.Teams();
+					foreach (Fighter f in battle.Fighters.Where(f => !f.IsBot))
+					{
+						TeamInfo mine = teams.FirstOrDefault(t => t.ID == f.TeamID);
+						if (mine != null)
+							f.Character.TopTeamPoint = Math.Max(f.Character.TopTeamPoint, BattleRoom.ScoreOf(mine.Score));
+						Team team;
+						if (m_World.Teams.TryGetValue(f.TeamID, out team))
+						{
+							foreach (int pid in team.Members)
+							{
+								Character m = m_World.FindCharacter(pid);
+								if (m != null && m.TeamCaptain == team.CaptainID)
+									m.TeamCaptain = 0;
+							}
+							m_World.Teams.Remove(f.TeamID);
+						}
+					}
+				}
+				MatchRoom room;
+				if (battle.MatchRoomID != 0 && m_World.Rooms.TryGetValue(battle.MatchRoomID, out room))
+				{
+					room.State = 2;
+					room.Ranking = ranking.Where(f => !f.IsBot).Select(f => f.ID).ToList();
+					for (int i = 0; i < room.Ranking.Count; ++i)
+					{
+						Character p = m_World.FindCharacter(room.Ranking[i]);
+						if (p == null)
+							continue;
+						p.MatchRank[1] = i + 1;
+						if (p.MatchRoomID == room.RoomID)
+							p.MatchRoomID = 0;
+					}
+				}
+				if (battle.Type == 3)
+				{
+					foreach (Fighter f in ranking.Where(f => !f.IsBot))
+						f.Character.MatchScore = Math.Max(f.Character.MatchScore, BattleRoom.ScoreOf(BattleRoom.BoardMass(f.TotalMass)));
+					List<Character> ranked = m_World.Characters.Values.Where(x => x.MatchScore > 0).OrderByDescending(x => x.MatchScore).ThenBy(x => x.Pid).ToList();
+					for (int i = 0; i < ranked.Count; ++i)
+						ranked[i].MatchRank[0] = i + 1;
+				}
+			}
 		}
 
 		// ---------- match notice ----------

@@ -364,3 +364,175 @@ public class MatchNoticeTests
 		}
 	}
 }
+
+// Teams for the team battle: invitations on the chat socket, the team on both screens, kick and leave, the battle to its settle.
+public class TeamBattleTests
+{
+	static Character Teammate(GameSession session, string name)
+	{
+		Character c = session.World.CreatePlayer(name, tutorialDone: true);
+		c.Star = 2000;
+		return c;
+	}
+
+	static PlayerProcess EnterCity(GameSession session, string user)
+	{
+		PlayerProcess p = City.Enter(session, user);
+		City.Free(p);
+		return p;
+	}
+
+	// the captain invites a player he follows from the friend list, which opens his team screen
+	static void InviteFromFriends(PlayerProcess captain, string name)
+	{
+		captain.Run("click btn_friend");
+		captain.WaitFor("Name [UILabel \"" + name + "\"]");
+		captain.Run("click btn_more");
+		captain.Run("click btn_1");
+		captain.WaitFor("ui_scene_teambattle");
+	}
+
+	// the captain invites the member, who accepts: both on their team screens
+	static void FormTeam(GameSession session, Character captain, Character member, PlayerProcess c, PlayerProcess m)
+	{
+		lock (session.World.Lock)
+			captain.Attentions.Add(member.Pid);
+		InviteFromFriends(c, member.Name);
+		m.WaitFor("msgbox_yes");
+		m.Run("click msgbox_yes");
+		m.WaitFor("labelNickName [UILabel \"" + member.Name + "\"]");
+		c.WaitFor("labelNickName [UILabel \"" + member.Name + "\"]");
+	}
+
+	[Fact]
+	public void AnInvitationReachesTheOtherAccountAndAcceptingPutsBothInOneTeam()
+	{
+		using (GameSession session = new GameSession())
+		{
+			Character alice = Teammate(session, "alice");
+			Character bob = Teammate(session, "bob");
+			lock (session.World.Lock)
+				alice.Attentions.Add(bob.Pid);
+			using (PlayerProcess a = EnterCity(session, "alice"))
+			using (PlayerProcess b = EnterCity(session, "bob"))
+			{
+				InviteFromFriends(a, "bob");
+				Assert.Contains("labelCaptainName [UILabel \"alice的队伍(1/5)\"]", a.Run("ui"));
+				Assert.Contains("msgbox_text [UILabel \"alice invites you to a team battle.\"]", b.WaitFor("msgbox_text"));
+
+				b.Run("click msgbox_yes");
+				string mine = b.WaitFor("labelNickName [UILabel \"bob\"]");
+				Assert.Contains("labelCaptainName [UILabel \"alice的队伍(2/5)\"]", mine);
+				Assert.Contains("labelNickName [UILabel \"alice\"]", mine);
+				Assert.DoesNotContain("GetOutButton", mine);
+				string theirs = a.WaitFor("labelNickName [UILabel \"bob\"]");
+				Assert.Contains("labelCaptainName [UILabel \"alice的队伍(2/5)\"]", theirs);
+				Assert.Contains("GetOutButton", theirs);
+
+				Team team = session.Server.Matches.TeamOf(alice);
+				Assert.Equal(new[] { alice.Pid, bob.Pid }, team.Members);
+				Assert.Equal(alice.Pid, bob.TeamCaptain);
+				Assert.Equal("", City.Exceptions(a) + City.Exceptions(b));
+			}
+		}
+	}
+
+	[Fact]
+	public void RefusingAnInvitationLeavesTheCaptainAlone()
+	{
+		using (GameSession session = new GameSession())
+		{
+			Character alice = Teammate(session, "alice");
+			Character bob = Teammate(session, "bob");
+			lock (session.World.Lock)
+				alice.Attentions.Add(bob.Pid);
+			using (PlayerProcess a = EnterCity(session, "alice"))
+			using (PlayerProcess b = EnterCity(session, "bob"))
+			{
+				InviteFromFriends(a, "bob");
+				b.WaitFor("msgbox_no");
+				b.Run("click msgbox_no");
+				b.Run("wait 0.5");
+				Assert.DoesNotContain("ui_scene_teambattle", b.Run("ui"));
+				Assert.Equal(new[] { alice.Pid }, session.Server.Matches.TeamOf(alice).Members);
+				Assert.Equal(0, bob.TeamCaptain);
+			}
+		}
+	}
+
+	[Fact]
+	public void TheCaptainInvitesFromHisFriendListKicksAMemberAndLeavingEndsTheTeam()
+	{
+		using (GameSession session = new GameSession())
+		{
+			Character alice = Teammate(session, "alice");
+			Character bob = Teammate(session, "bob");
+			Character carol = Teammate(session, "carol");
+			using (PlayerProcess a = EnterCity(session, "alice"))
+			using (PlayerProcess b = EnterCity(session, "bob"))
+			using (PlayerProcess c = EnterCity(session, "carol"))
+			{
+				FormTeam(session, alice, bob, a, b);
+				// the team screen lists the friends who follow back
+				lock (session.World.Lock)
+				{
+					alice.Attentions.Add(carol.Pid);
+					carol.Attentions.Add(alice.Pid);
+				}
+				a.Run("click InviteButton/sprite");
+				a.WaitFor("Name [UILabel \"carol\"]");
+				a.Run("click " + carol.Pid + "/Checkbox");
+				a.Run("click SendInviteButton/sprite");
+				c.WaitFor("msgbox_yes");
+				c.Run("click msgbox_yes");
+				Assert.Contains("alice的队伍(3/5)", a.WaitFor("alice的队伍(3/5)"));
+
+				a.Run("click " + bob.Pid + "/GetOutButton");
+				a.Run("click msgbox_yes");
+				Assert.Contains("You have been removed from the team by the captain.", b.WaitFor("removed from the team"));
+				Assert.Contains("alice的队伍(2/5)", a.WaitFor("alice的队伍(2/5)"));
+				Assert.DoesNotContain("labelNickName [UILabel \"bob\"]", a.Run("ui"));
+				Assert.Equal(new[] { alice.Pid, carol.Pid }, session.Server.Matches.TeamOf(alice).Members);
+
+				a.Run("click InviteFriend/CloseButton/sprite");
+				Assert.Contains("The captain has left the team.", c.WaitFor("The captain has left the team."));
+				Assert.Null(session.Server.Matches.TeamOf(carol));
+				Assert.Equal("", City.Exceptions(a) + City.Exceptions(b) + City.Exceptions(c));
+			}
+		}
+	}
+
+	[Fact]
+	public void TheTeamPlaysOneBattleToTheTeamSettle()
+	{
+		using (GameSession session = new GameSession())
+		{
+			session.World.BattleSeconds = 10;
+			Character alice = Teammate(session, "alice");
+			Character bob = Teammate(session, "bob");
+			using (PlayerProcess a = EnterCity(session, "alice"))
+			using (PlayerProcess b = EnterCity(session, "bob"))
+			{
+				FormTeam(session, alice, bob, a, b);
+				a.Run("click StartBattleButton/sprite");
+				Assert.Contains("[00ff00]alice(2)", a.WaitFor("[00ff00]alice(2)", 20));
+				Assert.Contains("[00ff00]alice(2)", b.WaitFor("[00ff00]alice(2)", 20));
+				BattleRoom room;
+				lock (session.World.BattleRooms)
+					room = session.World.BattleRooms.Values.Single();
+				Assert.Equal(1, room.Type);
+				Assert.Equal(new[] { alice.Pid, alice.Pid }, room.Fighters.Where(f => !f.IsBot).Select(f => f.TeamID));
+
+				string ui = b.WaitFor("ui_scene_rank", 20);
+				Assert.Contains("Template_MyItem", ui);
+				Assert.Contains("Name [UILabel \"alice\"]", ui);
+				Assert.Contains("Name [UILabel \"bob\"]", ui);
+				Assert.True(alice.TopTeamPoint > 0);
+				Assert.Null(session.Server.Matches.TeamOf(alice));
+				b.Run("click di_black");
+				Assert.Contains("ui_scene_home", b.WaitFor("ui_scene_home", 15));
+				Assert.Equal("", City.Exceptions(a) + City.Exceptions(b));
+			}
+		}
+	}
+}

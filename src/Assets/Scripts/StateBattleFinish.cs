@@ -116,6 +116,11 @@ public class StateBattleFinish : SceneState
 			this.mCurState = StateBattleFinish.stateType.showrank;
 			this.ShowUiRanking();
 		}
+		else if (BattleManager.m_nBattleType == BattleManager.BATTLE_TYPE.BT_TEAM)
+		{
+			this.mCurState = StateBattleFinish.stateType.showscenerank;
+			this.ShowUiSceneRanking(null);
+		}
 		AudioManager.AudioMgr.PlaySoundEffect("sound_011", 1f, false);
 	}
 
