@@ -180,6 +180,55 @@ public class MatchTests
 	}
 
 	[Fact]
+	public void TheRefereeStartsTheMatchAndWatchesItAndTheLobbyShowsItPlayingThenItsRanking()
+	{
+		using (GameSession session = FinalWeek())
+		{
+			session.World.BattleSeconds = 12;
+			Referee(session, "ref");
+			Character pl = session.World.CreatePlayer("pl", tutorialDone: true);
+			session.World.CreatePlayer("fan", tutorialDone: true);
+			using (PlayerProcess referee = EnterCity(session, "ref"))
+			using (PlayerProcess player = EnterCity(session, "pl"))
+			using (PlayerProcess fan = EnterCity(session, "fan"))
+			{
+				CreateRoom(referee, "Final1");
+				MatchRoom room = Room(session, "Final1");
+				OpenLobby(player);
+				player.Run("click " + room.RoomID);
+				player.WaitFor("btnwanjia");
+				player.Run("click btnwanjia/zhunbei");
+				referee.WaitFor("spready");
+
+				referee.Run("click btncaipan/zhunbei");
+				string watching = Watching(referee);
+				Assert.Contains("Btn_tuichu", watching);
+				Assert.Contains("Name [UILabel \"pl\"]", watching);
+				Assert.Contains("Btn_Split", player.WaitFor("Btn_Split", 20));
+				Assert.Equal(1, room.State);
+
+				Assert.Contains("labelstate1 [UILabel \"比赛中\"]", OpenLobby(fan));
+				fan.Run("click " + room.RoomID);
+				Assert.Contains("Btn_tuichu", Watching(fan));
+				Assert.Equal(new[] { session.World.FindCharacter("fan").Pid }, room.Watchers);
+
+				Assert.Contains("FinalRank", player.WaitFor("FinalRank", 25));
+				Assert.Contains("ui_scene_home", referee.WaitFor("ui_scene_home", 15));
+				Assert.Contains("ui_scene_home", fan.WaitFor("ui_scene_home", 15));
+				Assert.Equal(2, room.State);
+				Assert.Equal(new[] { pl.Pid }, room.Ranking);
+
+				fan.Run("wait 1");
+				Assert.Contains("labelstate2 [UILabel \"已结束\"]", OpenLobby(fan));
+				fan.Run("click " + room.RoomID);
+				string rank = fan.WaitFor("wanjianame [UILabel \"pl\"]");
+				Assert.Contains("roomname [UILabel \"Final1\"]", rank);
+				Assert.Equal("", City.Exceptions(referee) + City.Exceptions(player) + City.Exceptions(fan));
+			}
+		}
+	}
+
+	[Fact]
 	public void RoomChatReachesEveryoneInTheRoom()
 	{
 		using (GameSession session = FinalWeek())
@@ -241,6 +290,13 @@ public class MatchTests
 					Assert.Empty(session.World.Rooms);
 			}
 		}
+	}
+
+	// a spectator's battle screen: loaded, without the player's buttons
+	static string Watching(PlayerProcess p)
+	{
+		p.WaitFor("ui_battle", 20);
+		return WaitGone(p, "Btn_Split");
 	}
 
 	// runs until the ui no longer shows the text
