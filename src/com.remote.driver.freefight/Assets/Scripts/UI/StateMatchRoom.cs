@@ -121,7 +121,8 @@ public class StateMatchRoom : SceneState
         _labelroomrenshu.text = roomcurrentnums + "/" + roommaxnums;
 
         if (StateMatch.Instance._currentEnterRoomType == StateMatch.EnterRoomType.NULL ||
-            StateMatch.Instance._currentEnterRoomType == StateMatch.EnterRoomType.WJFROMLOBBY)
+            StateMatch.Instance._currentEnterRoomType == StateMatch.EnterRoomType.WJFROMLOBBY ||
+            StateMatch.Instance._currentEnterRoomType == StateMatch.EnterRoomType.CPFROMLLOBBY)
         {
             roomid = StateMatchLobby.Share._selectedRoomid;
             roompwd = StateMatchLobby.Share._selectedRoompwd;
@@ -389,6 +390,7 @@ public class StateMatchRoom : SceneState
             rp.name = data.Name;
             rp.state = (RoomPlayer.RoomPlayerState)data.State;
             rp.headid = data.Icon;
+            rp.borderid = data.Border;
             rp.index = index;
 
             Referee = rp;
@@ -411,6 +413,7 @@ public class StateMatchRoom : SceneState
         rp.name = data.Name;
         rp.state = (RoomPlayer.RoomPlayerState)data.State;
         rp.headid = data.Icon;
+        rp.borderid = data.Border;
         rp.index = index;
         rp.prefab.name = rp.id.ToString();
 
