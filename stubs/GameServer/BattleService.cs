@@ -329,48 +329,13 @@ namespace GameServerStandIn
 			}
 		}
 
-		private async Task ReceiveLoop(BattleClient client)
+		private Task ReceiveLoop(BattleClient client)
 		{
-			byte[] buffer = new byte[8192];
-			MemoryStream message = new MemoryStream();
-			while (client.Socket.State == WebSocketState.Open)
+			return ChatService.ReceiveFrames(client.Socket, "battle", frame =>
 			{
-				WebSocketReceiveResult r;
-				try
-				{
-					r = await client.Socket.ReceiveAsync(new ArraySegment<byte>(buffer), CancellationToken.None);
-				}
-				catch (Exception)
-				{
-					return;
-				}
-				if (r.MessageType == WebSocketMessageType.Close)
-				{
-					try
-					{
-						await client.Socket.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, string.Empty, CancellationToken.None);
-					}
-					catch (Exception)
-					{
-					}
-					return;
-				}
-				message.Write(buffer, 0, r.Count);
-				if (!r.EndOfMessage)
-					continue;
-				byte[] frame = message.ToArray();
-				message.SetLength(0);
-				if (r.MessageType != WebSocketMessageType.Binary || frame.Length < 4)
-					continue;
-				try
-				{
-					Dispatch(client, frame);
-				}
-				catch (Exception e)
-				{
-					Console.Error.WriteLine("GameServer battle: frame " + ChatService.MsgIdOf(frame) + ": " + e.Message);
-				}
-			}
+				Dispatch(client, frame);
+				return Task.CompletedTask;
+			});
 		}
 
 		private void Dispatch(BattleClient client, byte[] frame)

@@ -65,16 +65,22 @@ namespace GameServerStandIn
 
 		// ---------- receiving ----------
 
-		private async Task ReceiveLoop(ChatClient client)
+		private Task ReceiveLoop(ChatClient client)
+		{
+			return ReceiveFrames(client.Socket, "chat", frame => Dispatch(client, frame));
+		}
+
+		// reads whole binary frames off a socket until it closes, each handed to dispatch
+		public static async Task ReceiveFrames(WebSocket socket, string name, Func<byte[], Task> dispatch)
 		{
 			byte[] buffer = new byte[8192];
 			MemoryStream message = new MemoryStream();
-			while (client.Socket.State == WebSocketState.Open)
+			while (socket.State == WebSocketState.Open)
 			{
 				WebSocketReceiveResult r;
 				try
 				{
-					r = await client.Socket.ReceiveAsync(new ArraySegment<byte>(buffer), CancellationToken.None);
+					r = await socket.ReceiveAsync(new ArraySegment<byte>(buffer), CancellationToken.None);
 				}
 				catch (Exception)
 				{
@@ -84,7 +90,7 @@ namespace GameServerStandIn
 				{
 					try
 					{
-						await client.Socket.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, string.Empty, CancellationToken.None);
+						await socket.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, string.Empty, CancellationToken.None);
 					}
 					catch (Exception)
 					{
@@ -96,16 +102,15 @@ namespace GameServerStandIn
 					continue;
 				byte[] frame = message.ToArray();
 				message.SetLength(0);
-				if (r.MessageType == WebSocketMessageType.Binary && frame.Length >= 4)
+				if (r.MessageType != WebSocketMessageType.Binary || frame.Length < 4)
+					continue;
+				try
 				{
-					try
-					{
-						await Dispatch(client, frame);
-					}
-					catch (Exception e)
-					{
-						Console.Error.WriteLine("GameServer chat: frame " + MsgIdOf(frame) + ": " + e.Message);
-					}
+					await dispatch(frame);
+				}
+				catch (Exception e)
+				{
+					Console.Error.WriteLine("GameServer " + name + ": frame " + MsgIdOf(frame) + ": " + e.Message);
 				}
 			}
 		}
