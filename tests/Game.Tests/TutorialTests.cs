@@ -36,7 +36,7 @@ public static class Tutorial
 		return ui;
 	}
 
-	// the settle screen of a short battle, its list of players, and back to the city
+	// the settle screen of a short battle, its list of players, and back to the city's HUD
 	public static void LeaveTheSettle(PlayerProcess player)
 	{
 		player.WaitFor("FinalRank", 30);
@@ -46,6 +46,7 @@ public static class Tutorial
 		player.Run("click bg_texture");
 		player.WaitFor("ui_scene_rank");
 		player.Run("click btn_close");
+		player.WaitFor("ui_scene_home(Clone)", 20);
 	}
 
 	public static int SavedStep(GameSession session, string user)
@@ -315,7 +316,7 @@ public class TutorialTests
 	}
 
 	[Fact]
-	public void CityGuideOpensTheScreensOfItsStepsUpToTheFirstArenaBattle()
+	public void CityGuideOpensTheScreensOfItsStepsToTheEndOfTheTutorial()
 	{
 		using (GameSession session = new GameSession())
 		{
@@ -339,8 +340,16 @@ public class TutorialTests
 				Assert.DoesNotContain("ui_tutorial_inCity(Clone)", ui);
 				Tutorial.WaitForSavedStep(session, player, "newbie", 15);
 				Tutorial.LeaveTheSettle(player);
-				ui = player.WaitFor("Sign in every day for rewards.", 20);
-				Assert.Contains("ui_tutorial_inCity(Clone)", ui);
+
+				// TS_16 the sign-in screen (the guide waits behind it), TS_17 a last line, and the tutorial is over
+				ui = Tutorial.CityStep(player, "Sign in every day for rewards.", "ui_scene_signin(Clone)");
+				Assert.DoesNotContain("ui_tutorial_inCity(Clone)", ui);
+				player.Run("click ButtonReturn");
+				Assert.Contains("You know the basics now.", player.WaitFor("You know the basics now."));
+				player.Run("click BgBoxCollider");
+				player.Run("wait 0.5");
+				Assert.DoesNotContain("ui_tutorial_inCity(Clone)", player.Run("ui"));
+				Tutorial.WaitForSavedStep(session, player, "newbie", 17);
 				Assert.Equal("", City.Exceptions(player));
 			}
 		}
