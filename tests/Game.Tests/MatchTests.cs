@@ -4,6 +4,8 @@ using GameServerStandIn;
 using Xunit;
 
 // Match rooms (create, lobby, enter, ready, kick, chat, leave), the match notice (sign-up, rewards).
+// The three classes run one after the other: each test drives two or three players.
+[Collection("Match")]
 public class MatchTests
 {
 	// the match week with today in its final (the lobby is open)
@@ -313,6 +315,7 @@ public class MatchTests
 }
 
 // The match notice: its pages, signing up with a phone number, the rewards of a finished round.
+[Collection("Match")]
 public class MatchNoticeTests
 {
 	static PlayerProcess OpenNotice(GameSession session, string user)
@@ -422,6 +425,7 @@ public class MatchNoticeTests
 }
 
 // Teams for the team battle: invitations on the chat socket, the team on both screens, kick and leave, the battle to its settle.
+[Collection("Match")]
 public class TeamBattleTests
 {
 	static Character Teammate(GameSession session, string name)
@@ -564,6 +568,7 @@ public class TeamBattleTests
 		using (GameSession session = new GameSession())
 		{
 			session.World.BattleSeconds = 10;
+			session.World.BattleBots = 0;
 			Character alice = Teammate(session, "alice");
 			Character bob = Teammate(session, "bob");
 			using (PlayerProcess a = EnterCity(session, "alice"))
