@@ -350,6 +350,33 @@ public class MatchNoticeTests
 	}
 
 	[Fact]
+	public void TheNoticeOpensOnItsMainPageAndEachPopupOpensOnItsButtonAndCloses()
+	{
+		using (GameSession session = new GameSession())
+		{
+			session.World.Match = MatchSchedule.From(DateTime.UtcNow.AddDays(-1));
+			session.World.CreatePlayer("pl", tutorialDone: true);
+			using (PlayerProcess player = OpenNotice(session, "pl"))
+			{
+				string[][] popups = { new[] { "btnbaoming", "baoming", "baomingbg" }, new[] { "btnjiangpin", "jiangpin", "SceneBackground2" },
+					new[] { "btnhelp", "uihelp", "btn_helpclose" } };
+				string ui = player.Run("ui");
+				Assert.DoesNotContain("GetRewardTips", ui);
+				foreach (string[] popup in popups)
+				{
+					Assert.DoesNotContain(" " + popup[1] + "\n", ui);
+					player.Run("click " + popup[0]);
+					Assert.Contains(" " + popup[1] + "\n", player.WaitFor(" " + popup[1] + "\n"));
+					player.Run("click " + popup[2]);
+					ui = player.Run("ui");
+					Assert.DoesNotContain(" " + popup[1] + "\n", ui);
+				}
+				Assert.Equal("", City.Exceptions(player));
+			}
+		}
+	}
+
+	[Fact]
 	public void SigningUpTakesAnElevenDigitNumberDuringTheSignUpDays()
 	{
 		using (GameSession session = new GameSession())
@@ -419,6 +446,8 @@ public class MatchNoticeTests
 				Assert.Equal(4000, c.Coin);
 				Assert.Equal(150, c.Diamond);
 				Assert.Equal(1, c.MatchAward[0]);
+				player.Run("click BlackSprite");
+				Assert.DoesNotContain("GetRewardTips", player.Run("ui"));
 			}
 		}
 	}

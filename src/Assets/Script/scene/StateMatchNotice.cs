@@ -221,7 +221,7 @@ public class StateMatchNotice:SceneState
 		_btnHelp = GenericHelper.FindChildByName(_root_di, "btnhelp");
 		GenericHelper.NGUIOnClickSound(_btnHelp,btnHelp,"sound_001");
 		_panelhelp =GenericHelper.FindChildByName(_root_di, "uihelp",true);
-		_btnHelpClose = GenericHelper.FindChildByName(_panelhelp, "btn_helpclose");
+		_btnHelpClose = GenericHelper.FindChildByName(_panelhelp, "btn_helpclose",true);
 		GenericHelper.NGUIOnClickSound(_btnHelpClose,btnCloseHelp,"sound_001");
 
 		_btnstartgame = GenericHelper.FindChildByName(_root_zhengba, "btnkaishibisai");
@@ -244,7 +244,7 @@ public class StateMatchNotice:SceneState
 		_btnsignupBg = GenericHelper.FindChildByName(_panelsignup, "baomingbg",true);
 		GenericHelper.NGUIOnClickSound(_btnsignupBg,BtnSignUpBg,"sound_001");
 
-		_labelsignup = GenericHelper.FindChildWidgetByName<UILabel>(_panelsignup, "labelbaoming");
+		_labelsignup = GenericHelper.FindChildWidgetByName<UILabel>(_panelsignup, "labelbaoming",true);
 
 		_btnsignupnow = GenericHelper.FindChildByName(_panelsignup, "btn_ok",true);
 		GenericHelper.NGUIOnClickSound(_btnsignupnow,BtnSignUpNowByPhoneNums,"sound_001");
@@ -284,8 +284,8 @@ public class StateMatchNotice:SceneState
 
 		//领取奖励
 		_panelGetRewardsTips = GenericHelper.FindChildByName(mUIRoot, "GetRewardTips",true);
-		_labelRewardCoinNums =  GenericHelper.FindChildWidgetByName<UILabel>(_panelGetRewardsTips, "Amount1");
-		_labelRewardJewelNums =  GenericHelper.FindChildWidgetByName<UILabel>(_panelGetRewardsTips, "Amount2");
+		_labelRewardCoinNums =  GenericHelper.FindChildWidgetByName<UILabel>(_panelGetRewardsTips, "Amount1",true);
+		_labelRewardJewelNums =  GenericHelper.FindChildWidgetByName<UILabel>(_panelGetRewardsTips, "Amount2",true);
 		_btnCloseGetRewardsTips = GenericHelper.FindChildByName(_panelGetRewardsTips, "BlackSprite",true);
 		GenericHelper.NGUIOnClickSound(_btnCloseGetRewardsTips,btnCloseGetMatchRewards,"sound_001");
 
@@ -323,11 +323,11 @@ public class StateMatchNotice:SceneState
 			tmpobj.SetActive(true);
 			tmpobj.name = ls0[i].id.ToString(); 
 			
-			UILabel LabelCoin = GenericHelper.FindChildWidgetByName<UILabel>(tmpobj, "numfushi");
+			UILabel LabelCoin = GenericHelper.FindChildWidgetByName<UILabel>(tmpobj, "numfushi",true);
 			LabelCoin.text = ls0[i].money.ToString();
-			UILabel LabelJewel = GenericHelper.FindChildWidgetByName<UILabel>(tmpobj, "numshuijing");
+			UILabel LabelJewel = GenericHelper.FindChildWidgetByName<UILabel>(tmpobj, "numshuijing",true);
 			LabelJewel.text = ls0[i].jewel.ToString();
-			UILabel LabelRank = GenericHelper.FindChildWidgetByName<UILabel>(tmpobj, "Rank");
+			UILabel LabelRank = GenericHelper.FindChildWidgetByName<UILabel>(tmpobj, "Rank",true);
 			ls0[i].effect = GenericHelper.FindChildByName(tmpobj,"ui_effect_rank",true);
 			ls0[i].o = tmpobj;
 			if(ls0[i].rankrange[0] < ls0[i].rankrange[1])
@@ -354,11 +354,11 @@ public class StateMatchNotice:SceneState
 			tmpobj.SetActive(true);
 			tmpobj.name = ls1[i].id.ToString(); 
 			
-			UILabel LabelCoin = GenericHelper.FindChildWidgetByName<UILabel>(tmpobj, "numfushi");
+			UILabel LabelCoin = GenericHelper.FindChildWidgetByName<UILabel>(tmpobj, "numfushi",true);
 			LabelCoin.text = ls1[i].money.ToString();
-			UILabel LabelJewel = GenericHelper.FindChildWidgetByName<UILabel>(tmpobj, "numshuijing");
+			UILabel LabelJewel = GenericHelper.FindChildWidgetByName<UILabel>(tmpobj, "numshuijing",true);
 			LabelJewel.text = ls1[i].jewel.ToString();
-			UILabel LabelRank = GenericHelper.FindChildWidgetByName<UILabel>(tmpobj, "Rank");
+			UILabel LabelRank = GenericHelper.FindChildWidgetByName<UILabel>(tmpobj, "Rank",true);
 			ls1[i].effect = GenericHelper.FindChildByName(tmpobj,"ui_effect_rank",true);
 			ls1[i].o = tmpobj;
 			if(ls1[i].rankrange[0] < ls1[i].rankrange[1])
@@ -385,11 +385,11 @@ public class StateMatchNotice:SceneState
 			tmpobj.SetActive(true);
 			tmpobj.name = ls2[i].id.ToString(); 
 			
-			UILabel LabelCoin = GenericHelper.FindChildWidgetByName<UILabel>(tmpobj, "numfushi");
+			UILabel LabelCoin = GenericHelper.FindChildWidgetByName<UILabel>(tmpobj, "numfushi",true);
 			LabelCoin.text = ls2[i].money.ToString();
-			UILabel LabelJewel = GenericHelper.FindChildWidgetByName<UILabel>(tmpobj, "numshuijing");
+			UILabel LabelJewel = GenericHelper.FindChildWidgetByName<UILabel>(tmpobj, "numshuijing",true);
 			LabelJewel.text = ls2[i].jewel.ToString();
-			UILabel LabelRank = GenericHelper.FindChildWidgetByName<UILabel>(tmpobj, "Rank");
+			UILabel LabelRank = GenericHelper.FindChildWidgetByName<UILabel>(tmpobj, "Rank",true);
 			ls2[i].effect = GenericHelper.FindChildByName(tmpobj,"ui_effect_rank",true);
 			ls2[i].o = tmpobj;
 			if(ls2[i].rankrange[0] < ls2[i].rankrange[1])
