@@ -87,26 +87,31 @@ namespace UnityEngine
 			return ui;
 		}
 
-		// the first active object with that name, or whose path ends with a/b/c
+		// the first active object with that name, or whose path ends with a/b/c; NAME#N is the Nth of them, in the order ui prints them
 		internal static GameObject FindTarget(string name)
 		{
 			if (string.IsNullOrEmpty(name)) return null;
+			int nth = 1, hash = name.LastIndexOf('#');
+			if (hash > 0 && int.TryParse(name.Substring(hash + 1), NumberStyles.None, CultureInfo.InvariantCulture, out nth) && nth > 0)
+				name = name.Substring(0, hash);
+			else
+				nth = 1;
 			string[] parts = name.Trim('/').Split('/');
 			foreach (GameObject root in OrderedRoots())
 			{
-				GameObject g = Search(root, parts);
+				GameObject g = Search(root, parts, ref nth);
 				if (g != null) return g;
 			}
 			return null;
 		}
 
-		static GameObject Search(GameObject go, string[] parts)
+		static GameObject Search(GameObject go, string[] parts, ref int nth)
 		{
 			if (!go.m_activeSelf || go.m_destroyed) return null;
-			if (go.name == parts[parts.Length - 1] && Transform.PathMatches(go.m_transform, parts, false)) return go;
+			if (go.name == parts[parts.Length - 1] && Transform.PathMatches(go.m_transform, parts, false) && --nth == 0) return go;
 			foreach (Transform c in go.m_transform.m_children.ToArray())
 			{
-				GameObject r = Search(c.m_gameObject, parts);
+				GameObject r = Search(c.m_gameObject, parts, ref nth);
 				if (r != null) return r;
 			}
 			return null;

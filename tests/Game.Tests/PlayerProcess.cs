@@ -50,6 +50,18 @@ public sealed class PlayerProcess : IDisposable
 		return ui;
 	}
 
+	// runs commands until the ui no longer shows the text, or the time is up
+	public string WaitGone(string text, int seconds = 10)
+	{
+		string ui = Run("ui");
+		for (int i = 0; i < seconds * 4 && ui.Contains(text); i++)
+		{
+			Run("wait 0.25");
+			ui = Run("ui");
+		}
+		return ui;
+	}
+
 	// an answer ends with the console's next prompt
 	string ReadAnswer()
 	{

@@ -89,6 +89,32 @@ public class ShopTests
 	}
 
 	[Fact]
+	public void TheThirdCardIsBoughtWithDiamondsAndTooFewDiamondsChangeNothing()
+	{
+		using (GameSession session = new GameSession())
+		{
+			Character c = session.World.CreatePlayer("buyer", tutorialDone: true);
+			c.Diamond = 59;
+			using (PlayerProcess player = ShopSteps.EnterCity(session, "buyer"))
+			{
+				ShopSteps.Do(player, "tap shop", "Star Halo");
+				Assert.Contains(string.Format(StaticString.querybuyitem, 60), ShopSteps.Do(player, "click Template_Item(Clone)/Sprite_confirm#3", "msgbox_yes"));
+				ShopSteps.Do(player, "click msgbox_yes", StaticString.buyfail_nomoney);
+				Assert.Equal(59, c.Diamond);
+				Assert.Empty(c.ShopItems);
+				player.Run("click msgbox_no");
+
+				c.Diamond = 150;
+				ShopSteps.Do(player, "click Sprite_confirm#3", "msgbox_yes");
+				string ui = ShopSteps.Do(player, "click msgbox_yes", StaticString.click2equip);
+				Assert.Equal(90, c.Diamond);
+				Assert.Equal(-1, c.ShopItems[1003]);
+				ShopSteps.AssertHud(ui, c);
+			}
+		}
+	}
+
+	[Fact]
 	public void TabsListTheirItemsAndAPreviewOnThePetRollsBack()
 	{
 		using (GameSession session = new GameSession())

@@ -176,8 +176,7 @@ public class SocialTests
 				a.WaitFor("Name [UILabel \"bob\"]");
 				a.Run("click btn_del");
 				Eventually(a, () => !alice.Bans.ContainsKey(bob.Pid));
-				a.Run("wait 0.5");
-				Assert.DoesNotContain("Name [UILabel \"bob\"]", a.Run("ui"));
+				Assert.DoesNotContain("Name [UILabel \"bob\"]", a.WaitGone("Name [UILabel \"bob\"]"));
 			}
 		}
 	}

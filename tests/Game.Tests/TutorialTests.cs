@@ -309,8 +309,7 @@ public class TutorialTests
 			{
 				Tutorial.Talk(player, "Great job! Here is your reward.");
 				Assert.Contains("RewardSprite", player.Run("ui"));
-				player.Run("wait 2.5");
-				Assert.Contains("You got a pet!", player.Run("ui"));
+				Assert.Contains("You got a pet!", player.WaitFor("You got a pet!", 5));
 			}
 		}
 	}
@@ -347,8 +346,7 @@ public class TutorialTests
 				player.Run("click ButtonReturn");
 				Assert.Contains("You know the basics now.", player.WaitFor("You know the basics now."));
 				player.Run("click BgBoxCollider");
-				player.Run("wait 0.5");
-				Assert.DoesNotContain("ui_tutorial_inCity(Clone)", player.Run("ui"));
+				Assert.DoesNotContain("ui_tutorial_inCity(Clone)", player.WaitGone("ui_tutorial_inCity(Clone)"));
 				Tutorial.WaitForSavedStep(session, player, "newbie", 17);
 				Assert.Equal("", City.Exceptions(player));
 			}
@@ -375,8 +373,7 @@ public class TutorialTests
 				Tutorial.LeaveTheSettle(player);
 				player.WaitFor("Collect your reward and enjoy!", 20);
 				player.Run("click BgBoxCollider");
-				player.Run("wait 0.5");
-				Assert.DoesNotContain("ui_tutorial_inCity(Clone)", player.Run("ui"));
+				Assert.DoesNotContain("ui_tutorial_inCity(Clone)", player.WaitGone("ui_tutorial_inCity(Clone)"));
 				Tutorial.WaitForSavedStep(session, player, "newbie", 22);
 				Assert.Equal("", City.Exceptions(player));
 			}
