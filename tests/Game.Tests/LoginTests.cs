@@ -65,9 +65,13 @@ public class LoginTests
 			using (PlayerProcess player = City.Enter(session, "vet"))
 			{
 				City.Free(player);
-				session.World.NewToken(session.World.FindChannelAccount("quickSdk", "vet"));
-				player.Run("tap pve");
-				Assert.Contains("msgbox_text [UILabel \"" + StaticString.logininanotherplace + "\"]", player.WaitFor("msgbox_text"));
+				using (PlayerProcess second = City.Enter(session, "vet"))
+				{
+					player.Run("tap pve");
+					Assert.Contains("msgbox_text [UILabel \"" + StaticString.logininanotherplace + "\"]", player.WaitFor("msgbox_text"));
+				}
+				// the box left open past the chat socket's ping
+				player.Run("wait 40");
 				player.Run("click msgbox_yes");
 				string ui = player.WaitFor("ui_login");
 				Assert.Contains("btn_enter", ui);

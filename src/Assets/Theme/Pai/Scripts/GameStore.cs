@@ -141,7 +141,7 @@ public class GameStore : MonoBehaviour
             {
                 game.socket.Close();
             }
-            Destroy(game.gameObject);
+            DestroyImmediate(game.gameObject);
             GameSocketIO.share = null;
             GameEntry.mSocketIO = null;
         }
@@ -153,7 +153,7 @@ public class GameStore : MonoBehaviour
             {
                 chat.socket.Close();
             }
-            Destroy(chat.gameObject);
+            DestroyImmediate(chat.gameObject);
             ChatSocketIO.share = null;
             GameEntry.mChatSocketIO = null;
         }
