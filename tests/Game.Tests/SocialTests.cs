@@ -127,7 +127,7 @@ public class SocialTests
 	}
 
 	[Fact]
-	public void FindingAnUnknownIdSaysNotFoundAndABlockedPlayerCannotBeFollowed()
+	public void FindingTakesDigitsOnlyAnUnknownIdSaysNotFoundAndABlockedPlayerCannotBeFollowed()
 	{
 		using (GameSession s = new GameSession())
 		{
@@ -139,9 +139,14 @@ public class SocialTests
 			{
 				a.Run("click btn_friend");
 				a.Run("click find_off");
-				a.Run("type input_name 999999");
+				a.Run("type input_name bob");
+				Assert.Contains("input_name [UILabel \"Enter a player ID\"] [UIInput \"\"]", a.Run("ui"));
+				a.Run("click FindPlayer");
+				a.Run("type input_name bob999999");
+				Assert.Contains("input_name [UILabel \"999999\"] [UIInput \"999999\"]", a.Run("ui"));
 				a.Run("click FindPlayer");
 				Assert.Contains("Player not found.", a.WaitFor("Player not found."));
+				Assert.Equal("", City.Exceptions(a));
 
 				a.Run("type input_name " + bob.Pid);
 				a.Run("click FindPlayer");
