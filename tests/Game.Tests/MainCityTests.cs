@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
 using GameServerStandIn;
 using ProtoLib;
 using Xunit;
@@ -67,6 +69,67 @@ public class MainCityTests
 				Assert.Contains("Label [UILabel \"25\"]", ui);
 				Assert.Contains("Label [UILabel \"4321\"]", ui);
 				Assert.Contains("Label [UILabel \"87\"]", ui);
+				Assert.Equal("", City.Exceptions(player));
+			}
+		}
+	}
+
+	[Fact]
+	public void TheArenaOpensOnItsMainPageItsPopupsOpenAndCloseAndADoneChestPays()
+	{
+		using (GameSession session = new GameSession())
+		{
+			Character c = session.World.CreatePlayer("vet", tutorialDone: true);
+			using (PlayerProcess player = City.Enter(session, "vet"))
+			{
+				City.Free(player);
+				player.Run("tap pve");
+				string ui = player.WaitFor("btn_mathfight");
+				string[][] popups = { new[] { "btn_youxijieshuo", "ui_help", "btn_helpclose" }, new[] { "btn_duanwei", "ui_gradeintro", "btn_gradeintroclose" },
+					new[] { "bg_texture", "Map_show", "Map_show/BlackSprite" }, new[] { "btn_baoxiang", "Chest_tankuang", "Chest_tankuang/BlackSprite" },
+					new[] { "btn_levelinfo", "PanelLevelDes", "ButtonAllInLevelDes" } };
+				Assert.DoesNotContain("GetRewardTips", ui);
+				foreach (string[] popup in popups)
+				{
+					for (int i = 0; i < 2; i++)
+					{
+						Assert.DoesNotContain(" " + popup[1] + "\n", ui);
+						player.Run("click " + popup[0]);
+						ui = player.WaitFor(" " + popup[1] + "\n");
+						Assert.Contains(" " + popup[1] + "\n", ui);
+						if (popup[1] == "Map_show")
+						{
+							string scene = Regex.Match(ui, "bg_name \\[UILabel \"[^\"]*\"\\]").Value;
+							player.Run("click right");
+							Assert.DoesNotContain(scene, player.Run("ui"));
+							player.Run("click left");
+							Assert.Contains(scene, player.Run("ui"));
+						}
+						player.Run("click " + popup[2]);
+						ui = player.Run("ui");
+					}
+					Assert.DoesNotContain(" " + popup[1] + "\n", ui);
+				}
+				Assert.Equal("", City.Exceptions(player));
+			}
+
+			// the chest's battles fought, it pays at once
+			BattleData data = session.World.Battle.Data;
+			ChestRow chest = data.Chests.First(r => r.Grade == data.GradeIdOf(c.Star));
+			c.ChestCount[chest.Id] = chest.Battles;
+			using (PlayerProcess player = City.Enter(session, "vet"))
+			{
+				City.Free(player);
+				player.Run("tap pve");
+				player.WaitFor("btn_baoxiang");
+				int coin = c.Coin, diamond = c.Diamond;
+				player.Run("click btn_baoxiang");
+				string ui = player.WaitFor("GetRewardTips");
+				Assert.True(c.Coin > coin && c.Diamond > diamond);
+				Assert.Contains("Money\n            Label [UILabel \"X" + (c.Coin - coin) + "\"]", ui);
+				Assert.Contains("Jewel\n            Label [UILabel \"X" + (c.Diamond - diamond) + "\"]", ui);
+				Assert.Contains("Label [UILabel \"" + c.Coin + "\"]", ui);
+				Assert.Contains("Label [UILabel \"" + c.Diamond + "\"]", ui);
 				Assert.Equal("", City.Exceptions(player));
 			}
 		}

@@ -122,7 +122,7 @@ public class StatePve : SceneState
         UIEventListener levelinfoListener = UIEventListener.Get(btnLevelinfo);
         levelinfoListener.onClick += OnBtnLevelinfo;
 
-        GameObject btnAllLevelinfo = GenericHelper.FindChildByName(mUIRoot, "ButtonAllInLevelDes");
+        GameObject btnAllLevelinfo = GenericHelper.FindChildByName(mUIRoot, "ButtonAllInLevelDes", true);
         UIEventListener allLevelinfoListener = UIEventListener.Get(btnAllLevelinfo);
         allLevelinfoListener.onClick += OnBtnAllLevelinfo;
         #endregion
@@ -200,14 +200,14 @@ public class StatePve : SceneState
         GameObject btn_duanwei = GenericHelper.FindChildByName(mUIRoot, "btn_duanwei");
         GenericHelper.NGUIOnClickSound(btn_duanwei, OnBtnDuanwei, "sound_001");
 
-        GameObject btn_gradeintroclose = GenericHelper.FindChildByName(mUIRoot, "btn_gradeintroclose");
+        GameObject btn_gradeintroclose = GenericHelper.FindChildByName(mUIRoot, "btn_gradeintroclose", true);
         GenericHelper.NGUIOnClickSound(btn_gradeintroclose, OnBtnDuanweiClose, "sound_001");
         #endregion
         #region help
         GameObject btn_youxijieshuo = GenericHelper.FindChildByName(mUIRoot, "btn_youxijieshuo");
         GenericHelper.NGUIOnClickSound(btn_youxijieshuo, OnBtnHelp, "sound_001");
 
-        GameObject btn_helpclose = GenericHelper.FindChildByName(mUIRoot, "btn_helpclose");
+        GameObject btn_helpclose = GenericHelper.FindChildByName(mUIRoot, "btn_helpclose", true);
         GenericHelper.NGUIOnClickSound(btn_helpclose, OnBtnHelpClose, "sound_001");
         
         #endregion
@@ -254,7 +254,7 @@ public class StatePve : SceneState
     #region  mapshow
     private void OnMapShow(GameObject go)
     {
-        GameObject root = GenericHelper.FindChildByName(mUIRoot, "Map_show");
+        GameObject root = GenericHelper.FindChildByName(mUIRoot, "Map_show", true);
         root.SetActive(true);
 
         GameObject left = GenericHelper.FindChildByName(root, "left");
@@ -281,8 +281,8 @@ public class StatePve : SceneState
         bgreadme.text = SceneConfigList[index].scenedetails;
 
         // 晋级
-        GameObject jiangbei = GenericHelper.FindChildByName(mapshow, "jiangbei");
-        UILabel label_num = GenericHelper.FindChildWidgetByName<UILabel>(jiangbei, "Label_num");
+        GameObject jiangbei = GenericHelper.FindChildByName(mapshow, "jiangbei", true);
+        UILabel label_num = GenericHelper.FindChildWidgetByName<UILabel>(jiangbei, "Label_num", true);
         if (SceneConfigList[index].minstar == 0)
         {
             jiangbei.SetActive(false);
@@ -298,8 +298,8 @@ public class StatePve : SceneState
         }
       
         // 物品
-        GameObject bg_daoju = GenericHelper.FindChildByName(mapshow, "bg_daoju");
-        GameObject sj = GenericHelper.FindChildByName(mapshow, "sj");
+        GameObject bg_daoju = GenericHelper.FindChildByName(mapshow, "bg_daoju", true);
+        GameObject sj = GenericHelper.FindChildByName(mapshow, "sj", true);
         if (index == SceneConfigList.Count - 1)
         {
             bg_daoju.SetActive(false);
@@ -310,9 +310,9 @@ public class StatePve : SceneState
             bg_daoju.SetActive(true);
             sj.SetActive(true);
         }
-        UISprite daoju01 = GenericHelper.FindChildWidgetByName<UISprite>(mapshow, "daoju01");
-        UISprite daoju02 = GenericHelper.FindChildWidgetByName<UISprite>(mapshow, "daoju02");
-        UISprite daoju03 = GenericHelper.FindChildWidgetByName<UISprite>(mapshow, "daoju03");
+        UISprite daoju01 = GenericHelper.FindChildWidgetByName<UISprite>(mapshow, "daoju01", true);
+        UISprite daoju02 = GenericHelper.FindChildWidgetByName<UISprite>(mapshow, "daoju02", true);
+        UISprite daoju03 = GenericHelper.FindChildWidgetByName<UISprite>(mapshow, "daoju03", true);
 
         daoju01.gameObject.SetActive(false);
         daoju02.gameObject.SetActive(false);
@@ -336,7 +336,7 @@ public class StatePve : SceneState
 
         // 事件
         GameObject sj01 = GenericHelper.FindChildByName(mapshow, "sj01");
-        EventReadme = GenericHelper.FindChildByName(sj01, "readme");
+        EventReadme = GenericHelper.FindChildByName(sj01, "readme", true);
         EventReadme.SetActive(false);
         GameObject itemgo = GenericHelper.FindChildByName(sj01, "sj_Item_1");
         GameObject grid = GenericHelper.FindChildByName(sj01, "UIGrid");
@@ -729,7 +729,7 @@ public class StatePve : SceneState
         {
             return;
         }
-        GameObject root = GenericHelper.FindChildByName(mUIRoot, "Chest_tankuang");
+        GameObject root = GenericHelper.FindChildByName(mUIRoot, "Chest_tankuang", true);
         root.SetActive(true);
         UISprite icon = GenericHelper.FindChildWidgetByName<UISprite>(root, "Chest_quality_icon");
         UILabel grade = GenericHelper.FindChildWidgetByName<UILabel>(root, "Grade_name");
@@ -844,7 +844,7 @@ public class StatePve : SceneState
 
     private void ShowRewardTips(int diamond, int money)
     {
-        GameObject root = GenericHelper.FindChildByName(mUIRoot, "GetRewardTips");
+        GameObject root = GenericHelper.FindChildByName(mUIRoot, "GetRewardTips", true);
         root.SetActive(true);
         UIPanel panel = root.GetComponent<UIPanel>();
         UILabel labelcoin = root.transform.Find("Reward/Money/Label").GetComponent<UILabel>();
@@ -935,7 +935,7 @@ public class StatePve : SceneState
     #region 升段
     private void OnBtnDuanwei(GameObject go)
     {
-        GameObject gogradeintro = GenericHelper.FindChildByName(mUIRoot, "ui_gradeintro");
+        GameObject gogradeintro = GenericHelper.FindChildByName(mUIRoot, "ui_gradeintro", true);
         gogradeintro.SetActive(true);
         InitGradeItems();
     }
@@ -949,7 +949,7 @@ public class StatePve : SceneState
     #region 游戏帮助
     private void OnBtnHelp(GameObject go)
     {
-        GameObject gohelp = GenericHelper.FindChildByName(mUIRoot, "ui_help");
+        GameObject gohelp = GenericHelper.FindChildByName(mUIRoot, "ui_help", true);
         gohelp.SetActive(true);
     }
     private void OnBtnHelpClose(GameObject go)
@@ -1069,7 +1069,7 @@ public class StatePve : SceneState
     #region 级别特权
     private void OnBtnLevelinfo(GameObject go)
     {
-        GameObject root = GenericHelper.FindChildByName(mUIRoot, "PanelLevelDes");
+        GameObject root = GenericHelper.FindChildByName(mUIRoot, "PanelLevelDes", true);
         root.SetActive(true);
     }
     private void OnBtnAllLevelinfo(GameObject go)
