@@ -233,8 +233,7 @@ public class TutorialTests
 			Assert.DoesNotContain("BgBoxCollider", ui);
 
 			new Joypad(player).Move(90f, 120f);
-			player.Run("wait 0.1");
-			ui = player.Run("ui");
+			ui = player.WaitGone("ui_tutorialAnimation(Clone)");
 			Assert.DoesNotContain("TutorialNPC", ui);
 			Assert.DoesNotContain("ui_tutorialAnimation(Clone)", ui);
 		}
