@@ -45,6 +45,49 @@ namespace GameServerStandIn
 			return 1 + (Now.ToLocalTime().Date - made).Days;
 		}
 
+		// moves the character's unfinished tasks of that type on by n, up to their param1, then done;
+		// a seven-day goal counts from its day on
+		public void AdvanceMissions(Character c, int type, int n)
+		{
+			if (n <= 0)
+				return;
+			NewMissionDay(c);
+			int day = DaysSinceCreate(c);
+			foreach (MissionRow m in Data.Missions)
+			{
+				if (m.Type != type || m.TypeId == 2 && m.Day > day)
+					continue;
+				MissionState s;
+				if (!c.Missions.TryGetValue(m.Id, out s))
+				{
+					s = new MissionState();
+					c.Missions[m.Id] = s;
+				}
+				if (s.State != 1)
+					continue;
+				int goal = Math.Max(1, m.Param1);
+				s.Schedule += Math.Min(n, goal - s.Schedule);
+				if (s.Schedule >= goal)
+					s.State = 2;
+			}
+		}
+
+		// a settled battle moves the tasks by type: 1 ranked battles, 2 team battles, 10 item battles,
+		// 3 food eaten, 11 battles won (first place, or the first team of a team battle)
+		public void CountBattle(Character c, BattleRoom room, Fighter f, int rank)
+		{
+			if (room.Type == 0 || room.Type == 3)
+				AdvanceMissions(c, 1, 1);
+			else if (room.Type == 1)
+				AdvanceMissions(c, 2, 1);
+			else if (room.Type == 2)
+				AdvanceMissions(c, 10, 1);
+			AdvanceMissions(c, 3, f.FoodEaten);
+			bool won = room.Type == 1 ? room.Teams()[0].ID == f.TeamID : rank == 1;
+			if (won)
+				AdvanceMissions(c, 11, 1);
+		}
+
 		// gives a reward by its id range: gold/diamond packs, items, pets, heads, frames, bag items
 		public void GiveReward(Character c, int id, int count)
 		{
@@ -218,7 +261,7 @@ namespace GameServerStandIn
 			m_World.GiveReward(c, row.Special, row.SpecialCount);
 		}
 
-		// id=<day>: today only, once; the day's reward, and the daily sign-in task is done
+		// id=<day>: today only, once; the day's reward, and a sign-in for the sign-in tasks
 		private JsonNode Signin(WebRequest req, Account a, Character c)
 		{
 			StartSignMonth(c);
@@ -231,16 +274,7 @@ namespace GameServerStandIn
 			c.SignFlag |= 1 << day;
 			GiveDay(c, row);
 
-			m_World.NewMissionDay(c);
-			foreach (MissionRow m in m_World.Data.Missions)
-			{
-				MissionState s;
-				if (m.TypeId != 2 && m.Type == 9 && c.Missions.TryGetValue(m.Id, out s) && s.State == 1)
-				{
-					s.Schedule = Math.Max(1, m.Param1);
-					s.State = 2;
-				}
-			}
+			m_World.AdvanceMissions(c, 9, 1);
 			return Answer.Rt(0);
 		}
 

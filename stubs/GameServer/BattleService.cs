@@ -514,6 +514,7 @@ namespace GameServerStandIn
 					c.TotalGame++;
 					c.TotalEat += f.TotalEat;
 					c.TotalBeEaten += f.DeadCount;
+					m_World.CountBattle(c, room, f, rank);
 					c.BattleUrl = string.Empty;
 					c.InBattle = false;
 				}

@@ -5,6 +5,7 @@ using System.Net.Http;
 using System.Text;
 using System.Text.Json;
 using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 using GameServerStandIn;
 using Xunit;
 
@@ -277,6 +278,66 @@ public class ActivityTests
 			Assert.Equal(0, Rt(answer));
 			Assert.Equal(coin + 50, (int)answer["Coin"]);
 			Assert.Equal(coin + 50, c.Coin);
+		}
+	}
+
+	[Fact]
+	public void ARankedBattleMovesTheQuestsAndFinishesTheFirstDaysGoal()
+	{
+		using (GameSession session = new GameSession())
+		{
+			Character c = session.World.CreatePlayer("ranked", tutorialDone: true);
+			using (PlayerProcess player = EnterCity(session, "ranked"))
+			{
+				// a ranked battle from the arena: a food under the player's cell once it is born, then the settle
+				player.Run("tap pve");
+				player.WaitFor("btn_mathfight", 30);
+				player.Run("click btn_mathfight");
+				player.WaitFor("Template_MyItem", 30);
+				BattleRoom room;
+				lock (session.World.BattleRooms)
+					room = session.World.BattleRooms.Values.First();
+				for (int i = 0; i < 20 && room.Find(c.Pid).Cells.Count == 0; i++)
+					player.Run("wait 0.25");
+				lock (room.Lock)
+				{
+					FighterCell cell = room.Find(c.Pid).Cells[0];
+					room.DropFood(10, cell.X, cell.Y);
+				}
+				for (int i = 0; i < 20 && room.Find(c.Pid).FoodEaten == 0; i++)
+					player.Run("wait 0.25");
+				lock (room.Lock)
+					session.World.Battle.Settle(room);
+				player.WaitFor("FinalRank", 30);
+				player.Run("press 640 360");
+				player.Run("release");
+				player.Run("wait 0.3");
+				player.Run("click bg_texture");
+				player.WaitFor("ui_scene_rank", 30);
+				player.Run("click btn_close");
+				player.WaitFor("ui_scene_home", 30);
+
+				player.Run("click Quest");
+				string ui = player.WaitFor("Info [UILabel \"1/3\"]", 30);
+				Assert.Contains("Info [UILabel \"1/3\"]", ui);
+				Match food = Regex.Match(ui, "Info \\[UILabel \"(\\d+)/50\"\\]");
+				Assert.True(food.Success && int.Parse(food.Groups[1].Value) > 0, ui);
+				Assert.Equal(1, Rt(Town(session, c, "/game/town/missionreward", "id=101")));
+				player.Run("click CloseButton/sprite");
+				player.WaitFor("ScalePanel", 30);
+
+				int coin = c.Coin;
+				player.Run("click btn_huodong2");
+				player.WaitFor("Huodong_Item_1", 30);
+				player.Run("click Huodong_Item_1");
+				Assert.Contains("shuzi [UILabel \"Completed\"]", player.WaitFor("task_title", 30));
+				player.Run("click 7day/btnget");
+				player.WaitFor("GetRewardTips", 30);
+				Assert.Equal(coin + 200, c.Coin);
+				Assert.Equal(1, c.Items[50001]);
+				player.Run("click BlackSprite");
+				Assert.Contains("btn_1 [UISprite gouxuan]", player.WaitFor("gouxuan", 30));
+			}
 		}
 	}
 
