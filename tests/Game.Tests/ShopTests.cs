@@ -393,7 +393,7 @@ public class GiftTests
 			{
 				ShopSteps.Do(player, "click btn_duihuan", "DrawReward");
 				Assert.Contains(StaticString.exchangegifterror3, ShopSteps.Do(player, "click DrawReward", "tips_text"));
-				player.Run("wait 2.2");
+				player.WaitGone("tips_text");
 				player.Run("click txt");
 				player.Run("type txt NOSUCHCODE");
 				Assert.Contains(StaticString.exchangegifterror3, ShopSteps.Do(player, "click DrawReward", "tips_text"));
@@ -470,7 +470,7 @@ public class GiftTests
 				ShopSteps.Do(player, "click btn_huodong", "ui_newspringfestivalreward");
 				Assert.Contains(StaticString.getgiftrewardsuccess, ShopSteps.Do(player, "click DrawReward", "tips_text"));
 				Assert.Contains(session.World.SpringGiftPet, c.Pets.Keys);
-				player.Run("wait 3.2");
+				player.WaitGone("tips_text");
 				Assert.Contains(StaticString.getgiftrewarderror2, ShopSteps.Do(player, "click DrawReward", "tips_text"));
 
 				string ui = ShopSteps.Do(player, "click ButtonAll", "ui_scene_home");
