@@ -184,6 +184,8 @@ namespace GameServerStandIn
 		public int StartStar = 0;
 
 		public MatchSchedule Match;
+		// sign-in users (the SDK's uid) whose accounts log in as referees
+		public readonly HashSet<string> Referees = new HashSet<string>();
 		public int LionDolls = 100;    // Leon dolls left to give away
 
 		public readonly List<Order> Orders = new List<Order>();
@@ -267,6 +269,7 @@ namespace GameServerStandIn
 						Password = string.Empty,
 						Channel = channel,
 						ChannelUid = channelUid,
+						Type = Referees.Contains(channelUid) ? CharacterBaseInfoType.Referee : CharacterBaseInfoType.Player1,
 					};
 					Accounts.Add(a.Uid, a);
 				}

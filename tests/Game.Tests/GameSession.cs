@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using GameServerStandIn;
 
 // The server stand-in in-process on free ports, and players pointed at it through their settings.
@@ -8,9 +9,10 @@ public sealed class GameSession : IDisposable
 	public readonly GameServer Server;
 	readonly string m_dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 
-	public GameSession()
+	// the server as its console program makes it from these arguments after its ports
+	public GameSession(params string[] args)
 	{
-		Server = new GameServer(0, 0, 0, 0);
+		Server = GameServerStandIn.Program.Create(new[] { "0", "0", "0", "0" }.Concat(args).ToArray());
 		Server.Start();
 	}
 

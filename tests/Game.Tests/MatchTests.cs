@@ -312,6 +312,19 @@ public class MatchTests
 		}
 		return ui;
 	}
+
+	[Fact]
+	public void TheServersArgumentsPutTodayInTheFinalAndLetTheirRefereeCreateARoom()
+	{
+		using (GameSession session = new GameSession("--match", "-5", "--referees", "judge"))
+		using (PlayerProcess referee = EnterCity(session, "judge"))
+		{
+			Assert.Contains("btn_CreateRoom", referee.WaitFor("btn_CreateRoom"));
+			CreateRoom(referee, "Final1");
+			Assert.Equal(CharacterBaseInfoType.Referee, session.World.FindAccount("judge").Type);
+			Assert.Equal(session.World.FindCharacter("judge").Pid, Room(session, "Final1").CreateID);
+		}
+	}
 }
 
 // The match notice: its pages, signing up with a phone number, the rewards of a finished round.
