@@ -1,14 +1,25 @@
 // Stand-in for the game's servers: the login server (version gate, login, register, payment orders).
+// On the same port, the stand-in for the Obbelor partner platform: its users with their VIP tiers (obbelor_users.txt
+// beside this file) and the login log the game sends it after login.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Net;
 using System.Text.Json.Nodes;
 using System.Threading.Tasks;
 
 namespace GameServerStandIn
 {
+	public partial class World
+	{
+		// the Obbelor partner's users: userid -> VIP tier (1 普卡, 2 银卡, 3 金卡)
+		public readonly Dictionary<string, int> ObbelorUsers = new Dictionary<string, int>();
+	}
+
 	public class LoginService
 	{
+		private static readonly string[] s_Tiers = { "普卡", "银卡", "金卡" };
+
 		private readonly GameServer m_Server;
 		private readonly World m_World;
 
@@ -16,6 +27,7 @@ namespace GameServerStandIn
 		{
 			m_Server = server;
 			m_World = server.World;
+			LoadObbelorUsers(FindObbelorUsers());
 		}
 
 		public Task Handle(HttpListenerContext ctx)
@@ -27,6 +39,7 @@ namespace GameServerStandIn
 				case "/login/login": return Login(req);
 				case "/login/register": return Register(req);
 				case "/game/recharge/makeorder": return MakeOrder(req);
+				case "/tool/loginlog": return LoginLog(req);
 			}
 			Answer.NotFound(ctx);
 			return Task.CompletedTask;
@@ -131,6 +144,61 @@ namespace GameServerStandIn
 			j["extrasParams"] = o.Extras;
 			j["rt"] = 1;
 			return Answer.Json(req.Context, j);
+		}
+
+		// ---------- the Obbelor partner platform ----------
+
+		// the login log: userid (the partner's user) plays playerid; a user the partner lists gives that character his tier.
+		// rt 0 linked, 1 not a user of the partner, 2 no such character
+		private Task LoginLog(WebRequest req)
+		{
+			JsonObject j;
+			lock (m_World.Lock)
+			{
+				int tier;
+				Character c = m_World.FindCharacter(req.GetInt("playerid"));
+				if (!m_World.ObbelorUsers.TryGetValue(req.Get("userid"), out tier))
+					j = Answer.Rt(1, "not a user of the partner");
+				else if (c == null)
+					j = Answer.Rt(2, "no such character");
+				else
+				{
+					c.ObbelorType = tier;
+					j = Answer.Rt(0);
+				}
+			}
+			return Answer.Json(req.Context, j);
+		}
+
+		// stubs/GameServer/obbelor_users.txt of the sources this program was built from (null without one)
+		private static string FindObbelorUsers()
+		{
+			for (DirectoryInfo d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
+			{
+				string file = Path.Combine(d.FullName, "stubs", "GameServer", "obbelor_users.txt");
+				if (File.Exists(file))
+					return file;
+			}
+			return null;
+		}
+
+		// one "userid=tier" a line; '#' starts a comment
+		private void LoadObbelorUsers(string file)
+		{
+			if (file == null)
+				return;
+			foreach (string raw in File.ReadAllLines(file))
+			{
+				string line = raw.Trim();
+				int eq = line.IndexOf('=');
+				if (line.StartsWith("#") || eq <= 0)
+					continue;
+				int tier = Array.IndexOf(s_Tiers, line.Substring(eq + 1).Trim()) + 1;
+				if (tier > 0)
+					m_World.ObbelorUsers[line.Substring(0, eq).Trim()] = tier;
+				else
+					Console.Error.WriteLine("GameServer: " + file + ": no such VIP tier in " + line);
+			}
 		}
 	}
 }

@@ -30,6 +30,7 @@ namespace GameServerStandIn
 			Console.WriteLine("config " + server.World.Data.Folder + " (version " + server.World.Version + ")");
 			Console.WriteLine("match  sign-up " + Day(m.EnrollBegin) + ", knock-out " + Day(m.YXSBegin) + ", final " + Day(m.ZBSBegin) + ", over " + Day(m.TotalMatchEnd) + " (UTC)");
 			Console.WriteLine("referees " + (server.World.Referees.Count > 0 ? string.Join(", ", server.World.Referees) : "none"));
+			Console.WriteLine("obbelor users " + string.Join(", ", server.World.ObbelorUsers.Keys) + " (stubs/GameServer/obbelor_users.txt)");
 			Console.WriteLine("gift codes " + string.Join(", ", server.World.CdKeys.Keys));
 			Console.WriteLine("Ctrl+C stops.");
 

@@ -25,7 +25,8 @@ public sealed class GameSession : IDisposable
 			+ ",127.0.0.1:8080=127.0.0.1:" + Server.LoginPort
 			+ ",203.0.113.10:8888=127.0.0.1:" + Server.TownPort
 			+ ",192.168.0.27:8083=127.0.0.1:" + Server.TownPort
-			+ ",192.168.0.27:12004=127.0.0.1:" + Server.ChatPort;
+			+ ",192.168.0.27:12004=127.0.0.1:" + Server.ChatPort
+			+ ",https://loginlog.example=http://127.0.0.1:" + Server.LoginPort;
 		return new PlayerProcess(Path.Combine(m_dir, sdkUser), "hosts=" + hosts + "\nsdk_user=" + sdkUser + "\n" + settings);
 	}
 

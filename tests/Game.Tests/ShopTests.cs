@@ -467,4 +467,23 @@ public class GiftTests
 			Assert.False(c.SpringGiftTaken);
 		}
 	}
+
+	[Fact]
+	public void ThePartnersTierComesWithTheLoginLogAndItsRewardIsClaimed()
+	{
+		using (GameSession session = new GameSession())
+		{
+			Character c = session.World.CreatePlayer("vip", tutorialDone: true);
+			using (PlayerProcess player = ShopSteps.EnterCity(session, "vip", "ldsdk_msg=type=obbelor&userid=gold1&level=金卡\n"))
+			{
+				for (int i = 0; i < 20 && c.ObbelorType == 0; i++)
+					player.Run("wait 0.25");
+				Assert.Equal(3, c.ObbelorType);
+				ShopSteps.Do(player, "tap Map_Zhucheng_baoxiang", "vip_tequan");
+				ShopSteps.AssertHud(ShopSteps.Do(player, "click DrawReward", "ui_scene_petReward"), c);
+				Assert.Equal(1, c.ServerFlag & 7);
+				Assert.Equal(2000, c.Coin);
+			}
+		}
+	}
 }
