@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using GameServerStandIn;
 
 // The server stand-in in-process on free ports, and players pointed at it through their settings.
@@ -8,9 +9,10 @@ public sealed class GameSession : IDisposable
 	public readonly GameServer Server;
 	readonly string m_dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 
-	public GameSession()
+	// the server as its console program makes it from these arguments after its ports
+	public GameSession(params string[] args)
 	{
-		Server = new GameServer(0, 0, 0, 0);
+		Server = GameServerStandIn.Program.Create(new[] { "0", "0", "0", "0" }.Concat(args).ToArray());
 		Server.Start();
 	}
 
@@ -23,7 +25,8 @@ public sealed class GameSession : IDisposable
 			+ ",127.0.0.1:8080=127.0.0.1:" + Server.LoginPort
 			+ ",203.0.113.10:8888=127.0.0.1:" + Server.TownPort
 			+ ",192.168.0.27:8083=127.0.0.1:" + Server.TownPort
-			+ ",192.168.0.27:12004=127.0.0.1:" + Server.ChatPort;
+			+ ",192.168.0.27:12004=127.0.0.1:" + Server.ChatPort
+			+ ",https://loginlog.example=http://127.0.0.1:" + Server.LoginPort;
 		return new PlayerProcess(Path.Combine(m_dir, sdkUser), "hosts=" + hosts + "\nsdk_user=" + sdkUser + "\n" + settings);
 	}
 
