@@ -33,14 +33,16 @@ public static class City
 			player.Run("wait 0.25");
 	}
 
-	// the log's exceptions, leaving out a screen of another issue whose view is not in the project yet
+	// the log's exceptions with their stacks, leaving out a screen of another issue whose view is not in the project yet
 	public static string Exceptions(PlayerProcess player)
 	{
 		List<string> found = new List<string>();
-		bool missingView = false;
+		bool missingView = false, stack = false;
 		foreach (string line in player.Log.Split('\n'))
 		{
-			if (line.StartsWith("[Exception]") && !missingView)
+			if (stack && line.StartsWith("   at "))
+				found[found.Count - 1] += "\n" + line;
+			else if (stack = line.StartsWith("[Exception]") && !missingView)
 				found.Add(line);
 			if (line.StartsWith("["))
 				missingView = line.StartsWith("[Warning] can not load res : ui_");
