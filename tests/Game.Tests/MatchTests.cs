@@ -34,7 +34,7 @@ public class MatchTests
 	static void CreateRoom(PlayerProcess referee, string name, bool password = false)
 	{
 		referee.Run("click btn_CreateRoom");
-		referee.Run("wait 0.5");
+		referee.WaitFor("labelroomName");
 		referee.Run("type labelroomName " + name);
 		if (password)
 			referee.Run("click btnpwd");
@@ -126,7 +126,7 @@ public class MatchTests
 			using (PlayerProcess player = EnterCity(session, "pl"))
 			{
 				referee.Run("click btn_CreateRoom");
-				referee.Run("wait 0.5");
+				referee.WaitFor("labelroomName");
 				referee.Run("type labelroomName Closed");
 				referee.Run("click btnpwd");
 				referee.Run("click btnwatch");
@@ -447,7 +447,7 @@ public class MatchNoticeTests
 			using (PlayerProcess player = OpenNotice(session, "pl"))
 			{
 				player.Run("click btnjiangpin");
-				player.Run("wait 0.5");
+				player.WaitFor("btn_linqu");
 				player.Run("click btn_linqu");
 				Assert.Contains("海选赛结束后领取！", player.WaitFor("海选赛结束后领取！"));
 
