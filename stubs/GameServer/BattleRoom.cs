@@ -526,12 +526,14 @@ namespace GameServerStandIn
 		}
 
 		// back to life after death: with diamonds before the free count-down is over
+		// (the client's count-down: deaths up to six, times two, plus three seconds; the price is twice that)
 		public void Respawn(Fighter f)
 		{
 			if (!f.Dead)
 				return;
-			if (f.Character != null && Now - f.DeadAt < f.DeadCount * 2 + 3 - 0.5)
-				m_Service.PayRelive(f.Character, (Math.Min(f.DeadCount, 6) * 2 + 3) * 2);
+			int countDown = Math.Min(f.DeadCount, 6) * 2 + 3;
+			if (f.Character != null && Now - f.DeadAt < countDown - 0.5)
+				m_Service.PayRelive(f.Character, countDown * 2);
 			Spawn(f);
 			Notice(f.ID, 8);
 		}
@@ -725,7 +727,6 @@ namespace GameServerStandIn
 				List<FighterCell> stopped = null;
 				foreach (FighterCell c in f.Cells)
 				{
-					float r = RadiusOf(c.Mass);
 					if (c.PushEnd > 0 && now >= c.PushEnd)
 					{
 						c.PushEnd = 0;
@@ -751,8 +752,6 @@ namespace GameServerStandIn
 						c.X += (float)Math.Sin(c.Direction) * step;
 						c.Y += (float)Math.Cos(c.Direction) * step;
 					}
-					c.X = Clamp(c.X, r, Width - r);
-					c.Y = Clamp(c.Y, r, Height - r);
 				}
 				if (stopped != null)
 					m_SplitStops[f] = stopped;
@@ -778,6 +777,14 @@ namespace GameServerStandIn
 						b.X += (float)Math.Sin(ang) * push;
 						b.Y += (float)Math.Cos(ang) * push;
 					}
+				}
+
+				// and every cell stays on the map
+				foreach (FighterCell c in f.Cells)
+				{
+					float r = RadiusOf(c.Mass);
+					c.X = Clamp(c.X, r, Width - r);
+					c.Y = Clamp(c.Y, r, Height - r);
 				}
 			}
 		}
@@ -1260,7 +1267,7 @@ namespace GameServerStandIn
 				x = first != null ? first.X : 0,
 				y = first != null ? first.Y : 0,
 				MaxSpeed = first != null ? MaxSpeedOf(first.Mass) : BaseSpeed,
-				DeadCount = f.DeadCount,
+				DeadCount = Math.Min(f.DeadCount, 6),     // the client counts its deaths up to six
 				SplitMass = SplitMass,
 				BulletMass = BulletMass,
 				SlotCount = f.SlotCount,
@@ -1339,8 +1346,11 @@ namespace GameServerStandIn
 			return (float)Math.Sqrt(dx * dx + dy * dy);
 		}
 
+		// v within lo..hi; a range turned over (a cell wider than the map between its walls) gives its middle
 		public static float Clamp(float v, float lo, float hi)
 		{
+			if (lo > hi)
+				return (lo + hi) / 2;
 			return v < lo ? lo : v > hi ? hi : v;
 		}
 	}

@@ -16,6 +16,7 @@ namespace GameServerStandIn
 	public partial class Character
 	{
 		public int TopStar;            // the most stars he ever had
+		public int MatchTotal;         // the points of his knock-out battles added up
 	}
 
 	public partial class World
@@ -482,6 +483,8 @@ namespace GameServerStandIn
 					Coins = mine.Coin,
 					Tickets = mine.Ticket,
 					NewRecord = room.Type == 0 && score > c.TopSinglePoint ? 1 : 0,
+					Score = room.Type >= 3 ? score : 0,
+					TotalScore = room.Type == 3 ? c.MatchTotal + score : room.Type == 4 ? score : 0,
 				};
 				s.settleplayer.AddRange(top);
 				foreach (KeyValuePair<int, int> kv in f.Loot)
@@ -505,6 +508,8 @@ namespace GameServerStandIn
 						c.TopStar = Math.Max(c.TopStar, c.Star);
 						c.TopSinglePoint = Math.Max(c.TopSinglePoint, score);
 					}
+					if (room.Type == 3)
+						c.MatchTotal += score;
 					foreach (KeyValuePair<int, int> kv in f.Loot)
 					{
 						int n;
@@ -530,7 +535,7 @@ namespace GameServerStandIn
 			return BattleRoom.ScoreOf(BattleRoom.BoardMass(f.TotalMass));
 		}
 
-		// coins for the first ten, tickets for the first three of an item battle
+		// coins for the first ten (none in knock-out and match battles, which give points), tickets for the first three of an item battle
 		private static SettleInfo SettleOf(BattleRoom room, Fighter f, int rank)
 		{
 			int boardMass = BattleRoom.BoardMass(f.TotalMass);
@@ -541,7 +546,7 @@ namespace GameServerStandIn
 				Area = f.Area,
 				TotalMass = boardMass,
 				TotalEat = f.TotalEat,
-				Coin = rank <= 10 ? (11 - rank) * 10 : 0,
+				Coin = rank <= 10 && room.Type < 3 ? (11 - rank) * 10 : 0,
 				Ticket = room.Type == 2 && rank <= 3 ? 4 - rank : 0,
 				Pet = f.Class,
 				Skin = f.Skin,

@@ -25,6 +25,13 @@ namespace GameServerStandIn
 			if (Watchers.Count == 0)
 				return;
 			u.EatCount = 0;
+			// a spectator controls no player: a trap's trigger (its sound is the controlled player's) is not his,
+			// only the mushroom's and the water explosion's
+			u.Triggers.RemoveAll(t =>
+			{
+				MapVirus v;
+				return !Viruses.TryGetValue(t.TriggerID, out v) || (v.Class != 3003 && v.Class != 3004);
+			});
 			byte[] update = u.Serialize();
 			foreach (BattleClient w in Watchers)
 			{

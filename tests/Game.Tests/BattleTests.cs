@@ -127,7 +127,7 @@ public class BattleTests
 			{
 				ToCity(player);
 				player.Run("tap pvp");
-				player.WaitFor("ui_prop_template(Clone)");
+				Assert.Contains("Title [UILabel \"白银-道具场\"]", player.WaitFor("ui_prop_template(Clone)"));
 				// the first card is the mushroom: buy it as a start item
 				player.Run("click ui_prop_template(Clone)");
 				player.Run("click Unlock");
@@ -189,6 +189,95 @@ public class BattleTests
 				string ui = player.WaitFor("ui_scene_home", 20);
 				Assert.Contains("ui_scene_home", ui);
 				Assert.DoesNotContain("ui_battle", ui);
+			}
+		}
+	}
+
+	[Fact]
+	public void EatenAgainAfterAReliveByACellWiderThanTheMapTheDeathPanelStillComes()
+	{
+		using (GameSession session = new GameSession())
+		{
+			session.World.BattleBots = 1;
+			session.World.BattleSeconds = 25;
+			string user = NewUser(session);
+			Character c = session.World.FindCharacter(user);
+			int diamond = c.Diamond;
+			using (PlayerProcess player = session.StartPlayer(user))
+			{
+				StartSoloBattle(player);
+				BattleRoom room = Room(session);
+				// a bot grown wider than the map (no traps to split it)
+				lock (room.Lock)
+				{
+					room.Viruses.Clear();
+					room.Fighters.First(f => f.IsBot).Cells[0].Mass = 20000;
+				}
+				for (int death = 0; death < 2; death++)
+				{
+					// in the middle of the map, where the big cell is; eaten a second later
+					lock (room.Lock)
+					{
+						Me(session).Cells[0].X = room.Width / 2;
+						Me(session).Cells[0].Y = room.Height / 2;
+						Me(session).SafeUntil = room.Now + 1;
+					}
+					Assert.Contains("ui_gameover", player.WaitFor("ui_gameover", 4));
+					string ui = player.Run("ui");
+					for (int i = 0; i < 40 && ui.Contains("ui_gameover"); i++)
+					{
+						player.Run("wait 0.25");
+						ui = player.Run("ui");
+					}
+					lock (room.Lock)
+						Assert.False(Me(session).Dead, "the free relive brought the player back");
+				}
+				lock (room.Lock)
+					Me(session).SafeUntil = room.Now + 60;
+				Assert.Contains("FinalRank", player.WaitFor("FinalRank", 20));
+				player.Run("wait 1");
+				Assert.Equal(diamond, c.Diamond);
+				Assert.Equal(string.Empty, City.Exceptions(player));
+			}
+		}
+	}
+
+	[Fact]
+	public void AReliveTappedCostsWhatThePanelShowsAndTheEighthCountDownWaitedOutIsFree()
+	{
+		using (GameSession session = new GameSession())
+		{
+			session.World.BattleBots = 1;
+			string user = NewUser(session);
+			Character c = session.World.FindCharacter(user);
+			c.Diamond = 200;
+			using (PlayerProcess player = session.StartPlayer(user))
+			{
+				StartSoloBattle(player);
+				BattleRoom room = Room(session);
+				// seven deaths, each relive tapped during the count-down for the diamonds the panel shows
+				for (int death = 1; death <= 7; death++)
+				{
+					EatMe(room, session);
+					Match price = Regex.Match(player.WaitFor("ui_gameover", 5), "DeathDiamond \\[UILabel \"(\\d+)\"\\]");
+					Assert.True(price.Success);
+					Assert.Equal((Math.Min(death, 6) * 2 + 3) * 2, int.Parse(price.Groups[1].Value));
+					int before = c.Diamond;
+					player.Run("wait 0.3");
+					player.Run("click btn_relive");
+					WaitAlive(room, session, player, 5);
+					Assert.Equal(before - int.Parse(price.Groups[1].Value), c.Diamond);
+				}
+				Assert.Equal(50, c.Diamond);
+
+				// the eighth: the count-down waited out
+				EatMe(room, session);
+				player.WaitFor("ui_gameover", 5);
+				WaitAlive(room, session, player, 20);
+				lock (room.Lock)
+					Assert.Equal(8, Me(session).DeadCount);
+				Assert.Equal(50, c.Diamond);
+				Assert.Equal(string.Empty, City.Exceptions(player));
 			}
 		}
 	}
@@ -497,6 +586,34 @@ public class BattleTests
 	{
 		lock (Room(session).Lock)
 			return Me(session).Cells[0];
+	}
+
+	// the bot, bigger, on the player's cell: it eats him in the next tick
+	static void EatMe(BattleRoom room, GameSession session)
+	{
+		lock (room.Lock)
+		{
+			Fighter me = Me(session);
+			Fighter bot = room.Fighters.First(f => f.IsBot);
+			bot.Cells[0].Mass = 60;
+			bot.Cells[0].X = me.Cells[0].X;
+			bot.Cells[0].Y = me.Cells[0].Y;
+			bot.NextThink = room.Now + 100;
+			bot.Rate = 0;
+			me.SafeUntil = 0;
+		}
+	}
+
+	static void WaitAlive(BattleRoom room, GameSession session, PlayerProcess player, int seconds)
+	{
+		bool dead = true;
+		for (int i = 0; i < seconds * 4 && dead; i++)
+		{
+			player.Run("wait 0.25");
+			lock (room.Lock)
+				dead = Me(session).Dead;
+		}
+		Assert.False(dead, "back to life");
 	}
 
 	static BattleRoom NewRoom(GameServer server, int type)

@@ -231,6 +231,56 @@ public class MatchTests
 	}
 
 	[Fact]
+	public void TheRefereeWatchesATrapSplitAndSwitchesTheWatchedPlayerWithoutErrors()
+	{
+		using (GameSession session = FinalWeek())
+		{
+			session.World.BattleSeconds = 12;
+			session.World.BattleBots = 1;
+			Referee(session, "ref");
+			Character pl = session.World.CreatePlayer("pl", tutorialDone: true);
+			using (PlayerProcess referee = EnterCity(session, "ref"))
+			using (PlayerProcess player = EnterCity(session, "pl"))
+			{
+				CreateRoom(referee, "Final1");
+				MatchRoom room = Room(session, "Final1");
+				OpenLobby(player);
+				player.Run("click " + room.RoomID);
+				player.WaitFor("btnwanjia");
+				for (int i = 0; i < 10 && !room.Ready.Contains(pl.Pid); i++)
+				{
+					player.Run("click btnwanjia/zhunbei");
+					player.Run("wait 0.5");
+				}
+				referee.WaitFor("spready");
+				referee.Run("click btncaipan/zhunbei");
+				Watching(referee);
+
+				// the bot, grown big, on a trap: it splits there; the biggest heads the spectator's list
+				BattleRoom battle;
+				lock (session.World.BattleRooms)
+					battle = session.World.BattleRooms[room.BattleRoomID];
+				lock (battle.Lock)
+				{
+					FighterCell cell = battle.Fighters.First(f => f.IsBot).Cells[0];
+					MapVirus trap = battle.Viruses.Values.First(v => v.Class < 3003);
+					cell.Mass = 80;
+					cell.X = trap.X;
+					cell.Y = trap.Y;
+				}
+				referee.Run("click Btn_guanzhan");
+				referee.WaitFor("Template_Item(Clone)");
+				referee.Run("click Panel_gz/UIGrid/Template_Item(Clone)");
+				Assert.Contains("Rank [UILabel \"1\"]", referee.WaitFor("Rank [UILabel \"1\"]"));
+
+				Assert.Contains("ui_scene_home", referee.WaitFor("ui_scene_home", 25));
+				Assert.DoesNotContain("binary handler failed", referee.Log);
+				Assert.Equal("", City.Exceptions(referee));
+			}
+		}
+	}
+
+	[Fact]
 	public void RoomChatReachesEveryoneInTheRoom()
 	{
 		using (GameSession session = FinalWeek())
@@ -390,6 +440,43 @@ public class MatchNoticeTests
 				player.Run("click btn_ok");
 				Assert.Contains("[http]请求报名错误3", player.WaitFor("请求报名错误"));
 				Assert.False(c.MatchEnrolled);
+			}
+		}
+	}
+
+	[Fact]
+	public void AKnockOutBattleSettlesItsPointsWithTheRunningTotalAndNoCoins()
+	{
+		using (GameSession session = new GameSession())
+		{
+			// in the knock-out rounds, with points from an earlier knock-out battle
+			session.World.Match = MatchSchedule.From(DateTime.UtcNow.AddDays(-3));
+			session.World.BattleSeconds = 8;
+			session.World.BattleBots = 0;
+			Character c = session.World.CreatePlayer("pl", tutorialDone: true);
+			c.MatchEnrolled = true;
+			c.MatchTotal = 500;
+			c.Coin = 4321;
+			using (PlayerProcess player = OpenNotice(session, "pl"))
+			{
+				player.WaitFor("btnkaishibisai");
+				player.Run("click btnkaishibisai");
+				string ui = player.WaitFor("FinalRank", 30);
+				int got = c.MatchTotal - 500;
+				Assert.True(got > 0);
+				Assert.Contains("label_jifenNumber_get [UILabel \"" + got + "\"]", ui);
+				Assert.Contains("label_jifenNumber_cur [UILabel \"" + c.MatchTotal + "\"]", ui);
+				Assert.Equal(4321, c.Coin);
+
+				// back in the city the HUD's coins are the server's
+				player.Run("press 640 360");
+				player.Run("release");
+				player.Run("wait 0.3");
+				player.Run("click bg_texture");
+				player.WaitFor("btn_close");
+				player.Run("click btn_close");
+				ui = player.WaitFor("ui_scene_home", 15);
+				Assert.Contains("Label [UILabel \"4321\"]", ui);
 			}
 		}
 	}
