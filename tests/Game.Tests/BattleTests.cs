@@ -235,7 +235,6 @@ public class BattleTests
 				lock (room.Lock)
 					Me(session).SafeUntil = room.Now + 60;
 				Assert.Contains("FinalRank", player.WaitFor("FinalRank", 20));
-				player.Run("wait 1");
 				Assert.Equal(diamond, c.Diamond);
 				Assert.Equal(string.Empty, City.Exceptions(player));
 			}
@@ -263,6 +262,7 @@ public class BattleTests
 					Assert.True(price.Success);
 					Assert.Equal((Math.Min(death, 6) * 2 + 3) * 2, int.Parse(price.Groups[1].Value));
 					int before = c.Diamond;
+					// the panel fills in the eater's name a tenth of a second after it shows
 					player.Run("wait 0.3");
 					player.Run("click btn_relive");
 					WaitAlive(room, session, player, 5);
