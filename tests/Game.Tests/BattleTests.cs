@@ -126,6 +126,7 @@ public class BattleTests
 			using (PlayerProcess player = session.StartPlayer(user))
 			{
 				ToCity(player);
+				Assert.Contains("grade [UILabel \"段位   白银 II   60/150\"]", player.Run("ui"));
 				player.Run("tap pvp");
 				Assert.Contains("Title [UILabel \"白银-道具场\"]", player.WaitFor("ui_prop_template(Clone)"));
 				// the first card is the mushroom: buy it as a start item

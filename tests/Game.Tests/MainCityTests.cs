@@ -67,7 +67,7 @@ public class MainCityTests
 			{
 				string ui = player.Run("ui");
 				Assert.Contains("name [UILabel \"Captain\"]", ui);
-				Assert.Contains("grade [UILabel \"段位   Bronze III   25/60\"]", ui);
+				Assert.Contains("grade [UILabel \"段位   青铜 III   25/60\"]", ui);
 				Assert.Contains("Label [UILabel \"25\"]", ui);
 				Assert.Contains("Label [UILabel \"4321\"]", ui);
 				Assert.Contains("Label [UILabel \"87\"]", ui);
