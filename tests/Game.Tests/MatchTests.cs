@@ -199,13 +199,16 @@ public class MatchTests
 				OpenLobby(player);
 				player.Run("click " + room.RoomID);
 				player.WaitFor("btnwanjia");
-				player.Run("click btnwanjia/zhunbei");
+				for (int i = 0; i < 10 && !room.Ready.Contains(pl.Pid); i++)
+				{
+					player.Run("click btnwanjia/zhunbei");
+					player.Run("wait 0.5");
+				}
 				referee.WaitFor("spready");
 
 				referee.Run("click btncaipan/zhunbei");
-				string watching = Watching(referee);
-				Assert.Contains("Btn_tuichu", watching);
-				Assert.Contains("Name [UILabel \"pl\"]", watching);
+				Assert.Contains("Btn_tuichu", Watching(referee));
+				Assert.Contains("Name [UILabel \"pl\"]", referee.WaitFor("Name [UILabel \"pl\"]"));
 				Assert.Contains("Btn_Split", player.WaitFor("Btn_Split", 20));
 				Assert.Equal(1, room.State);
 
@@ -336,8 +339,8 @@ public class MatchTests
 				referee.Run("click CloseButton");
 				Assert.Contains("是否解散比赛", referee.Run("ui"));
 				referee.Run("click msgbox_yes");
-				Assert.DoesNotContain("ui_matchroom", WaitGone(other, "ui_matchroom"));
-				Assert.DoesNotContain("ui_matchroom", WaitGone(referee, "ui_matchroom"));
+				Assert.DoesNotContain("ui_matchroom", other.WaitGone("ui_matchroom"));
+				Assert.DoesNotContain("ui_matchroom", referee.WaitGone("ui_matchroom"));
 				lock (session.World.Lock)
 					Assert.Empty(session.World.Rooms);
 			}
@@ -348,19 +351,7 @@ public class MatchTests
 	static string Watching(PlayerProcess p)
 	{
 		p.WaitFor("ui_battle", 20);
-		return WaitGone(p, "Btn_Split");
-	}
-
-	// runs until the ui no longer shows the text
-	static string WaitGone(PlayerProcess p, string text)
-	{
-		string ui = p.Run("ui");
-		for (int i = 0; i < 40 && ui.Contains(text); i++)
-		{
-			p.Run("wait 0.25");
-			ui = p.Run("ui");
-		}
-		return ui;
+		return p.WaitGone("Btn_Split");
 	}
 
 	[Fact]

@@ -292,6 +292,7 @@ public class TutorialTests
 				player.WaitFor("Welcome to the city!", 20);
 				string ui = player.WaitFor("ui_scene_home(Clone)");
 				Assert.Contains("Welcome to the city!", ui);
+				City.WaitForLog(player, "ToMainCity");
 				Assert.Contains("ToMainCity", player.Log);
 				Assert.DoesNotContain("StateTutorial start!", player.Log);
 			}
