@@ -439,6 +439,7 @@ public class MatchNoticeTests
 			Character c = session.World.CreatePlayer("pl", tutorialDone: true);
 			using (PlayerProcess player = OpenNotice(session, "pl"))
 			{
+				player.WaitFor("btnbaoming");
 				player.Run("click btnbaoming");
 				player.Run("type labelbaoming 1380013800");
 				player.Run("click btn_ok");
@@ -466,6 +467,7 @@ public class MatchNoticeTests
 			using (PlayerProcess player = OpenNotice(session, "pl"))
 			{
 				session.World.Match = MatchSchedule.From(DateTime.UtcNow.AddDays(-2.01));
+				player.WaitFor("btnbaoming");
 				player.Run("click btnbaoming");
 				player.Run("type labelbaoming 13800138000");
 				player.Run("click btn_ok");
