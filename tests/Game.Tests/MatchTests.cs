@@ -194,19 +194,7 @@ public class MatchTests
 			using (PlayerProcess player = EnterCity(session, "pl"))
 			using (PlayerProcess fan = EnterCity(session, "fan"))
 			{
-				CreateRoom(referee, "Final1");
-				MatchRoom room = Room(session, "Final1");
-				OpenLobby(player);
-				player.Run("click " + room.RoomID);
-				player.WaitFor("btnwanjia");
-				for (int i = 0; i < 10 && !room.Ready.Contains(pl.Pid); i++)
-				{
-					player.Run("click btnwanjia/zhunbei");
-					player.Run("wait 0.5");
-				}
-				referee.WaitFor("spready");
-
-				referee.Run("click btncaipan/zhunbei");
+				MatchRoom room = StartMatch(session, referee, player, pl);
 				Assert.Contains("Btn_tuichu", Watching(referee));
 				Assert.Contains("Name [UILabel \"pl\"]", referee.WaitFor("Name [UILabel \"pl\"]"));
 				Assert.Contains("Btn_Split", player.WaitFor("Btn_Split", 20));
@@ -245,18 +233,7 @@ public class MatchTests
 			using (PlayerProcess referee = EnterCity(session, "ref"))
 			using (PlayerProcess player = EnterCity(session, "pl"))
 			{
-				CreateRoom(referee, "Final1");
-				MatchRoom room = Room(session, "Final1");
-				OpenLobby(player);
-				player.Run("click " + room.RoomID);
-				player.WaitFor("btnwanjia");
-				for (int i = 0; i < 10 && !room.Ready.Contains(pl.Pid); i++)
-				{
-					player.Run("click btnwanjia/zhunbei");
-					player.Run("wait 0.5");
-				}
-				referee.WaitFor("spready");
-				referee.Run("click btncaipan/zhunbei");
+				MatchRoom room = StartMatch(session, referee, player, pl);
 				Watching(referee);
 
 				// the bot, grown big, on a trap: it splits there; the biggest heads the spectator's list
@@ -345,6 +322,24 @@ public class MatchTests
 					Assert.Empty(session.World.Rooms);
 			}
 		}
+	}
+
+	// the referee's room Final1: the player finds it in the lobby and readies (again until the server has it), the referee starts it
+	static MatchRoom StartMatch(GameSession session, PlayerProcess referee, PlayerProcess player, Character pl)
+	{
+		CreateRoom(referee, "Final1");
+		MatchRoom room = Room(session, "Final1");
+		OpenLobby(player);
+		player.Run("click " + room.RoomID);
+		player.WaitFor("btnwanjia");
+		for (int i = 0; i < 10 && !room.Ready.Contains(pl.Pid); i++)
+		{
+			player.Run("click btnwanjia/zhunbei");
+			player.Run("wait 0.5");
+		}
+		referee.WaitFor("spready");
+		referee.Run("click btncaipan/zhunbei");
+		return room;
 	}
 
 	// a spectator's battle screen: loaded, without the player's buttons
