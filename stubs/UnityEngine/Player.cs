@@ -62,11 +62,12 @@ namespace UnityEngine
 
 		static readonly Regex s_urlParts = new Regex(@"^(?<scheme>[a-zA-Z][a-zA-Z0-9+.\-]*://)?(?<user>[^@/?#]*@)?(?<host>\[[^\]]*\]|[^/:?#]*)(?::(?<port>\d+))?(?<rest>.*)$", RegexOptions.Singleline);
 
-		// rewrites host or host:port through Settings["hosts"] ("from=to,..."; a host:port entry wins over a host entry)
+		// rewrites host or host:port through Settings["hosts"] ("from=to,..."; a host:port entry wins over a host entry), after a scheme://host entry
 		public static string MapUrl(string url)
 		{
 			string hosts = Setting("hosts", null);
 			if (url == null || hosts == null) return url;
+			url = MapScheme(url, hosts);
 			Match m = s_urlParts.Match(url);
 			if (!m.Success || m.Groups["host"].Value.Length == 0) return url;
 			string host = m.Groups["host"].Value;
@@ -91,6 +92,21 @@ namespace UnityEngine
 				newPort = target.Substring(colon + 1);
 			}
 			return m.Groups["scheme"].Value + m.Groups["user"].Value + newHost + (newPort != null ? ":" + newPort : "") + m.Groups["rest"].Value;
+		}
+
+		// a "scheme://host=scheme://host:port" entry of the hosts setting maps the scheme too (an https address to a plain http server)
+		static string MapScheme(string url, string hosts)
+		{
+			foreach (string entry in hosts.Split(','))
+			{
+				int eq = entry.IndexOf('=');
+				if (eq <= 0) continue;
+				string from = entry.Substring(0, eq).Trim();
+				if (from.Contains("://") && url.StartsWith(from, StringComparison.OrdinalIgnoreCase)
+					&& (url.Length == from.Length || url[from.Length] == '/' || url[from.Length] == '?'))
+					return entry.Substring(eq + 1).Trim() + url.Substring(from.Length);
+			}
+			return url;
 		}
 
 		// ---- the loop ----

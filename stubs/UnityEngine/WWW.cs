@@ -1,4 +1,4 @@
-// Stand-in for Unity's WWW and WWWForm (UnityEngine): real HTTP through HttpClient on a background task, the host (or scheme and host) first mapped through the player's "hosts" setting; file paths are read from disk.
+// Stand-in for Unity's WWW and WWWForm (UnityEngine): real HTTP through HttpClient on a background task, the host first mapped through the player's "hosts" setting; file paths are read from disk.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -55,7 +55,7 @@ namespace UnityEngine
 					else m_error = "Couldn't open file " + path;
 					return;
 				}
-				string mapped = Player.MapUrl(MapScheme(url));
+				string mapped = Player.MapUrl(url);
 				HttpRequestMessage req = new HttpRequestMessage(postData != null ? HttpMethod.Post : HttpMethod.Get, mapped);
 				if (postData != null) req.Content = new ByteArrayContent(postData);
 				foreach (KeyValuePair<string, string> p in headers)
@@ -89,23 +89,6 @@ namespace UnityEngine
 				m_progress = 1f;
 				m_isDone = true;
 			}
-		}
-
-		// a "scheme://host=scheme://host:port" entry of the hosts setting maps the scheme too (an https address to a plain http server)
-		static string MapScheme(string url)
-		{
-			string hosts = Player.Setting("hosts", null);
-			if (url == null || hosts == null) return url;
-			foreach (string entry in hosts.Split(','))
-			{
-				int eq = entry.IndexOf('=');
-				if (eq <= 0) continue;
-				string from = entry.Substring(0, eq).Trim();
-				if (from.Contains("://") && url.StartsWith(from, StringComparison.OrdinalIgnoreCase)
-					&& (url.Length == from.Length || url[from.Length] == '/' || url[from.Length] == '?'))
-					return entry.Substring(eq + 1).Trim() + url.Substring(from.Length);
-			}
-			return url;
 		}
 
 		// a file:// address or a plain path on this machine
