@@ -40,7 +40,7 @@ public class BattleTests
 					Assert.True(me.Rate > 0, "the joystick's move reached the server");
 					Assert.True(BattleRoom.Dist(x, y, me.Cells[0].X, me.Cells[0].Y) > 3, "the cell moved on the server");
 				}
-				Assert.Equal(string.Empty, City.Exceptions(player));
+				City.NoExceptions(player);
 			}
 		}
 	}
@@ -108,7 +108,7 @@ public class BattleTests
 				player.Run("click btn_close");
 				ui = player.WaitFor("ui_scene_home", 15);
 				Assert.Contains("ui_scene_home", ui);
-				Assert.Equal(string.Empty, City.Exceptions(player));
+				City.NoExceptions(player);
 			}
 		}
 	}
@@ -149,7 +149,7 @@ public class BattleTests
 					Assert.Equal(0, Me(session).Slots[0]);
 					Assert.Contains(Room(session).Viruses.Values, v => v.Class == 3003 && v.OwnerID == c.Pid);
 				}
-				Assert.Equal(string.Empty, City.Exceptions(player));
+				City.NoExceptions(player);
 			}
 		}
 	}
@@ -237,7 +237,7 @@ public class BattleTests
 					Me(session).SafeUntil = room.Now + 60;
 				Assert.Contains("FinalRank", player.WaitFor("FinalRank", 20));
 				Assert.Equal(diamond, c.Diamond);
-				Assert.Equal(string.Empty, City.Exceptions(player));
+				City.NoExceptions(player);
 			}
 		}
 	}
@@ -278,7 +278,7 @@ public class BattleTests
 				lock (room.Lock)
 					Assert.Equal(8, Me(session).DeadCount);
 				Assert.Equal(50, c.Diamond);
-				Assert.Equal(string.Empty, City.Exceptions(player));
+				City.NoExceptions(player);
 			}
 		}
 	}

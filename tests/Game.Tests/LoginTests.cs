@@ -78,7 +78,7 @@ public class LoginTests
 				Assert.DoesNotContain("ui_scene_home", ui);
 				player.Run("click btn_enter");
 				Assert.Contains("ui_scene_home", player.WaitFor("ui_scene_home"));
-				Assert.Equal("", City.Exceptions(player));
+				City.NoExceptions(player);
 			}
 		}
 	}
@@ -97,7 +97,7 @@ public class LoginTests
 				string ui = player.WaitFor("ui_login");
 				Assert.Contains("btn_enter", ui);
 				Assert.DoesNotContain("ui_scene_home", ui);
-				Assert.Equal("", City.Exceptions(player));
+				City.NoExceptions(player);
 			}
 		}
 	}

@@ -33,21 +33,25 @@ public static class City
 			player.Run("wait 0.25");
 	}
 
-	// the log's exceptions with their stacks, leaving out a screen of another issue whose view is not in the project yet
-	public static string Exceptions(PlayerProcess player)
+	// no exception in the players' logs; a failure prints each with its whole stack, leaving out a screen of
+	// another issue whose view is not in the project yet
+	public static void NoExceptions(params PlayerProcess[] players)
 	{
 		List<string> found = new List<string>();
-		bool missingView = false, stack = false;
-		foreach (string line in player.Log.Split('\n'))
+		foreach (PlayerProcess player in players)
 		{
-			if (stack && line.StartsWith("   at "))
-				found[found.Count - 1] += "\n" + line;
-			else if (stack = line.StartsWith("[Exception]") && !missingView)
-				found.Add(line);
-			if (line.StartsWith("["))
-				missingView = line.StartsWith("[Warning] can not load res : ui_");
+			bool missingView = false, stack = false;
+			foreach (string line in player.Log.Split('\n'))
+			{
+				if (stack && line.StartsWith("   at "))
+					found[found.Count - 1] += "\n" + line;
+				else if (stack = line.StartsWith("[Exception]") && !missingView)
+					found.Add(line);
+				if (line.StartsWith("["))
+					missingView = line.StartsWith("[Warning] can not load res : ui_");
+			}
 		}
-		return string.Join("\n", found);
+		Assert.True(found.Count == 0, string.Join("\n", found));
 	}
 }
 
@@ -71,7 +75,7 @@ public class MainCityTests
 				Assert.Contains("Label [UILabel \"25\"]", ui);
 				Assert.Contains("Label [UILabel \"4321\"]", ui);
 				Assert.Contains("Label [UILabel \"87\"]", ui);
-				Assert.Equal("", City.Exceptions(player));
+				City.NoExceptions(player);
 			}
 		}
 	}
@@ -112,7 +116,7 @@ public class MainCityTests
 					}
 					Assert.DoesNotContain(" " + popup[1] + "\n", ui);
 				}
-				Assert.Equal("", City.Exceptions(player));
+				City.NoExceptions(player);
 			}
 
 			// the chest's battles fought, it pays at once
@@ -132,7 +136,7 @@ public class MainCityTests
 				Assert.Contains("Jewel\n            Label [UILabel \"X" + (c.Diamond - diamond) + "\"]", ui);
 				Assert.Contains("Label [UILabel \"" + c.Coin + "\"]", ui);
 				Assert.Contains("Label [UILabel \"" + c.Diamond + "\"]", ui);
-				Assert.Equal("", City.Exceptions(player));
+				City.NoExceptions(player);
 			}
 		}
 	}
@@ -158,7 +162,7 @@ public class MainCityTests
 				player.Run("wait 0.3");
 				player.Run("tap pvp");
 				Assert.Contains(StaticString.PropConditon, player.Run("ui"));
-				Assert.Equal("", City.Exceptions(player));
+				City.NoExceptions(player);
 			}
 		}
 	}
@@ -177,7 +181,7 @@ public class MainCityTests
 				player.Run("tap Map_Zhucheng_liwuhe");
 				Assert.Contains("tips_text [UILabel \"" + StaticString.superGiftConditon + "\"]", player.Run("ui"));
 				Assert.DoesNotContain("StateProp", player.Log);
-				Assert.Equal("", City.Exceptions(player));
+				City.NoExceptions(player);
 			}
 		}
 	}
@@ -231,7 +235,7 @@ public class MainCityTests
 				b.WriteInt(1);
 				Assert.True(session.Server.Chat.Push(c.Pid, b.ToArray()).Result);
 				Assert.Contains("btn_friend [UISprite ]\n        RedPot", player.WaitFor("btn_friend [UISprite ]\n        RedPot"));
-				Assert.Equal("", City.Exceptions(player));
+				City.NoExceptions(player);
 			}
 		}
 	}
@@ -254,7 +258,7 @@ public class MainCityTests
 				ui = player.Run("ui");
 				Assert.DoesNotContain("msgbox_text", ui);
 				Assert.Contains("ui_scene_home", ui);
-				Assert.Equal("", City.Exceptions(player));
+				City.NoExceptions(player);
 			}
 		}
 	}
@@ -274,7 +278,7 @@ public class MainCityTests
 				Assert.Contains("btn_CreateRoom", ui);
 				Assert.Contains("btn_MatchNotic [UISprite ]\n        saishikaiqi", ui);
 				Assert.Contains("timekaiqilabel [UILabel \"00:19:", ui);
-				Assert.Equal("", City.Exceptions(player));
+				City.NoExceptions(player);
 			}
 		}
 	}

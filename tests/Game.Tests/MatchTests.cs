@@ -77,7 +77,7 @@ public class MatchTests
 				Assert.Contains("labelroomrenshu [UILabel \"1/2\"]", mine);
 				string theirs = referee.WaitFor("rolename [UILabel \"pl\"]");
 				Assert.Contains("labelroomrenshu [UILabel \"1/2\"]", theirs);
-				Assert.Equal("", City.Exceptions(referee) + City.Exceptions(player));
+				City.NoExceptions(referee, player);
 			}
 		}
 	}
@@ -149,7 +149,7 @@ public class MatchTests
 				player.Run("click msgbox_yes");
 				Assert.Contains("rolename [UILabel \"pl\"]", player.WaitFor("rolename [UILabel \"pl\"]"));
 				Assert.Contains("rolename [UILabel \"pl\"]", referee.WaitFor("rolename [UILabel \"pl\"]"));
-				Assert.Equal("", City.Exceptions(referee) + City.Exceptions(player));
+				City.NoExceptions(referee, player);
 			}
 		}
 	}
@@ -216,7 +216,7 @@ public class MatchTests
 				fan.Run("click " + room.RoomID);
 				string rank = fan.WaitFor("wanjianame [UILabel \"pl\"]");
 				Assert.Contains("roomname [UILabel \"Final1\"]", rank);
-				Assert.Equal("", City.Exceptions(referee) + City.Exceptions(player) + City.Exceptions(fan));
+				City.NoExceptions(referee, player, fan);
 			}
 		}
 	}
@@ -255,7 +255,7 @@ public class MatchTests
 
 				Assert.Contains("ui_scene_home", referee.WaitFor("ui_scene_home", 25));
 				Assert.DoesNotContain("binary handler failed", referee.Log);
-				Assert.Equal("", City.Exceptions(referee));
+				City.NoExceptions(referee);
 			}
 		}
 	}
@@ -420,7 +420,7 @@ public class MatchNoticeTests
 					ui = player.Run("ui");
 					Assert.DoesNotContain(" " + popup[1] + "\n", ui);
 				}
-				Assert.Equal("", City.Exceptions(player));
+				City.NoExceptions(player);
 			}
 		}
 	}
@@ -447,7 +447,7 @@ public class MatchNoticeTests
 				Assert.DoesNotContain("btnbaoming", ui);
 				Assert.True(c.MatchEnrolled);
 				Assert.Equal("13800138000", c.MatchPhone);
-				Assert.Equal("", City.Exceptions(player));
+				City.NoExceptions(player);
 			}
 		}
 	}
@@ -609,7 +609,7 @@ public class TeamBattleTests
 				Team team = session.Server.Matches.TeamOf(alice);
 				Assert.Equal(new[] { alice.Pid, bob.Pid }, team.Members);
 				Assert.Equal(alice.Pid, bob.TeamCaptain);
-				Assert.Equal("", City.Exceptions(a) + City.Exceptions(b));
+				City.NoExceptions(a, b);
 			}
 		}
 	}
@@ -674,7 +674,7 @@ public class TeamBattleTests
 				a.Run("click InviteFriend/CloseButton/sprite");
 				Assert.Contains("The captain has left the team.", c.WaitFor("The captain has left the team."));
 				Assert.Null(session.Server.Matches.TeamOf(carol));
-				Assert.Equal("", City.Exceptions(a) + City.Exceptions(b) + City.Exceptions(c));
+				City.NoExceptions(a, b, c);
 			}
 		}
 	}
@@ -709,7 +709,7 @@ public class TeamBattleTests
 				Assert.Null(session.Server.Matches.TeamOf(alice));
 				b.Run("click di_black");
 				Assert.Contains("ui_scene_home", b.WaitFor("ui_scene_home", 15));
-				Assert.Equal("", City.Exceptions(a) + City.Exceptions(b));
+				City.NoExceptions(a, b);
 			}
 		}
 	}

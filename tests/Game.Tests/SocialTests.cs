@@ -146,7 +146,7 @@ public class SocialTests
 				Assert.Contains("input_name [UILabel \"999999\"] [UIInput \"999999\"]", a.Run("ui"));
 				a.Run("click FindPlayer");
 				Assert.Contains("Player not found.", a.WaitFor("Player not found."));
-				Assert.Equal("", City.Exceptions(a));
+				City.NoExceptions(a);
 
 				a.Run("type input_name " + bob.Pid);
 				a.Run("click FindPlayer");

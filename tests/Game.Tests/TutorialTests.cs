@@ -186,34 +186,38 @@ public class TutorialTests
 			Assert.Equal("disabled Btn_Split", player.Run("click Btn_Split").Trim());
 
 			// TS_5: both halves to the top-left corner, then along the diagonal through the food and the rival's
-			// ground to the middle of the map and back (turning far from them, so the heading at the end is known)
+			// ground to the far corner and back (the walls stop them, so a slow player gets there too, and the
+			// turns are far from the rival, so the heading at the end is known)
 			Tutorial.Talk(player, "Two balls eat faster than one.");
-			Assert.True(pad.MoveUntil("You can also shoot.", 1, 270f, 9f, 0f, 7f)
-				|| pad.MoveUntil("You can also shoot.", 8, 135f, 8.5f, 315f, 9f));
+			Assert.True(pad.MoveUntil("You can also shoot.", 1, 270f, 12f, 0f, 8f)
+				|| pad.MoveUntil("You can also shoot.", 8, 135f, 17f, 315f, 17f));
 
 			// TS_6: one shot; the rival drops two foods
 			Tutorial.Talk(player, "You can also shoot.");
 			player.Run("click Btn_Fire");
 			Assert.Equal("disabled Btn_Fire", player.Run("click Btn_Fire").Trim());
 
-			// TS_7: the foods lie five ahead, two to each side: ahead, then sideways through both
-			// (a walk is timed at 60 frames a second; a slower player falls short, so once more a little further)
+			// TS_7: the foods lie five ahead, two to each side: rows across the heading, each a little further ahead
+			// (a walk is timed at 60 frames a second; a slower player falls short, and takes more rows to get there)
 			Tutorial.Talk(player, "Your shot knocked food out of the rival.");
 			float h = pad.Heading;
 			pad.Move(h, 2f);
-			pad.Walk(h, 5f);
-			if (!pad.WalkUntil("Great job! Here is your reward.", h + 90f, 2.5f, h - 90f, 5f))
+			pad.Walk(h, 3.5f);
+			bool eaten = false;
+			for (int row = 0; row < 8 && !eaten; row++)
 			{
-				pad.Walk(h, 1.8f);
-				Assert.True(pad.WalkUntil("Great job! Here is your reward.", h + 90f, 5.5f));
+				eaten = pad.WalkUntil("Great job! Here is your reward.", h + 90f, 2.5f, h - 90f, 5f, h + 90f, 2.5f);
+				if (!eaten)
+					pad.Walk(h, 2f);
 			}
+			Assert.True(eaten);
 
 			// TS_8: the reward
 			Tutorial.Talk(player, "Great job! Here is your reward.");
 			string ui = player.WaitFor("RewardSprite");
 			Assert.Contains("RewardSprite", ui);
 			Tutorial.WaitForSavedStep(session, player, "newbie", 7);
-			Assert.Equal("", City.Exceptions(player));
+			City.NoExceptions(player);
 		}
 	}
 
@@ -285,7 +289,7 @@ public class TutorialTests
 				Assert.Contains("ui_tutorial_inCity(Clone)", ui);
 				Assert.Contains("Welcome to the city!", ui);
 				Tutorial.WaitForSavedStep(session, player, "newbie", 9);
-				Assert.Equal("", City.Exceptions(player));
+				City.NoExceptions(player);
 			}
 			using (PlayerProcess player = session.StartPlayer("newbie"))
 			{
@@ -348,7 +352,7 @@ public class TutorialTests
 				player.Run("click BgBoxCollider");
 				Assert.DoesNotContain("ui_tutorial_inCity(Clone)", player.WaitGone("ui_tutorial_inCity(Clone)"));
 				Tutorial.WaitForSavedStep(session, player, "newbie", 17);
-				Assert.Equal("", City.Exceptions(player));
+				City.NoExceptions(player);
 			}
 		}
 	}
@@ -375,7 +379,7 @@ public class TutorialTests
 				player.Run("click BgBoxCollider");
 				Assert.DoesNotContain("ui_tutorial_inCity(Clone)", player.WaitGone("ui_tutorial_inCity(Clone)"));
 				Tutorial.WaitForSavedStep(session, player, "newbie", 22);
-				Assert.Equal("", City.Exceptions(player));
+				City.NoExceptions(player);
 			}
 			using (PlayerProcess player = City.Enter(session, "newbie"))
 			{
