@@ -557,10 +557,12 @@ public class BattleTests
 		return Playing(player);
 	}
 
-	// the loading is over once the rank list shows; the cell's birth takes a second more
+	// the rank list shows under the loading, which goes once the server has the player ready (a player not yet
+	// ready is told nothing, his death neither); the cell's birth takes a second more
 	static string Playing(PlayerProcess player)
 	{
 		player.WaitFor("Template_MyItem", 20);
+		player.WaitGone("loading ui", 20);
 		player.Run("wait 1");
 		return player.Run("ui");
 	}
