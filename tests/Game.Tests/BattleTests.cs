@@ -224,14 +224,9 @@ public class BattleTests
 						Me(session).SafeUntil = room.Now + 1;
 					}
 					Assert.Contains("ui_gameover", player.WaitFor("ui_gameover", 4));
-					string ui = player.Run("ui");
-					for (int i = 0; i < 40 && ui.Contains("ui_gameover"); i++)
-					{
-						player.Run("wait 0.25");
-						ui = player.Run("ui");
-					}
-					lock (room.Lock)
-						Assert.False(Me(session).Dead, "the free relive brought the player back");
+					// the free relive once the count-down is over
+					Assert.DoesNotContain("ui_gameover", player.WaitGone("ui_gameover", 20));
+					WaitAlive(room, session, player, 5);
 				}
 				lock (room.Lock)
 					Me(session).SafeUntil = room.Now + 60;
