@@ -289,7 +289,8 @@ public class ActivityTests
 			Character c = session.World.CreatePlayer("ranked", tutorialDone: true);
 			using (PlayerProcess player = EnterCity(session, "ranked"))
 			{
-				// a ranked battle from the arena: a food under the player's cell once it is born, then the settle
+				// a ranked battle from the arena: a food under the player's cell once it is born (and no bot eats him), then
+				// the settle
 				player.Run("tap pve");
 				player.WaitFor("btn_mathfight", 30);
 				player.Run("click btn_mathfight");
@@ -303,6 +304,7 @@ public class ActivityTests
 				{
 					FighterCell cell = room.Find(c.Pid).Cells[0];
 					room.DropFood(10, cell.X, cell.Y);
+					room.Find(c.Pid).SafeUntil = room.Now + 60;
 				}
 				for (int i = 0; i < 20 && room.Find(c.Pid).FoodEaten == 0; i++)
 					player.Run("wait 0.25");

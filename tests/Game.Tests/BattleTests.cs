@@ -89,6 +89,10 @@ public class BattleTests
 			using (PlayerProcess player = session.StartPlayer(user))
 			{
 				StartSoloBattle(player);
+				// safe from the bots: a death in the battle's last tenth of a second has the death panel look for
+				// the eater's name in a battle screen that is gone
+				lock (Room(session).Lock)
+					Me(session).SafeUntil = Room(session).Now + 60;
 				int coin = c.Coin;
 				string ui = player.WaitFor("FinalRank", 20);
 				Match rank = Regex.Match(ui, "FinalRank \\[UILabel \"Final rank: (\\d+)\"\\]");
@@ -602,6 +606,8 @@ public class BattleTests
 		}
 	}
 
+	// back to life on the server, then on the client: the name over his new cell (a death the client is told
+	// before it has the cell shows no panel)
 	static void WaitAlive(BattleRoom room, GameSession session, PlayerProcess player, int seconds)
 	{
 		bool dead = true;
@@ -612,6 +618,8 @@ public class BattleTests
 				dead = Me(session).Dead;
 		}
 		Assert.False(dead, "back to life");
+		string name = "ui_playerName(Clone)\n      Name [UILabel \"" + Me(session).Character.Name + "\"]";
+		Assert.Contains(name, player.WaitFor(name));
 	}
 
 	static BattleRoom NewRoom(GameServer server, int type)

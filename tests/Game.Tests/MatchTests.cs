@@ -522,7 +522,8 @@ public class MatchNoticeTests
 			using (PlayerProcess player = OpenNotice(session, "pl"))
 			{
 				player.Run("click btnjiangpin");
-				player.WaitFor("btn_linqu");
+				// the button claims once the server's ranks have come
+				City.WaitForLog(player, "[http]2请求比赛名次成功");
 				player.Run("click btn_linqu");
 				Assert.Contains("海选赛结束后领取！", player.WaitFor("海选赛结束后领取！"));
 

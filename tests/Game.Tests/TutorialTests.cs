@@ -323,7 +323,10 @@ public class TutorialTests
 	{
 		using (GameSession session = new GameSession())
 		{
+			// a short battle with no bots: the idle newbie is not eaten (a death in the battle's last tenth of a
+			// second has the death panel look for the eater's name in a battle screen that is gone)
 			session.World.BattleSeconds = 6;
+			session.World.BattleBots = 0;
 			Tutorial.NewPlayerAtStep(session, "newbie", 9);
 			using (PlayerProcess player = session.StartPlayer("newbie"))
 			{
@@ -363,6 +366,7 @@ public class TutorialTests
 		using (GameSession session = new GameSession())
 		{
 			session.World.BattleSeconds = 6;
+			session.World.BattleBots = 0;
 			Tutorial.NewPlayerAtStep(session, "newbie", 17).Star = 60;
 			using (PlayerProcess player = session.StartPlayer("newbie"))
 			{
