@@ -327,12 +327,15 @@ public class TutorialTests
 			// second has the death panel look for the eater's name in a battle screen that is gone)
 			session.World.BattleSeconds = 6;
 			session.World.BattleBots = 0;
-			Tutorial.NewPlayerAtStep(session, "newbie", 9);
+			Tutorial.NewPlayerAtStep(session, "newbie", 9).TotalGame = 3;
 			using (PlayerProcess player = session.StartPlayer("newbie"))
 			{
-				// TS_10 role info, TS_11 its pet tab, TS_12 the pet to battle, TS_13 back to the city
+				// TS_10 role info, TS_11 its pet tab, TS_12 the pet to battle, TS_13 back to the city; the role info
+				// shows the server's count of games once its answer has come (the pet tab would look for its labels
+				// on a screen that is gone when the answer came after the last step)
 				string ui = Tutorial.CityStep(player, "Welcome to the city!", "This is your profile.");
 				Assert.Contains("ui_scene_roleInfo(Clone)", ui);
+				Assert.Contains("GameAmount [UILabel \"3\"]", player.WaitFor("GameAmount [UILabel \"3\"]"));
 				Tutorial.WaitForSavedStep(session, player, "newbie", 10);
 				Tutorial.CityStep(player, "This is your profile.", "Choose your pet for battle.");
 				Tutorial.CityStep(player, "Choose your pet for battle.", "Your pet is ready. Go back to the city.");
