@@ -16,6 +16,53 @@ public class BattleTests
 	// ---------- the jobs, played from the player's start ----------
 
 	[Fact]
+	public void EatenInTheBattlesLastSecondsTheSettleAndTheCityComeWithNoException()
+	{
+		using (GameSession session = new GameSession())
+		{
+			session.World.BattleSeconds = 15;
+			using (PlayerProcess player = session.StartPlayer(NewUser(session)))
+			{
+				StartSoloBattle(player);
+				BattleRoom room = Room(session);
+				lock (room.Lock)
+					Me(session).SafeUntil = room.Now + 60;
+				while (true)
+				{
+					lock (room.Lock)
+						if (room.Now >= room.Seconds - 0.8)
+							break;
+					player.Run("wait 0.1");
+				}
+				// a big bot beside the player, no trap to split it: the eaten cell still moves onto it when the settle comes
+				lock (room.Lock)
+				{
+					room.Viruses.Clear();
+					Fighter me = Me(session);
+					Fighter bot = room.Fighters.First(f => f.IsBot);
+					bot.Cells[0].Mass = 400;
+					bot.Cells[0].X = me.Cells[0].X + (me.Cells[0].X < room.Width / 2 ? 11 : -11);
+					bot.Cells[0].Y = me.Cells[0].Y;
+					bot.NextThink = room.Now + 100;
+					bot.Rate = 0;
+					me.SafeUntil = 0;
+				}
+				player.WaitFor("FinalRank", 20);
+				lock (room.Lock)
+					Assert.True(room.Fighters.First(f => !f.IsBot).Dead, "eaten before the settle");
+				player.Run("wait 1");   // the eaten cell reaches its killer under the settle screen
+				player.Run("press 640 360");
+				player.Run("release");
+				player.Run("click bg_texture");
+				player.WaitFor("ui_scene_rank");
+				player.Run("click btn_close");
+				player.WaitFor("ui_scene_home", 15);
+				City.NoExceptions(player);
+			}
+		}
+	}
+
+	[Fact]
 	public void SoloBattleStartsFromTheArenaAndTheMoveReachesTheServer()
 	{
 		using (GameSession session = new GameSession())

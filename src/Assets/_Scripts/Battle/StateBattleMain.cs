@@ -991,7 +991,7 @@ public class StateBattleMain : SceneState {
     }
 
     public void ShowSelfDead() {
-        if (BattleManager.share.viewPlayer == null) return;
+        if (BattleManager.share.viewPlayer == null || mUIRoot == null) return;
         GameObject go = GenericHelper.FindChildByName(mUIRoot, "ui_gameover(Clone)", true);
         go.SetActive( true );
 
