@@ -159,6 +159,45 @@ public class SocialTests
 	}
 
 	[Fact]
+	public void TheFollowsFansAndBlockedTabsFindAPlayerByHisIdAndDropLetters()
+	{
+		using (GameSession s = new GameSession())
+		{
+			Character alice = Player(s, "alice");
+			Character[] o = new Character[6];
+			for (int i = 0; i < o.Length; i++)
+				o[i] = Player(s, "p" + i);
+			Follow(s, alice, o[0]);
+			Follow(s, alice, o[1]);
+			Follow(s, o[2], alice);
+			Follow(s, o[3], alice);
+			lock (s.World.Lock)
+			{
+				alice.Bans[o[4].Pid] = s.World.NowMs;
+				alice.Bans[o[5].Pid] = s.World.NowMs;
+			}
+			using (PlayerProcess a = InCity(s, "alice"))
+			{
+				a.Run("click btn_friend");
+				string[] tabs = { "love_off", "fans_off", "black_off" };
+				for (int t = 0; t < tabs.Length; t++)
+				{
+					a.Run("click " + tabs[t]);
+					a.WaitFor("Name [UILabel \"p" + (2 * t) + "\"]");
+					a.Run("type input_rs bob");
+					Assert.Contains("input_rs [UILabel \"Player ID\"] [UIInput \"\"]", a.Run("ui"));
+					a.Run("click research");
+					Character found = o[2 * t + 1];
+					a.Run("type input_rs x" + found.Pid.ToString().Insert(3, "ab"));
+					string ui = a.WaitGone("Name [UILabel \"p" + (2 * t) + "\"]");
+					Assert.Equal(new[] { found.Name }, RowNames(ui, "UIGrid"));
+				}
+				City.NoExceptions(a);
+			}
+		}
+	}
+
+	[Fact]
 	public void BlockingAFollowedPlayerMovesHimToTheBlacklistAndUnblockingClearsIt()
 	{
 		using (GameSession s = new GameSession())
