@@ -1,16 +1,18 @@
 // Stand-in for the game's servers: the console program.
 // Args: [loginPort [townPort [chatPort [battlePort]]]] (0 = any free port) [--match DAY] [--referees USER,USER...]
+//       [--signed-up USER,USER...]
 // DAY is the first day of the match week (yyyy-MM-dd, UTC), or days from today (0 = today, -5 = five days ago);
-// the referees are sign-in users (sdk_user) who log in as referees.
+// the referees are sign-in users (sdk_user) who log in as referees, the signed-up ones players signed up for the match.
 using System;
 using System.Globalization;
+using System.Linq;
 using System.Threading;
 
 namespace GameServerStandIn
 {
 	public static class Program
 	{
-		private const string Usage = "usage: GameServer [loginPort [townPort [chatPort [battlePort]]]] [--match yyyy-MM-dd|DAYS] [--referees USER,USER...]";
+		private const string Usage = "usage: GameServer [loginPort [townPort [chatPort [battlePort]]]] [--match yyyy-MM-dd|DAYS] [--referees USER,USER...] [--signed-up USER,USER...]";
 
 		public static int Main(string[] args)
 		{
@@ -30,6 +32,8 @@ namespace GameServerStandIn
 			Console.WriteLine("config " + server.World.Data.Folder + " (version " + server.World.Version + ")");
 			Console.WriteLine("match  sign-up " + Day(m.EnrollBegin) + ", knock-out " + Day(m.YXSBegin) + ", final " + Day(m.ZBSBegin) + ", over " + Day(m.TotalMatchEnd) + " (UTC)");
 			Console.WriteLine("referees " + (server.World.Referees.Count > 0 ? string.Join(", ", server.World.Referees) : "none"));
+			string signedUp = string.Join(", ", server.World.Characters.Values.Where(c => c.MatchEnrolled).Select(c => c.Name));
+			Console.WriteLine("signed up " + (signedUp.Length > 0 ? signedUp : "none"));
 			Console.WriteLine("obbelor users " + string.Join(", ", server.World.ObbelorUsers.Keys) + " (stubs/GameServer/obbelor_users.txt)");
 			Console.WriteLine("gift codes " + string.Join(", ", server.World.CdKeys.Keys));
 			Console.WriteLine("Ctrl+C stops.");
@@ -48,6 +52,7 @@ namespace GameServerStandIn
 			int[] ports = { GameServer.DefaultPort, GameServer.DefaultPort, GameServer.DefaultPort, GameServer.DefaultPort };
 			DateTime? match = null;
 			string[] referees = new string[0];
+			string[] signedUp = new string[0];
 			int n = 0;
 			for (int i = 0; i < args.Length; ++i)
 			{
@@ -67,6 +72,10 @@ namespace GameServerStandIn
 				{
 					referees = args[++i].Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
 				}
+				else if (args[i] == "--signed-up" && i + 1 < args.Length)
+				{
+					signedUp = args[++i].Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+				}
 				else if (n >= ports.Length || !int.TryParse(args[i], out ports[n]) || ports[n] < 0 || ports[n] > 65535)
 				{
 					return null;
@@ -84,6 +93,13 @@ namespace GameServerStandIn
 			server.World.Referees.UnionWith(referees);
 			foreach (string referee in referees)
 				server.World.CreatePlayer(referee);
+			// so is a signed-up player's: past the tutorial, signed up for the match with a phone number
+			foreach (string user in signedUp)
+			{
+				Character c = server.World.CreatePlayer(user, tutorialDone: true);
+				c.MatchEnrolled = true;
+				c.MatchPhone = "13800138000";
+			}
 			return server;
 		}
 

@@ -476,7 +476,7 @@ namespace GameServerStandIn
 			return j;
 		}
 
-		// type=<board>: 0 stars, 1 games, 2 solo best, 3 team best, 4 item best, 5 fans, 6 match
+		// type=<board>: 0 stars, 1 games, 2 solo best, 3 team best, 4 item best, 5 fans, 6 match (best knock-out points)
 		private JsonNode GetRankList(WebRequest req, Account a, Character c)
 		{
 			int type = req.GetInt("type");
@@ -489,6 +489,7 @@ namespace GameServerStandIn
 					case 3: return o.TopTeamPoint;
 					case 4: return o.TopEndlessPoint;
 					case 5: return FansOf(o).Count();
+					case 6: return o.MatchScore;
 					default: return o.Star;
 				}
 			};

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Text.RegularExpressions;
 using GameServerStandIn;
 using Xunit;
 
@@ -131,7 +132,8 @@ public class MatchTests
 				referee.Run("click btnpwd");
 				referee.Run("click btnwatch");
 				referee.Run("click btncreate");
-				referee.WaitFor("ui_matchroom");
+				// the room opens on its main page: the invite box waits for yaoqin
+				Assert.DoesNotContain("wanjiashuru", referee.WaitFor("ui_matchroom"));
 				MatchRoom room = Room(session, "Closed");
 				Assert.False(room.Watch);
 
@@ -143,9 +145,13 @@ public class MatchTests
 				referee.Run("type Labelwanjiashuru 12345");
 				referee.Run("click btn_ok");
 				Assert.Contains("玩家ID为7位！", referee.Run("ui"));
+				referee.Run("click wanjiashuru/SceneBackground2");
+				Assert.DoesNotContain("wanjiashuru", referee.Run("ui"));
+				referee.Run("click yaoqin");
 				referee.Run("type Labelwanjiashuru " + pl.Pid);
 				referee.Run("click btn_ok");
 				Assert.Contains("ref邀请你进入 Closed 房间", player.WaitFor("msgbox_text"));
+				Assert.DoesNotContain("wanjiashuru", referee.Run("ui"));
 				player.Run("click msgbox_yes");
 				Assert.Contains("rolename [UILabel \"pl\"]", player.WaitFor("rolename [UILabel \"pl\"]"));
 				Assert.Contains("rolename [UILabel \"pl\"]", referee.WaitFor("rolename [UILabel \"pl\"]"));
@@ -212,10 +218,17 @@ public class MatchTests
 				Assert.Equal(new[] { pl.Pid }, room.Ranking);
 
 				fan.Run("wait 1");
-				Assert.Contains("labelstate2 [UILabel \"已结束\"]", OpenLobby(fan));
+				// the lobby opens on its rooms; a finished room's click opens its ranking, again after it closes
+				string lobby = OpenLobby(fan);
+				Assert.Contains("labelstate2 [UILabel \"已结束\"]", lobby);
+				Assert.DoesNotContain("paihan", lobby);
 				fan.Run("click " + room.RoomID);
 				string rank = fan.WaitFor("wanjianame [UILabel \"pl\"]");
 				Assert.Contains("roomname [UILabel \"Final1\"]", rank);
+				fan.Run("click paihan/SceneBackground2");
+				Assert.DoesNotContain("paihan", fan.Run("ui"));
+				fan.Run("click " + room.RoomID);
+				Assert.Contains("wanjianame [UILabel \"pl\"]", fan.WaitFor("wanjianame [UILabel \"pl\"]"));
 				City.NoExceptions(referee, player, fan);
 			}
 		}
@@ -473,16 +486,15 @@ public class MatchNoticeTests
 	}
 
 	[Fact]
-	public void AKnockOutBattleSettlesItsPointsWithTheRunningTotalAndNoCoins()
+	public void AKnockOutBattleSettlesItsPointsWithTheRunningTotalAndNoCoinsAndTheMatchBoardRanksByThem()
 	{
-		using (GameSession session = new GameSession())
+		// the server's arguments: the knock-out rounds, a player signed up
+		using (GameSession session = new GameSession("--match", "-3", "--signed-up", "pl"))
 		{
-			// in the knock-out rounds, with points from an earlier knock-out battle
-			session.World.Match = MatchSchedule.From(DateTime.UtcNow.AddDays(-3));
+			// with points from an earlier knock-out battle
 			session.World.BattleSeconds = 8;
 			session.World.BattleBots = 0;
-			Character c = session.World.CreatePlayer("pl", tutorialDone: true);
-			c.MatchEnrolled = true;
+			Character c = session.World.FindCharacter("pl");
 			c.MatchTotal = 500;
 			c.Coin = 4321;
 			using (PlayerProcess player = OpenNotice(session, "pl"))
@@ -505,6 +517,15 @@ public class MatchNoticeTests
 				player.Run("click btn_close");
 				ui = player.WaitFor("ui_scene_home", 15);
 				Assert.Contains("Label [UILabel \"4321\"]", ui);
+
+				// the notice's match board ranks the players by their best knock-out points, highest first
+				session.World.CreatePlayer("k1", tutorialDone: true).MatchScore = got + 100;
+				player.Run("click btn_MatchNotic");
+				player.WaitFor("btnjifen");
+				player.Run("click btnjifen");
+				ui = player.WaitFor("Name [UILabel \"pl\"]");
+				string[] board = Regex.Matches(ui, "Name \\[UILabel \"(\\w+)\"\\]\\s+Label \\[UILabel \"(\\d+)分\"\\]").Select(m => m.Groups[1].Value + " " + m.Groups[2].Value).ToArray();
+				Assert.Equal(new[] { "k1 " + (got + 100), "pl " + got }, board.Take(2));
 			}
 		}
 	}

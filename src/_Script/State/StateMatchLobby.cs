@@ -348,14 +348,14 @@ public class StateMatchLobby : SceneState
 
         //排行榜
         this._root_paihan = GenericHelper.FindChildByName(mUIRoot, "paihan",true);
-        this._paihangbg = GenericHelper.FindChildByName(this._root_paihan, "SceneBackground2");
+        this._paihangbg = GenericHelper.FindChildByName(this._root_paihan, "SceneBackground2", true);
         GenericHelper.NGUIOnClickSound(_paihangbg, this.HidePaiHangBG, "sound_001");
-        this._paihangObj = GenericHelper.FindChildByName(this._root_paihan, "Template_Item");
+        this._paihangObj = GenericHelper.FindChildByName(this._root_paihan, "Template_Item", true);
         this._paihangObj = GameObject.Instantiate(this._paihangObj) as GameObject;
         this._paihangObj.SetActive(false);
-        this._paihangUIGrid = GenericHelper.FindChildByName(this._root_paihan, "UIGrid");
-        this._paihangScrollView = GenericHelper.FindChildByName(this._root_paihan, "Scroll View");
-        this._labelpaihangroomname = GenericHelper.FindChildWidgetByName<UILabel>(this._root_paihan, "roomname");
+        this._paihangUIGrid = GenericHelper.FindChildByName(this._root_paihan, "UIGrid", true);
+        this._paihangScrollView = GenericHelper.FindChildByName(this._root_paihan, "Scroll View", true);
+        this._labelpaihangroomname = GenericHelper.FindChildWidgetByName<UILabel>(this._root_paihan, "roomname", true);
 
 
         this._matchunitObj = GenericHelper.FindChildByName(mUIRoot, "roomUnit",true);

@@ -559,11 +559,11 @@ public class StateMatchRoom : SceneState
 
         //Invite--------------------
         _panInvite = GenericHelper.FindChildByName(_root, "wanjiashuru", true);
-        _lableInvite = GenericHelper.FindChildWidgetByName<UILabel>(_panInvite, "Labelwanjiashuru", false);
-        _btncaipan_invite = GenericHelper.FindChildByName(_panInvite, "btn_ok", false);
+        _lableInvite = GenericHelper.FindChildWidgetByName<UILabel>(_panInvite, "Labelwanjiashuru", true);
+        _btncaipan_invite = GenericHelper.FindChildByName(_panInvite, "btn_ok", true);
         GenericHelper.NGUIOnClickSound(_btncaipan_invite, SendInvite, "sound_001");
 
-        _btnInviteClose = GenericHelper.FindChildByName(_panInvite, "SceneBackground2", false);
+        _btnInviteClose = GenericHelper.FindChildByName(_panInvite, "SceneBackground2", true);
         GenericHelper.NGUIOnClickSound(_btnInviteClose, BtnCaipanInviteClose, "sound_001");
         //Invite-------------------- END
 
