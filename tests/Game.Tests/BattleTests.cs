@@ -36,17 +36,8 @@ public class BattleTests
 				}
 				// a big bot beside the player, no trap to split it: the eaten cell still moves onto it when the settle comes
 				lock (room.Lock)
-				{
 					room.Viruses.Clear();
-					Fighter me = Me(session);
-					Fighter bot = room.Fighters.First(f => f.IsBot);
-					bot.Cells[0].Mass = 400;
-					bot.Cells[0].X = me.Cells[0].X + (me.Cells[0].X < room.Width / 2 ? 11 : -11);
-					bot.Cells[0].Y = me.Cells[0].Y;
-					bot.NextThink = room.Now + 100;
-					bot.Rate = 0;
-					me.SafeUntil = 0;
-				}
+				EatMe(room, session, 400, 11);
 				player.WaitFor("FinalRank", 20);
 				lock (room.Lock)
 					Assert.True(room.Fighters.First(f => !f.IsBot).Dead, "eaten before the settle");
@@ -637,15 +628,15 @@ public class BattleTests
 			return Me(session).Cells[0];
 	}
 
-	// the bot, bigger, on the player's cell: it eats him in the next tick
-	static void EatMe(BattleRoom room, GameSession session)
+	// the bot, bigger, on the player's cell (or that far from it, towards the map's middle): it eats him in the next tick
+	static void EatMe(BattleRoom room, GameSession session, float mass = 60, float away = 0)
 	{
 		lock (room.Lock)
 		{
 			Fighter me = Me(session);
 			Fighter bot = room.Fighters.First(f => f.IsBot);
-			bot.Cells[0].Mass = 60;
-			bot.Cells[0].X = me.Cells[0].X;
+			bot.Cells[0].Mass = mass;
+			bot.Cells[0].X = me.Cells[0].X + (me.Cells[0].X < room.Width / 2 ? away : -away);
 			bot.Cells[0].Y = me.Cells[0].Y;
 			bot.NextThink = room.Now + 100;
 			bot.Rate = 0;
