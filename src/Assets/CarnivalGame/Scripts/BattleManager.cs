@@ -373,7 +373,7 @@ public class BattleManager : MonoBehaviour
             GameObject obj = ResManager.LoadNGUIRes(itemModKey);
 			if(obj != null)
             {
-                m_ModelDictionary.Add(itemModKey, obj);
+                m_ModelDictionary[itemModKey] = obj;
             }
 		}
     }
@@ -628,9 +628,9 @@ public class BattleManager : MonoBehaviour
                     fireRocket.ID = Msg.RocketID;
                     fireRocket.CellID = Msg.RocketID;
                     fireRocket.x = share.CoodXC2S(player.mCelllist[0].realpos.x);
-                    fireRocket.y = share.CoodXC2S(player.mCelllist[0].realpos.z);
+                    fireRocket.y = share.CoodZC2S(player.mCelllist[0].realpos.z);
                     fireRocket.oldx = share.CoodXC2S(player.mCelllist[0].realpos.x);
-                    fireRocket.oldy = share.CoodXC2S(player.mCelllist[0].realpos.z);
+                    fireRocket.oldy = share.CoodZC2S(player.mCelllist[0].realpos.z);
                     fireRocket.Speed = 0;
                     fireRocket.Direction = MoveHelper.CalacAngleOfCenterInXZ(player.mCelllist[0].realpos, new Vector3(share.CoodXS2C(Msg.TargetX), 0, share.CoodZS2C(Msg.TargetY))) * 0.01745329f;
                     UnitInfo i = m_Bulletlist.Find(x => x.id == fireRocket.ID);
@@ -1448,7 +1448,7 @@ public class BattleManager : MonoBehaviour
                 delList[i].m_foodInfo.parent.Destroy();
 
                 bool bControl = false;
-                for (int j = 0; j < mControlledPlayer.mCelllist.Count; ++j)
+                for (int j = 0; mControlledPlayer != null && j < mControlledPlayer.mCelllist.Count; ++j)
                 {
                     if (mControlledPlayer.mCelllist[j].id == delList[i].m_playerInfo.id)
                     {
@@ -1861,7 +1861,7 @@ public class BattleManager : MonoBehaviour
             if (pPlayer == controllerPlayer)
             {
                 float fx = share.CoodXC2S(c.realpos.x);
-                float fy = share.CoodXC2S(c.realpos.z);
+                float fy = share.CoodZC2S(c.realpos.z);
                 if (pPlayer.ServerControl && StopSyncCount < 100)
                 {
                     StopSyncCount += 1;
@@ -4454,13 +4454,13 @@ public class BattleManager : MonoBehaviour
             ProtoLib.GameUnit cell = new ProtoLib.GameUnit();
             cell.ID = cellInfo.id;
             cell.x = share.CoodXC2S(cellInfo.realpos.x);
-            cell.y = share.CoodXC2S(cellInfo.realpos.z);
+            cell.y = share.CoodZC2S(cellInfo.realpos.z);
             PlayerMove.cells.Add(cell);
         }
         controllerPlayer.ServerControl = false;
 
         PlayerMove.TargetX = share.CoodXC2S(lastTargetX);
-        PlayerMove.TargetY = share.CoodXC2S(lastTargetY);
+        PlayerMove.TargetY = share.CoodZC2S(lastTargetY);
         PlayerMove.SpeedRate = (int)(lastMoveSpeedrate * 100);
 
         LastSendDegangle = LastMoveDegangle;
@@ -4545,12 +4545,12 @@ public class BattleManager : MonoBehaviour
             ProtoLib.GameUnit cell = new ProtoLib.GameUnit();
             cell.ID = cellInfo.id;
             cell.x = share.CoodXC2S(cellInfo.realpos.x);
-            cell.y = share.CoodXC2S(cellInfo.realpos.z);
+            cell.y = share.CoodZC2S(cellInfo.realpos.z);
             PlayerMove.cells.Add(cell);
         }
 
         PlayerMove.TargetX = share.CoodXC2S(lastTargetX);
-        PlayerMove.TargetY = share.CoodXC2S(lastTargetY);
+        PlayerMove.TargetY = share.CoodZC2S(lastTargetY);
         PlayerMove.SpeedRate = 0;
 
         byte[] bytes = PlayerMove.Serialize();
@@ -4566,12 +4566,12 @@ public class BattleManager : MonoBehaviour
             ProtoLib.GameUnit cell = new ProtoLib.GameUnit();
             cell.ID = cellInfo.id;
             cell.x = share.CoodXC2S(cellInfo.realpos.x);
-            cell.y = share.CoodXC2S(cellInfo.realpos.z);
+            cell.y = share.CoodZC2S(cellInfo.realpos.z);
             PlayerMove.cells.Add(cell);
         }
 
         PlayerMove.TargetX = share.CoodXC2S(lastTargetX);
-        PlayerMove.TargetY = share.CoodXC2S(lastTargetY);
+        PlayerMove.TargetY = share.CoodZC2S(lastTargetY);
 
         byte[] bytes = PlayerMove.Serialize();
         GameSocketIO.share.EmitBinary(bytes);
@@ -4581,7 +4581,7 @@ public class BattleManager : MonoBehaviour
     {
         ProtoLib.C2SPlayerFire PlayerMove = new ProtoLib.C2SPlayerFire();
         PlayerMove.TargetX = share.CoodXC2S(lastTargetX);
-        PlayerMove.TargetY = share.CoodXC2S(lastTargetY);
+        PlayerMove.TargetY = share.CoodZC2S(lastTargetY);
 
         byte[] bytes = PlayerMove.Serialize();
         GameSocketIO.share.EmitBinary(bytes);
