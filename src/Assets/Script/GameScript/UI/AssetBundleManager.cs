@@ -344,6 +344,10 @@ public class AssetBundleManager : MonoBehaviour
 		if (state == BundleState.Loaded)
 		{
 			Logger.Out("already loaded ! ");
+			if (callback != null)
+			{
+				callback();
+			}
 			return;
 		}
 
