@@ -102,6 +102,7 @@ public class AudioManager : MonoBehaviour
 		if (!StateSettings.isSoundBGMOn)
 		{
 			m_AudioSource.volume = 0;
+			updateSoundEffectlist();
 			return;
 		}
 		
