@@ -115,7 +115,8 @@ public class GenericHelper: ScriptableObject
             {
                 if (null != coms[i]
                     &&!string.IsNullOrEmpty(childNames[j])
-                    && coms[i].name.CompareTo(childNames[j]) == 0)
+                    && coms[i].name.CompareTo(childNames[j]) == 0
+                    && !trans_dict.ContainsKey(childNames[j]))
                 {
                     trans_dict.Add(childNames[j], coms[i]);
                 }
@@ -435,7 +436,7 @@ public class GenericHelper: ScriptableObject
             tx.enabled = isvisible;
         }
 
-        SetEnableNGUIObjs(root, false);
+        SetEnableNGUIObjs(root, isvisible);
 
     }
 
@@ -518,7 +519,8 @@ public class GenericHelper: ScriptableObject
                 if (_str.StartsWith("\""))
                 {
                     int checkpos = -1;
-                    for (int i = 2; i < _str.Length; i++)
+                    bool matched = false;
+                    for (int i = 1; i < _str.Length; i++)
                     {
                         if (_str[i] == '"' && i - checkpos > 1)
                         {
@@ -528,7 +530,8 @@ public class GenericHelper: ScriptableObject
                                 string newstr = _str.Substring(1, i - 1);
                                 newstr = newstr.Replace("\"\"", "\"");
                                 row.Add(newstr);
-                                _str = _str.Remove(0, i + 1);
+                                _str = _str.Remove(0, Mathf.Min(i + 2, _str.Length));
+                                matched = true;
                                 break;
                             }
                             else
@@ -536,6 +539,11 @@ public class GenericHelper: ScriptableObject
                                 checkpos = i;
                             }
                         }
+                    }
+                    if (!matched)
+                    {
+                        row.Add(_str.Substring(1).Replace("\"\"", "\""));
+                        break;
                     }
                 }
                 else
