@@ -156,18 +156,19 @@ public class EventCallback : quicksdk.QuickSDKListener
 	
     IEnumerator payProduct(string sProductID,string des,int price)
     {
-        yield return m_wwwGetCpOrder;
+        WWW wwwGetCpOrder = m_wwwGetCpOrder;
+        yield return wwwGetCpOrder;
 
-        if (m_wwwGetCpOrder.error != null)
+        if (wwwGetCpOrder.error != null)
         {
-            Debug.LogWarning("fail to request: " + m_wwwGetCpOrder.error);
+            Debug.LogWarning("fail to request: " + wwwGetCpOrder.error);
         }
         else
         {
-            if (m_wwwGetCpOrder.isDone == true && m_wwwGetCpOrder.text != null)
+            if (wwwGetCpOrder.isDone == true && wwwGetCpOrder.text != null)
             {
-                Debug.LogWarning("server respon: " + m_wwwGetCpOrder.text);
-                JsonData jd = JsonMapper.ToObject(m_wwwGetCpOrder.text);
+                Debug.LogWarning("server respon: " + wwwGetCpOrder.text);
+                JsonData jd = JsonMapper.ToObject(wwwGetCpOrder.text);
                 string orderid = jd["orderId"].ToString();
                 string extrasParams = jd["extrasParams"].ToString();
                 int rt = (int)jd["rt"];
