@@ -540,6 +540,7 @@ public class MatchNoticeTests
 			Character c = session.World.CreatePlayer("pl", tutorialDone: true);
 			c.MatchEnrolled = true;
 			c.MatchRank[0] = 2;
+			c.MatchRank[1] = 1;
 			using (PlayerProcess player = OpenNotice(session, "pl"))
 			{
 				player.Run("click btnjiangpin");
@@ -558,6 +559,16 @@ public class MatchNoticeTests
 				Assert.Equal(1, c.MatchAward[0]);
 				player.Run("click BlackSprite");
 				Assert.DoesNotContain("GetRewardTips", player.Run("ui"));
+
+				// the final's tab claims the final's reward once the final is over
+				session.World.Match = MatchSchedule.From(DateTime.UtcNow.AddDays(-6.5));
+				player.Run("click jinji");
+				Assert.Contains("Scroll View2", player.Run("ui"));
+				player.Run("click btn_linqu");
+				ui = player.WaitFor("Amount1 [UILabel \"10000\"]");
+				Assert.Contains("Amount2 [UILabel \"200\"]", ui);
+				Assert.Equal(14000, c.Coin);
+				Assert.Equal(1, c.MatchAward[1]);
 			}
 		}
 	}

@@ -263,6 +263,9 @@ public class StateMatchNotice:SceneState
 		_objRewardIndex11 = GenericHelper.FindChildByName(_panelRewards, "jinji1",true);
 		_objRewardIndex20 = GenericHelper.FindChildByName(_panelRewards, "taotai",true);
 		_objRewardIndex21 = GenericHelper.FindChildByName(_panelRewards, "taotai1",true);
+		GenericHelper.NGUIOnClickSound(_objRewardIndex00,btnRewardsIndex0,"sound_001");
+		GenericHelper.NGUIOnClickSound(_objRewardIndex10,btnRewardsIndex1,"sound_001");
+		GenericHelper.NGUIOnClickSound(_objRewardIndex20,btnRewardsIndex2,"sound_001");
 		//滚动面板
 		_objScrollView1 = GenericHelper.FindChildByName(_panelRewards, "Scroll View1",true);
 		_objScrollView2 = GenericHelper.FindChildByName(_panelRewards, "Scroll View2",true);
