@@ -180,7 +180,8 @@ public class BulletFoodObj
                         Vector3 moveOffset = m_vDir * Time.deltaTime * m_fXSpeed;
                         m_objBulletFood.transform.position += moveOffset;
 
-                        if (Vector3.Distance(new Vector3(m_objBulletFood.transform.position.x, 0, m_objBulletFood.transform.position.z), new Vector3(m_vLastPosition.x, 0, m_vLastPosition.z)) < 0.5f)
+                        if (Vector3.Distance(new Vector3(m_objBulletFood.transform.position.x, 0, m_objBulletFood.transform.position.z), new Vector3(m_vLastPosition.x, 0, m_vLastPosition.z)) < 0.5f
+                            || Vector3.Distance(new Vector3(m_vOriPosition.x, 0, m_vOriPosition.z), new Vector3(m_objBulletFood.transform.position.x, 0, m_objBulletFood.transform.position.z)) >= m_fOriDistance)
                         {
                             m_objBulletFood.transform.position = new Vector3(m_vLastPosition.x, 0, m_vLastPosition.z);
                             bOver = true;
