@@ -23,6 +23,16 @@ public class TimerManager : MonoBehaviour
         StateCommon common = StateCommon.share;
         if (common == null || !common._blnShowTimer || common._matchTimer == null)
         {
+            if (timerange == 0)
+            {
+                // 比赛开始
+                if (common != null)
+                {
+                    common._blnShowTimer = false;
+                }
+                BattleStatus.IsShowTimer = false;
+                BattleStatus.IsMatchTime = true;
+            }
             return;
         }
 
