@@ -268,10 +268,18 @@ public class BattleCamera : BaseCamera
     public void ValueTo(Vector3 targetpos, float time, string callbackfunc, GameObject callbackobj)
     {
         iTween.ValueTo(get_gameobject, iTween.Hash("position", targetpos,
+                                                        "from", currentTarget.position,
+                                                        "to", targetpos,
+                                                        "onupdate", "OnValueToUpdate",
                                                         "time", time,
                                                         "EaseType", iTween.EaseType.linear,
                                                         "oncomplete", callbackfunc,
                                                         "oncompletetarget", callbackobj));
+    }
+
+    private void OnValueToUpdate(Vector3 pos)
+    {
+        currentTarget.position = pos;
     }
 
     public bool isChangeDistance = false;
