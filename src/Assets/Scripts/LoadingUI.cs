@@ -35,6 +35,10 @@ public class LoadingUI : MonoBehaviour
 					GameObject.DestroyImmediate (m_instance.gameObject);
 				yield break;
 			} else {
+				if (m_instance.IsGuide) {
+					m_instance.SetToClear();
+					yield break;
+				}
 				while (m_uiProgressBar != null && m_uiProgressBar.value < 1f)
 				{
 					yield return null;
