@@ -109,6 +109,7 @@ public class ChatSocketIO : MonoBehaviour
     public static void OnDisconnet(SocketIOEvent e)
     {
         Debug.LogError("SocketDisconnet");
+        share.mOpened = false;
         isneedreconnect = true;
     }
 
@@ -178,7 +179,10 @@ public class ChatSocketIO : MonoBehaviour
                 break;
             case EMsgID.WD_UPDATEROOMPLAYERSTATE:
                 {
-                    StateMatchRoom.Share.S2CUpdateRoomPlayerStateNotiy(e.rawdata);
+                    if (StateMatchRoom.Share != null)
+                    {
+                        StateMatchRoom.Share.S2CUpdateRoomPlayerStateNotiy(e.rawdata);
+                    }
                 }
                 break;
             case EMsgID.WD_ROOMCHAT:
@@ -201,6 +205,7 @@ public class ChatSocketIO : MonoBehaviour
     public static void OnError(SocketIOEvent e)
     {
         Debug.Log("[SocketIO] Error received: " + e.name + " " + e.data);
+        share.mOpened = false;
         isneedreconnect = true;
     }
 
