@@ -497,7 +497,7 @@ public class StateBattleFinish : SceneState
 		this.label_starNumber_cur.text = this.starNumber_cur.ToString();
 		if (BattleStatus.m_account != null && this.isrealup)
 		{
-			int num9 = (this.starNumber_cur <= gamesettle.TopStar) ? gamesettle.TopStar : this.starNumber_cur;
+			int num9 = (num8 <= gamesettle.TopStar) ? gamesettle.TopStar : num8;
 			int level = ConfigInfoManager.CfgInfoMgr.GetGradeIndexID(num9);
 			BattleStatus.m_account.SetLevel(level);
 		}
@@ -924,6 +924,10 @@ public class StateBattleFinish : SceneState
 			this.mWwwGetAttentionAndBan = new WWW(url, null, dictionary);
 			base.StartCoroutine(this.WwwGetList());
 		}
+		else
+		{
+			this.Init();
+		}
 	}
 
 	private IEnumerator WwwGetList()
@@ -950,8 +954,8 @@ public class StateBattleFinish : SceneState
 			{
 				this.attBanIDs.Add((int)jdBan[j]);
 			}
-			this.Init();
 		}
+		this.Init();
 		yield break;
 	}
 
