@@ -364,6 +364,8 @@ public class GiftTests
 				ShopSteps.Do(player, "click btn_duihuan", "DrawReward");
 				player.Run("click txt");
 				player.Run("type txt " + key);
+				// pressed twice before the answer
+				player.Run("click DrawReward");
 				string ui = ShopSteps.Do(player, "click DrawReward", "X500");
 				Assert.Contains("Icon [UISprite pet_bird_gold]", ui);
 				Assert.Contains("Icon [UISprite bean_small]", ui);

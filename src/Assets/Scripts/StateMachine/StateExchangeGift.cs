@@ -119,6 +119,9 @@ public class StateExchangeGift : SceneState
 
     void exchangeGift()
     {
+        if (m_wwwExchangeGift != null && !m_wwwExchangeGift.isDone)
+            return;
+
         if (GameEntry.m_sSession != string.Empty)
         {
             // send to server
@@ -143,16 +146,17 @@ public class StateExchangeGift : SceneState
 
     private IEnumerator ExchangeGiftToServer()
     {
-        yield return m_wwwExchangeGift;
-        if (m_wwwExchangeGift.error != null)
+        WWW wwwExchangeGift = m_wwwExchangeGift;
+        yield return wwwExchangeGift;
+        if (wwwExchangeGift.error != null)
         {
-            Debug.LogWarning("fail to request: " + m_wwwExchangeGift.error);
+            Debug.LogWarning("fail to request: " + wwwExchangeGift.error);
         }
         else
         {
-            if (m_wwwExchangeGift.isDone && m_wwwExchangeGift.text != null)
+            if (wwwExchangeGift.isDone && wwwExchangeGift.text != null)
             {
-                JsonData jd = JsonMapper.ToObject(m_wwwExchangeGift.text);
+                JsonData jd = JsonMapper.ToObject(wwwExchangeGift.text);
 
                 if (GameEntry.CheckLoginAnotherPlace(jd))
                     yield break;
