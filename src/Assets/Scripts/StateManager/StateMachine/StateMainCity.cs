@@ -634,6 +634,7 @@ public class StateMainCity : SceneState
         }
 
         isClickEvent = false;
+        origin = current;
 
         if (camera3D)
         {
@@ -1172,7 +1173,7 @@ public class StateMainCity : SceneState
     /// </summary>
     public void GetInviteToMatch()
     {
-        MessageBox.Create("裁判邀请您进入比赛", StaticString.yes, StaticString.no, null, null, 0);
+        MessageBox.Create("裁判邀请您进入比赛", StaticString.yes, StaticString.no, AcceptInvite, null, 0);
     }
 
     private void AcceptInvite()
