@@ -431,10 +431,14 @@ public class SocialTests
 		using (GameSession s = new GameSession())
 		{
 			Character alice = Player(s, "alice");
+			alice.TopTeamPoint = 11;
+			alice.TopEndlessPoint = 3;
 			Player(s, "bob");
 			using (PlayerProcess a = InCity(s, "alice"))
 			{
 				OpenProfile(a);
+				// the team battle's best mass: (points - 1)² + 10 grams
+				Assert.Contains("ItemScore [UILabel \"110克\"]", a.WaitFor("ItemScore"));
 				a.Run("type AllInfo/Name");
 				a.Run("click AllInfo/Name");
 				a.Run("key Return");

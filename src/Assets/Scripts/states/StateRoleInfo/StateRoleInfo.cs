@@ -1915,7 +1915,7 @@ public class StateRoleInfo : SceneState
                 this.CharacterBaseInfo.m_nTopSinglePoint = this.CharacterBaseInfo.m_nTopSinglePoint - 1;
                 this.CharacterBaseInfo.m_nTopSinglePoint = this.CharacterBaseInfo.m_nTopSinglePoint * this.CharacterBaseInfo.m_nTopSinglePoint + m_nPetMaxOnePage;
             }
-            mass = this.CharacterBaseInfo.m_nTopEndlessPoint;
+            mass = this.CharacterBaseInfo.m_nTopTeamPoint;
             if (mass != 0)
             {
                 mass -= 1;
