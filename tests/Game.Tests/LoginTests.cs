@@ -53,6 +53,14 @@ public class LoginTests
 				player.Run("wait 1");
 				Assert.Null(session.World.FindChannelAccount("quickSdk", "vet"));
 			}
+
+			// an older version: its parts are compared one by one (0.10.1 is below 1.0.0)
+			session.World.Version = "0.10.1";
+			session.World.CreatePlayer("vet", tutorialDone: true);
+			using (PlayerProcess player = session.StartPlayer("vet"))
+			{
+				Assert.Contains("ui_scene_home", player.WaitFor("ui_scene_home"));
+			}
 		}
 	}
 

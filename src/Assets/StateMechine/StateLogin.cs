@@ -770,6 +770,7 @@ public class StateLogin : SceneState
                         signDays = (int)jDataArray[0]["SignFlag"];
                     }
 
+                    BattleStatus.signDays.Clear();
                     count = System.DateTime.DaysInMonth(System.DateTime.Now.Year, System.DateTime.Now.Month) + 1;
                     for (int i = 1; i < count; i++)
                     {
@@ -807,6 +808,7 @@ public class StateLogin : SceneState
                     {
                         signBox = (int)jDataArray[0]["SignBox"];
                     }
+                    BattleStatus.signBox.Clear();
                     for (int i = 0; i < 3; i++)
                     {
                         BattleStatus.signBox.Add((signBox >> i) & 1);
@@ -1126,27 +1128,7 @@ public class StateLogin : SceneState
                         yield break;
                     }
 
-                    string[] t = sVersion.Split('.');
-                    int sv = 0;
-                    string svs = string.Empty;
-
-                    for (int i = 0; i < t.Length; ++i )
-                    {
-                        svs += t[i];
-                    }
-                    sv = int.Parse(svs);
-
-                    string[] t1 = ConfigInfoManager.CfgInfoMgr.m_GameSetting.VersionNumber.Split('.');
-                    int sv1 = 0;
-                    string svs1 = string.Empty;
-
-                    for (int i = 0; i < t1.Length; ++i )
-                    {
-                        svs1 += t1[i];
-                    }
-                    sv1 = int.Parse(svs1);
-
-                    if (sv > sv1 && nUpdate == 1)
+                    if (CompareVersion(sVersion, ConfigInfoManager.CfgInfoMgr.m_GameSetting.VersionNumber) > 0 && nUpdate == 1)
                     {
                         MessageBox.Create(StaticString.havenewversion, StaticString.yes, null, Application.Quit);
                     }
@@ -1358,5 +1340,20 @@ public class StateLogin : SceneState
         TimeSpan toNow = new TimeSpan(lTime);
         DateTime targetDt = dateTimeStart.Add(toNow);
         return targetDt;
+    }
+
+    private static int CompareVersion(string a, string b)
+    {
+        string[] pa = a.Split('.');
+        string[] pb = b.Split('.');
+        int n = Mathf.Max(pa.Length, pb.Length);
+        for (int i = 0; i < n; ++i)
+        {
+            int x = i < pa.Length ? int.Parse(pa[i]) : 0;
+            int y = i < pb.Length ? int.Parse(pb[i]) : 0;
+            if (x != y)
+                return x.CompareTo(y);
+        }
+        return 0;
     }
 }
