@@ -69,7 +69,6 @@ public class Config
 		{
 			iniDest = new Ini(path);           
         	IDDest = iniDest.GetInt("Version", "ID", 0);
-			return;
 		}
 
         byte[] bytes = null;
