@@ -145,7 +145,7 @@ public class RocketObj
                     Vector3 vec3Velocity = new Vector3(0, Time.deltaTime * _velocity, 0) + vec3Alpfall;
                     //飞行器加速度=飞行器2英里以外直飞目的地加速度
 
-					Vector3 v3Target = new Vector3(m_objTarget.transform.position.x, 0, m_objTarget.transform.position.z);
+					Vector3 v3Target = m_objTarget != null ? new Vector3(m_objTarget.transform.position.x, 0, m_objTarget.transform.position.z) : new Vector3(m_objRocket.transform.position.x, 0, m_objRocket.transform.position.z);
 					Vector3 v3Rocket = new Vector3(m_objRocket.transform.position.x, 0, m_objRocket.transform.position.z);
 					Vector3 v3Distance = (v3Target - v3Rocket) ;
 					
@@ -236,7 +236,7 @@ public class RocketObj
                 m_fTime = 0;
             }
 
-            if (distance <= 30.0f && m_nPlayerID == BattleManager.share.controllerPlayer.id)
+            if (distance <= 30.0f && BattleManager.share.controllerPlayer != null && m_nPlayerID == BattleManager.share.controllerPlayer.id)
             {
                 AnotherCamera.SetCameraTarget(m_objRocket, m_nRocketTarget);
             }
