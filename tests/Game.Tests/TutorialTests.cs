@@ -136,12 +136,12 @@ public sealed class Joypad
 		return m_player.Run("ui").Contains(text);
 	}
 
-	// the game measures the angle from a point one pixel above the pad's centre (MoveHelper.CalacAngle2)
+	// the knob as far from the pad's centre as the radius, at the heading seen through the camera's yaw
 	void Drag(float originX, float originY, float heading, float radius)
 	{
 		double a = (heading + CameraYaw) * Math.PI / 180.0;
 		float dx = (float)(radius * Math.Sin(a));
-		float dy = (float)(radius * Math.Cos(a)) + 1f;
+		float dy = (float)(radius * Math.Cos(a));
 		float len = (float)Math.Sqrt(dx * dx + dy * dy);
 		float k = len < KnobRadius ? 1f : KnobRadius / len;
 		m_knobX = dx * k;

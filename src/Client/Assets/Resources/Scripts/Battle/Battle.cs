@@ -30,14 +30,14 @@ public class MoveHelper
 	
 	public static float CalacAngleOfCenterInXZ(Vector3 center,Vector3 point)
 	{
-		Vector3 pos1 = new Vector3(0,0,1);
+		Vector3 pos1 = Vector3.zero;
 		Vector3 pos2 = point - center;
 		return CalacAngle2(pos1,pos2);
 	}
 	
 	public static float CalacAngleOfCenterInXY(Vector3 center,Vector3 point)
 	{
-		Vector3 pos1 = new Vector3(0,0,1);
+		Vector3 pos1 = Vector3.zero;
 		Vector3 center2 = new Vector3(center.x,0,center.y);
 		Vector3 point2 = new Vector3(point.x,0,point.y);
 		Vector3 pos2 = point2 - center2;
