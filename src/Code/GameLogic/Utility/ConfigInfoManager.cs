@@ -513,7 +513,7 @@ public class ConfigInfoManager
             newItem.Icon = (string)date_info[i]["Icon"];
             newItem.Name = (string)date_info[i]["Name"];
             newItem.Price = (int)date_info[i]["Price"];
-            newItem.Time = date_info[i]["Price"].IsLong ? (long)date_info[i]["Price"] : (int)date_info[i]["Price"];
+            newItem.Time = date_info[i]["Time"].IsLong ? (long)date_info[i]["Time"] : (int)date_info[i]["Time"];
             newItem.Type = (int)date_info[i]["Type"];
             m_ItemInfo.Add(newItem.Id, newItem);
         }
