@@ -118,6 +118,12 @@ public class SocialTests
 				string next = a.WaitFor("Label [UILabel \"2/2\"]");
 				Assert.Equal(new[] { "p1" }, RowNames(next, "UIGrid"));
 
+				// another sort starts again from the first page
+				a.Run("click popup_list");
+				string byState = a.WaitFor("Label [UILabel \"1/2\"]");
+				Assert.Contains("Label [UILabel \"1/2\"]", byState);
+				Assert.Equal(new[] { "p1", "p2", "p3", "p4", "p5", "p6", "p7", "p8" }, RowNames(byState, "UIGrid"));
+
 				a.Run("click Sprite_btn");
 				string mutual = a.WaitFor("amount_num [UILabel \"1\"]");
 				Assert.Equal(new[] { "p2" }, RowNames(mutual, "UIGrid"));

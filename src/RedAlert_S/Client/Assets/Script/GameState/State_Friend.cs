@@ -449,6 +449,7 @@ public class StateFriend : SceneState
             order = 2;
         }
         loveorder = order;
+        loveNextOffset = 0;
         QuestGetList(0, order);
     }
 
@@ -472,6 +473,7 @@ public class StateFriend : SceneState
             order = 4;
         }
         fansorder = order;
+        fansNextOffset = 0;
         QuestGetList(0, order);
     }
 
@@ -747,6 +749,7 @@ public class StateFriend : SceneState
     void OnLove(GameObject go)
     {
         ToOption(OptionType.Love);
+        loveNextOffset = 0;
 
         GameObject lovepaixu = GenericHelper.FindChildByName(LoveOption, "paixu", true);
         GameObject lovelist = GenericHelper.FindChildByName(lovepaixu, "popup_list", true);
@@ -767,6 +770,7 @@ public class StateFriend : SceneState
     void OnFans(GameObject go)
     {
         ToOption(OptionType.Fans);
+        fansNextOffset = 0;
         GameObject fanspaixu = GenericHelper.FindChildByName(FansOption, "paixu", true);
         GameObject fanslist = GenericHelper.FindChildByName(fanspaixu, "popup_list", true);
         UIPopupList popuplist = fanslist.GetComponent<UIPopupList>();
@@ -786,6 +790,7 @@ public class StateFriend : SceneState
     void OnBlack(GameObject go)
     {
         ToOption(OptionType.black);
+        BlackNextOffset = 0;
         QuestGetList(0, 0);
     }
 
