@@ -117,6 +117,7 @@ public abstract class BasePlayer : MonoBehaviour
 		DeltaDeg = 0;
 		curdeg = FaceToDeg;
 		transform.eulerAngles = new Vector3 (m_fDegInX , curdeg, 0);
+		Fineldeg = curdeg;
 	}
 
 	public void MoveTo(Vector3 target)
