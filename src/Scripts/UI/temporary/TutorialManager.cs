@@ -549,6 +549,7 @@ public class TutorialManager : MonoBehaviour {
         if (m_wwwSetConfigFlag.error != null)
         {
             Debug.LogWarning("fail to request: " + m_wwwSetConfigFlag.error);
+            m_bSaveing = false;
         }
         else if (m_wwwSetConfigFlag.isDone)
         {
