@@ -284,10 +284,12 @@ public class AsyncSceneLoader : MonoBehaviour
 			{
 				Debug.LogError("Can not find zone");
 			}
+			else
+			{
+				zone.id = 1;
 
-			zone.id = 1;
-
-			LevelManager.share.AddZone(zone);
+				LevelManager.share.AddZone(zone);
+			}
 		}
 
 		Renderer[] lstr = content.GetComponentsInChildren<Renderer>(true);
