@@ -78,6 +78,7 @@ public class StateSignin : SceneState
 	string SetResignin = "/game/town/resignin";
 	string getSignbox = "/game/town/getsignbox";
 	WWW mWwwTodaySignin;
+	bool mTodaySigninPending = false;
 	WWW mWwwSetResignin;
 	WWW mWwwGetSignbox;
 	#endregion
@@ -776,6 +777,10 @@ public class StateSignin : SceneState
 	// 请求当天签到服务器接口
 	private void TodaySignedinToServer(GameObject go)
 	{
+		if (mTodaySigninPending) {
+			return ;
+		}
+
 		if (GameEntry.m_sSession != string.Empty)
 		{
 			Dictionary<string, string> headers = new Dictionary<string, string>();
@@ -787,6 +792,7 @@ public class StateSignin : SceneState
 
 			string url = "http://" + GameEntry.m_sTownServerIp + ":" + GameEntry.m_nTownServerPort.ToString() + todaySignin;
 			mWwwTodaySignin =new WWW(url,postData,headers);
+			mTodaySigninPending = true;
 			
 			StartCoroutine(TodaySignedinAfterToServer(go));
 		}
@@ -800,6 +806,7 @@ public class StateSignin : SceneState
 	private IEnumerator TodaySignedinAfterToServer(GameObject go)
 	{
 		yield return mWwwTodaySignin;
+		mTodaySigninPending = false;
 		if(mWwwTodaySignin.error != null)
 		{
 			Debug.LogWarning("fail to request: "+ mWwwTodaySignin.error);
@@ -1326,6 +1333,7 @@ public class StateSignin : SceneState
 	{
 		fundDays = 0;
 		missDays = 0;
+		mTodaySigninPending = false;
 	}
 
 	public override void OnLeave()

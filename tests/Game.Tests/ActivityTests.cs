@@ -74,6 +74,8 @@ public class ActivityTests
 				player.Run("click Signin");
 				player.WaitFor("ui_scene_signin", 30);
 				player.Run("click ui_scene_signin(Clone)/Signin");
+				// a second tap before the answer
+				player.Run("click ui_scene_signin(Clone)/Signin");
 				string ui = player.WaitFor("Signed in: 1 days", 30);
 
 				Assert.Contains("Signed in: 1 days", ui);
