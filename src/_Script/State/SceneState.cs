@@ -88,7 +88,7 @@ public class SceneState : MonoBehaviour
     /// </summary>
     public void RemoveChildren()
     {
-        mCurrent = null;
+        ChangeState(null);
 
         List<GameObject> children = new List<GameObject>();
         for (int i = 0; i < transform.childCount; ++i)
