@@ -163,6 +163,7 @@ public class StateMatchLobby : SceneState
                 _matchliststate0[i].state1.SetActive(false);
                 _matchliststate0[i].state2.SetActive(true);
             }
+            _matchliststate0[i].index = _matchlist.Count;
             _matchlist.Add(_matchliststate0[i]);
         }
         for (int i = 0; i < _matchliststate1.Count; i++)
@@ -203,6 +204,7 @@ public class StateMatchLobby : SceneState
                 _matchliststate1[i].state1.SetActive(false);
                 _matchliststate1[i].state2.SetActive(true);
             }
+            _matchliststate1[i].index = _matchlist.Count;
             _matchlist.Add(_matchliststate1[i]);
         }
         for (int i = 0; i < _matchliststate2.Count; i++)
@@ -243,6 +245,7 @@ public class StateMatchLobby : SceneState
                 _matchliststate2[i].state1.SetActive(false);
                 _matchliststate2[i].state2.SetActive(true);
             }
+            _matchliststate2[i].index = _matchlist.Count;
             _matchlist.Add(_matchliststate2[i]);
         }
         _matchUIGrid.GetComponent<UIGrid>().repositionNow = true;
