@@ -1364,7 +1364,7 @@ public class BattlePlayer : BasePlayer
         for (int i = 0; i < childTransforms.Length; i++)
         {
             Transform childTransform = childTransforms[i];
-            if (childTransform.name.Contains(prefix_particale) && childTransform.name != go.name)
+            if (childTransform.name.Contains(prefix_particale) && childTransform.name != go.name && !HasMatchingAncestor(childTransform, go.transform, prefix_particale))
             {
                 index = ScaleRingParticle(childTransform.gameObject, prefix_particale, scale, startsizelist, index, radiussizelist, index1, speedsizelist, index2);
             }
@@ -1373,6 +1373,18 @@ public class BattlePlayer : BasePlayer
         return index;
     }
     
+    private static bool HasMatchingAncestor(Transform t, Transform root, string prefix)
+    {
+        for (Transform p = t.parent; p != null && p != root; p = p.parent)
+        {
+            if (p.name.Contains(prefix) && p.name != root.name)
+            {
+                return true;
+            }
+        }
+        return false;
+    }
+
     public void PlayFxEat()
     {
         fxEatPlayTime = 1.5f;
