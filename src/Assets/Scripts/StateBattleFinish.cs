@@ -303,8 +303,8 @@ public class StateBattleFinish : SceneState
 		}
 		else
 		{
-			int num2 = gamesettle.Rank / 10;
-			int num3 = gamesettle.Rank % 10;
+			int rankTens = gamesettle.Rank / 10;
+			int rankUnits = gamesettle.Rank % 10;
 			GameObject gameObject9 = GenericHelper.FindChildByName(this.ui_ranking, "UnderTen", true);
 			if (gameObject9)
 			{
@@ -312,12 +312,12 @@ public class StateBattleFinish : SceneState
 				UISprite uISprite3 = GenericHelper.FindChildWidgetByName<UISprite>(gameObject9, "First", true);
 				if (uISprite3)
 				{
-					uISprite3.spriteName = "num01_" + num2;
+					uISprite3.spriteName = "num01_" + rankTens;
 				}
 				UISprite uISprite4 = GenericHelper.FindChildWidgetByName<UISprite>(gameObject9, "Second", true);
 				if (uISprite4)
 				{
-					uISprite4.spriteName = "num01_" + num3;
+					uISprite4.spriteName = "num01_" + rankUnits;
 				}
 			}
 		}
@@ -376,22 +376,22 @@ public class StateBattleFinish : SceneState
 			list.Add(gameObject16);
 			list.Add(gameObject17);
 			list.Add(gameObject18);
-			int num4 = BattleStatus.gamesettle.settleplayer.Count;
-			if (num4 > 3)
+			int playerCount = BattleStatus.gamesettle.settleplayer.Count;
+			if (playerCount > 3)
 			{
-				num4 = 3;
+				playerCount = 3;
 			}
-			for (int j = 0; j < num4; j++)
+			for (int j = 0; j < playerCount; j++)
 			{
 				int skin = BattleStatus.gamesettle.settleplayer[j].Skin;
 				int pet = BattleStatus.gamesettle.settleplayer[j].Pet;
-				int num5 = pet % StaticInt.PetID;
-				num5 *= 10;
-				num5 += skin + StaticInt.PetID;
+				int skinID = pet % StaticInt.PetID;
+				skinID *= 10;
+				skinID += skin + StaticInt.PetID;
 				string modelName = ConfigInfoManager.CfgInfoMgr.GetPetModelName(pet);
 				string unitySkin = null;
 				SkinConfig skinConfig;
-				if (ConfigInfoManager.CfgInfoMgr.m_SkinInfo.TryGetValue(num5, out skinConfig) && skinConfig != null)
+				if (ConfigInfoManager.CfgInfoMgr.m_SkinInfo.TryGetValue(skinID, out skinConfig) && skinConfig != null)
 				{
 					unitySkin = modelName;
 					modelName = skinConfig.ModelName;
@@ -466,16 +466,16 @@ public class StateBattleFinish : SceneState
 		this.isup = false;
 		this.isdown = false;
 		this.isrealup = false;
-		int num8 = this.starNumber_cur + this.starNumber_get;
-		if (num8 >= nextNeedStarNumCorrect)
+		int starNumber_new = this.starNumber_cur + this.starNumber_get;
+		if (starNumber_new >= nextNeedStarNumCorrect)
 		{
 			this.isup = true;
-			if (num8 > gamesettle.TopStar)
+			if (starNumber_new > gamesettle.TopStar)
 			{
 				this.isrealup = true;
 			}
 		}
-		else if (num8 < needStarNumCorrect)
+		else if (starNumber_new < needStarNumCorrect)
 		{
 			this.isdown = true;
 		}
@@ -497,8 +497,8 @@ public class StateBattleFinish : SceneState
 		this.label_starNumber_cur.text = this.starNumber_cur.ToString();
 		if (BattleStatus.m_account != null && this.isrealup)
 		{
-			int num9 = (num8 <= gamesettle.TopStar) ? gamesettle.TopStar : num8;
-			int level = ConfigInfoManager.CfgInfoMgr.GetGradeIndexID(num9);
+			int topStar = (starNumber_new <= gamesettle.TopStar) ? gamesettle.TopStar : starNumber_new;
+			int level = ConfigInfoManager.CfgInfoMgr.GetGradeIndexID(topStar);
 			BattleStatus.m_account.SetLevel(level);
 		}
 	}
@@ -521,14 +521,14 @@ public class StateBattleFinish : SceneState
 		UILabel uILabel7 = GenericHelper.FindChildWidgetByName<UILabel>(item, "huanle", true);
 		GameObject exp = GenericHelper.FindChildByName(item, "ui_effect_rank", true);
 		uILabel.text = rank.ToString();
-		float num = 1f;
-		float num2 = 1f;
+		float ticketRate = 1f;
+		float coinRate = 1f;
 		VipObbelorConfig vipObbelorConfig;
 		ConfigInfoManager.CfgInfoMgr.m_VipObbelorInfo.TryGetValue(BattleStatus.ObbelorUserType, out vipObbelorConfig);
 		if (vipObbelorConfig != null)
 		{
-			num += (float)vipObbelorConfig.IB_ticket_add / 100f;
-			num2 += (float)vipObbelorConfig.IB_Dimensity_add / 100f;
+			ticketRate += (float)vipObbelorConfig.IB_ticket_add / 100f;
+			coinRate += (float)vipObbelorConfig.IB_Dimensity_add / 100f;
 		}
 		if (uILabel7)
 		{
@@ -536,8 +536,8 @@ public class StateBattleFinish : SceneState
 			{
 				if (BattleManager.m_nBattleType == BattleManager.BATTLE_TYPE.BT_ITEM)
 				{
-					int num3 = Mathf.FloorToInt((float)pi.Ticket * num);
-					uILabel7.text = num3.ToString();
+					int ticket = Mathf.FloorToInt((float)pi.Ticket * ticketRate);
+					uILabel7.text = ticket.ToString();
 				}
 				else
 				{
@@ -568,8 +568,8 @@ public class StateBattleFinish : SceneState
 		{
 			if (BattleManager.m_nBattleType == BattleManager.BATTLE_TYPE.BT_ITEM)
 			{
-				int num4 = Mathf.FloorToInt((float)pi.Coin * num2);
-				uILabel6.text = num4.ToString();
+				int coin = Mathf.FloorToInt((float)pi.Coin * coinRate);
+				uILabel6.text = coin.ToString();
 			}
 			else if (BattleManager.m_nBattleType == BattleManager.BATTLE_TYPE.BT_MATCH || BattleManager.m_nBattleType == BattleManager.BATTLE_TYPE.BT_RANK)
 			{
@@ -592,28 +592,28 @@ public class StateBattleFinish : SceneState
 		{
 			TDGAVirtualCurrency.OnReward((long)pi.Coin, StaticString.Fight1GetCoin);
 		}
-		int num5 = pi.TotalMass;
-		if (num5 <= 0)
+		int mass = pi.TotalMass;
+		if (mass <= 0)
 		{
-			num5 = 0;
+			mass = 0;
 		}
-		num5--;
-		num5 *= num5;
-		num5 += 10;
+		mass--;
+		mass *= mass;
+		mass += 10;
 		string text = string.Empty;
-		if (num5 < 1000)
+		if (mass < 1000)
 		{
-			text = num5.ToString() + "克";
+			text = mass.ToString() + "克";
 		}
-		else if (num5 < 1000000)
+		else if (mass < 1000000)
 		{
-			double num6 = (double)(num5 / 1000);
-			text = Math.Round(num6).ToString() + "千克";
+			double kilograms = (double)(mass / 1000);
+			text = Math.Round(kilograms).ToString() + "千克";
 		}
 		else
 		{
-			double num7 = (double)(num5 / 1000000);
-			text = Math.Round(num7).ToString() + "吨";
+			double tons = (double)(mass / 1000000);
+			text = Math.Round(tons).ToString() + "吨";
 		}
 		if (BattleManager.m_nBattleType == BattleManager.BATTLE_TYPE.BT_MATCH || BattleManager.m_nBattleType == BattleManager.BATTLE_TYPE.BT_RANK)
 		{
@@ -631,12 +631,12 @@ public class StateBattleFinish : SceneState
 			{
 				gameObject.SetActive(true);
 			}
-			int num8 = Mathf.FloorToInt((float)pi.Coin * num2);
+			int addCoin = Mathf.FloorToInt((float)pi.Coin * coinRate);
 			if (BattleManager.m_nBattleType == BattleManager.BATTLE_TYPE.BT_MATCH || BattleManager.m_nBattleType == BattleManager.BATTLE_TYPE.BT_RANK)
 			{
-				num8 = 0;
+				addCoin = 0;
 			}
-			BattleStatus.mSelfCharacterBaseInfo.m_nCoin += num8;
+			BattleStatus.mSelfCharacterBaseInfo.m_nCoin += addCoin;
 			attention.SetActive(false);
 			if (exp)
 			{
@@ -693,30 +693,30 @@ public class StateBattleFinish : SceneState
 		uILabel2.text = pi.Name;
 		uILabel3.text = pi.Area;
 		uILabel5.text = pi.TotalEat.ToString();
-		int num = pi.TotalMass;
-		if (num <= 0)
+		int mass = pi.TotalMass;
+		if (mass <= 0)
 		{
-			num = 0;
+			mass = 0;
 		}
-		num--;
-		num *= num;
-		num += 10;
-		uILabel4.text = num.ToString();
-		int num2 = 180 / teamRank * num;
-		float num3 = (float)(num2 / 100000) + 5f;
-		num2 = Mathf.CeilToInt(num3);
+		mass--;
+		mass *= mass;
+		mass += 10;
+		uILabel4.text = mass.ToString();
+		int coin = 180 / teamRank * mass;
+		float coinFloat = (float)(coin / 100000) + 5f;
+		coin = Mathf.CeilToInt(coinFloat);
 		if (BattleManager.m_nBattleType == BattleManager.BATTLE_TYPE.BT_MATCH)
 		{
-			num2 = 0;
+			coin = 0;
 		}
-		uILabel6.text = num2.ToString();
+		uILabel6.text = coin.ToString();
 		GameObject attention = GenericHelper.FindChildByName(item, "btn_attention", true);
 		if (isMe)
 		{
 			if (!hasMe)
 			{
-				BattleStatus.mSelfCharacterBaseInfo.m_nCoin += num2;
-				TDGAVirtualCurrency.OnReward((long)num2, StaticString.Fight2GetCoin);
+				BattleStatus.mSelfCharacterBaseInfo.m_nCoin += coin;
+				TDGAVirtualCurrency.OnReward((long)coin, StaticString.Fight2GetCoin);
 			}
 			attention.SetActive(false);
 		}
