@@ -33,8 +33,8 @@ public static class City
 			player.Run("wait 0.25");
 	}
 
-	// no exception in the players' logs; a failure prints each with its whole stack, leaving out a screen of
-	// another issue whose view is not in the project yet
+	// no exception in the players' logs; a failure prints each with its whole stack, leaving out one that
+	// follows a screen whose view could not be loaded
 	public static void NoExceptions(params PlayerProcess[] players)
 	{
 		List<string> found = new List<string>();
