@@ -48,6 +48,7 @@ public class StateBattleMain : SceneState {
 	
 	public override void OnLeave() {
 
+        StopCoroutine("SetEaterName");
         ClearUI();
 
 
