@@ -374,6 +374,10 @@ public class TutorialTests
 			using (PlayerProcess player = session.StartPlayer("newbie"))
 			{
 				// TS_18 the item arena, TS_19 its tips (four pages), TS_20 an item battle, TS_21 a last line
+				// the city's tutorial set-up ends by clearing the loading screen; it opens the arena again for a step
+				// tapped before that
+				player.WaitFor("You have enough stars for item battles!", 20);
+				Assert.DoesNotContain("loading ui", player.WaitGone("loading ui"));
 				string ui = Tutorial.CityStep(player, "You have enough stars for item battles!", "Items help you in battle.");
 				Assert.Contains("ui_scene_prop(Clone)", ui);
 				ui = Tutorial.CityStep(player, "Items help you in battle.", "ItemBattleTutorialTips");
