@@ -422,7 +422,8 @@ public class MatchNoticeTests
 			{
 				string[][] popups = { new[] { "btnbaoming", "baoming", "baomingbg" }, new[] { "btnjiangpin", "jiangpin", "SceneBackground2" },
 					new[] { "btnhelp", "uihelp", "btn_helpclose" } };
-				string ui = player.Run("ui");
+				// the sign-up button shows once the server has told the match's phase
+				string ui = player.WaitFor("btnbaoming");
 				Assert.DoesNotContain("GetRewardTips", ui);
 				foreach (string[] popup in popups)
 				{
