@@ -21,31 +21,26 @@ public class TimerManager : MonoBehaviour
         }
 
         StateCommon common = StateCommon.share;
-        if (common == null || !common._blnShowTimer || common._matchTimer == null)
+        if (common != null && common._blnShowTimer && common._matchTimer != null)
         {
-            if (timerange == 0)
+            if (timerange > 0)
             {
-                // 比赛开始
-                if (common != null)
-                {
-                    common._blnShowTimer = false;
-                }
-                BattleStatus.IsShowTimer = false;
-                BattleStatus.IsMatchTime = true;
+                common._matchTimer.text = CountdownTimer.TransformSecToTime((int)(timerange / 1000));
             }
-            return;
+            else
+            {
+                common._matchTimer.text = string.Empty;
+                common._matchTimer.gameObject.SetActive(false);
+            }
         }
 
-        if (timerange > 0)
-        {
-            common._matchTimer.text = CountdownTimer.TransformSecToTime((int)(timerange / 1000));
-        }
-        else
+        if (timerange == 0)
         {
             // 比赛开始
-            common._matchTimer.text = string.Empty;
-            common._matchTimer.gameObject.SetActive(false);
-            common._blnShowTimer = false;
+            if (common != null)
+            {
+                common._blnShowTimer = false;
+            }
             BattleStatus.IsShowTimer = false;
             BattleStatus.IsMatchTime = true;
         }
