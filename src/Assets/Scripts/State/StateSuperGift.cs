@@ -41,6 +41,8 @@ public class StateSuperGift : SceneState
     void CreateUI()
     {
         CreateUIRoot("ui_scene_superGift");
+        GameObject btnClose = GenericHelper.FindChildByName(mUIRoot, "di_black", true);
+        GenericHelper.NGUIOnClickSound(btnClose, ToMainCity, "sound_001");
     }
     private const string m_sGetChrUrl = "/game/town/getgeneralinfo";
     private WWW m_wwwGetCharacter;
@@ -253,9 +255,6 @@ public class StateSuperGift : SceneState
                     {
                         GetRewardTicketFromServer(1);
                     }, "sound_001");
-
-                    GameObject btnClose = GenericHelper.FindChildByName(mUIRoot, "di_black", true);
-                    GenericHelper.NGUIOnClickSound(btnClose, ToMainCity, "sound_001");
 
                     getRewardTips = GenericHelper.FindChildByName(mUIRoot, "GetRewardTips", true);
                     getRewardTips.SetActive(false);
