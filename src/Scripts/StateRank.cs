@@ -130,6 +130,9 @@ public class StateRank : SceneState
     void CreateUI()
     {
         CreateUIRoot("ui_scene_rankList");
+        //右上角的关闭
+        GameObject closeBtn = GenericHelper.FindChildByName(mUIRoot, "btn_close");
+        GenericHelper.NGUIOnClickSound(closeBtn, ToMainCity);
     }
 
     void GetMyInfo()
@@ -207,11 +210,7 @@ public class StateRank : SceneState
     //初始化选项  添加回调函数
     void Init()
     {
-        #region 右上角的关闭,段位,游戏局数,游戏总积分,宠物粉丝数,玩家关注数
-        //获取资源
-        GameObject closeBtn = GenericHelper.FindChildByName(mUIRoot, "btn_close");
-        GenericHelper.NGUIOnClickSound(closeBtn, ToMainCity);
-
+        #region 段位,游戏局数,游戏总积分,宠物粉丝数,玩家关注数
         //绑定回调函数并且存储到List中
         GameObject btnLevel = GenericHelper.FindChildByName(mUIRoot, "Level");
         GenericHelper.NGUIOnClickSound(btnLevel, ShowLevel);
@@ -1319,9 +1318,9 @@ public class StateRank : SceneState
 
                 //播放动画
                 Animation animation = objNewPet.GetComponent<Animation>();
-                animation.Play("walk");
                 if (animation != null)
                 {
+                    animation.Play("walk");
                     animation.wrapMode = WrapMode.Loop;
                 }
 

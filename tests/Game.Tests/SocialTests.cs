@@ -400,6 +400,15 @@ public class SocialTests
 				string games = a.WaitFor("Label [UILabel \"9场\"]");
 				Assert.Equal(new[] { "carol", "alice", "bob" }, RowNames(games, "UIGrid"));
 				Assert.Contains("Rank [UILabel \"2\"]\n", games.Substring(games.IndexOf("MyTemplate")));
+
+				// a list the server does not give still closes
+				a.Run("click btn_close");
+				a.WaitGone("ui_scene_rankList");
+				s.Server.Town.Route("/game/town/getshopitem", (req, acc, ch) => Answer.Rt(1, "no list"));
+				a.Run("click btn_rank");
+				a.WaitGone("ui_fx_loading");
+				a.Run("click btn_close");
+				Assert.DoesNotContain("ui_scene_rankList", a.WaitGone("ui_scene_rankList"));
 				AssertNoException(a, "StateRank");
 			}
 		}
