@@ -199,7 +199,8 @@ public class StatePrivateChat : SceneState
         UIPanel panel = scrollView.GetComponent<UIPanel>();
         panel.clipOffset = Vector2.zero;
         ShowMoreFunction(false);
-        StartCoroutine( InitChatGridForInputChange());
+        StopCoroutine("InitChatGridForInputChange");
+        StartCoroutine("InitChatGridForInputChange");
     }
 
     private IEnumerator InitChatGridForInputChange()

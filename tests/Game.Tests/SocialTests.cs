@@ -342,6 +342,11 @@ public class SocialTests
 				a.Run("click msgbox_yes");
 				Assert.DoesNotContain("Content [UILabel \"hello\"]", a.WaitFor("ChatScrollView"));
 				Assert.Single(alice.HiddenChats);
+				// two keys typed in the search box at once list the partner once
+				a.Run("type search_rs " + bob.Pid.ToString().Substring(0, 1));
+				a.Run("type search_rs " + bob.Pid);
+				a.Run("wait 0.3");
+				Assert.Equal(new[] { "bob" }, RowNames(a.Run("ui"), "FriendUIGrid"));
 				a.Run("click btn_close");
 				Eventually(a, () => alice.ChatTop.Contains(bob.Pid) && alice.ChatIgnore.Contains(bob.Pid));
 				AssertNoException(a, "StatePrivateChat");
