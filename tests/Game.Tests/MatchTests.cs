@@ -719,7 +719,7 @@ public class TeamBattleTests
 		using (GameSession session = new GameSession())
 		{
 			session.World.BattleSeconds = 10;
-			session.World.BattleBots = 0;
+			session.World.BattleBots = 1;
 			Character alice = Teammate(session, "alice");
 			Character bob = Teammate(session, "bob");
 			using (PlayerProcess a = EnterCity(session, "alice"))
@@ -734,6 +734,11 @@ public class TeamBattleTests
 					room = session.World.BattleRooms.Values.Single();
 				Assert.Equal(1, room.Type);
 				Assert.Equal(new[] { alice.Pid, alice.Pid }, room.Fighters.Where(f => !f.IsBot).Select(f => f.TeamID));
+				// the rival's name plate names its own team, not ours
+				string plate = "Name [UILabel \"[32FD00ff]" + room.Fighters.Single(f => f.IsBot).Name + "\"]\n";
+				string plates = b.WaitFor(plate);
+				Assert.Contains(plate, plates);
+				Assert.DoesNotContain(plate + "      TeamName [UILabel \"[32FD00ff]alice\"]", plates);
 
 				string ui = b.WaitFor("ui_scene_rank", 20);
 				Assert.Contains("Template_MyItem", ui);

@@ -558,7 +558,7 @@ public class BattlePlayer : BasePlayer
                     string sTeamName = string.Empty;
                     foreach( ProtoLib.TeamInfo ti in BattleManager.share.teamInfo )
                     {
-                        if( ti.ID == BattleManager.mEnterGameData.TeamID )
+                        if( ti.ID == mCellData.parent.teamid )
                         {
                             sTeamName = ti.Name.ToString();
                         }
