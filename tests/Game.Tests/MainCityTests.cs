@@ -187,6 +187,30 @@ public class MainCityTests
 	}
 
 	[Fact]
+	public void ItemArenaAndGiftTempleWhoseInfoTheServerRefusesStillClose()
+	{
+		using (GameSession session = new GameSession())
+		{
+			session.World.CreatePlayer("vet", tutorialDone: true).Star = 100;
+			using (PlayerProcess player = City.Enter(session, "vet"))
+			{
+				City.Free(player);
+				session.Server.Town.Route("/game/town/itembattleinfo", (req, a, c) => Answer.Rt(1, "no info"));
+				session.Server.Town.Route("/game/town/ticketrewardinfo", (req, a, c) => Answer.Rt(1, "no offer"));
+				player.Run("tap pvp");
+				player.Run("click Btn_close");
+				Assert.DoesNotContain("ui_scene_prop", player.WaitGone("ui_scene_prop"));
+
+				player.Run("tap Map_Zhucheng_liwuhe");
+				player.WaitFor(StaticString.noSuperGiftData);
+				player.Run("click di_black");
+				Assert.DoesNotContain("ui_scene_superGift", player.WaitGone("ui_scene_superGift"));
+				City.NoExceptions(player);
+			}
+		}
+	}
+
+	[Fact]
 	public void HudButtonsCollapseAndExpand()
 	{
 		using (GameSession session = new GameSession())

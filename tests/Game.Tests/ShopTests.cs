@@ -352,23 +352,6 @@ public class GiftTests
 	}
 
 	[Fact]
-	public void SuperGiftWhoseOfferIsNotReadStillCloses()
-	{
-		using (GameSession session = new GameSession())
-		{
-			Character c = session.World.CreatePlayer("closer", tutorialDone: true);
-			c.Star = 100;
-			using (PlayerProcess player = ShopSteps.EnterCity(session, "closer"))
-			{
-				session.Server.Town.Route("/game/town/ticketrewardinfo", (req, a, ch) => Answer.Rt(1, "no offer"));
-				ShopSteps.Do(player, "tap Map_Zhucheng_liwuhe", StaticString.noSuperGiftData);
-				player.Run("click di_black");
-				Assert.DoesNotContain("ui_scene_superGift", player.WaitGone("ui_scene_superGift"));
-			}
-		}
-	}
-
-	[Fact]
 	public void GiftCodeRedeemsOnceAndIsRefusedTheSecondTime()
 	{
 		using (GameSession session = new GameSession())

@@ -75,6 +75,8 @@ public class StateProp : SceneState {
 	void CreateUI()
 	{
 		CreateUIRoot ("ui_scene_prop");
+		GameObject btn_close = GenericHelper.FindChildByName (mUIRoot, "Btn_close", false);
+		GenericHelper.NGUIOnClickSound (btn_close, ToMainCity);
 
 		m_objItemBattle = GenericHelper.FindChildByName(mUIRoot, "ItemBattleTutorialTips", true);
 		m_objItemBattle.SetActive(false);
@@ -117,10 +119,7 @@ public class StateProp : SceneState {
 				GameObject uiGrid = GenericHelper.FindChildByName (mUIRoot, "UIGrid", true);
 				grid = uiGrid.GetComponent<UIGrid> ();
 				template = ResManager.LoadNGUIRes ("ui_prop_template");
-           
-				GameObject btn_close = GenericHelper.FindChildByName (mUIRoot, "Btn_close", false);
-				GenericHelper.NGUIOnClickSound (btn_close, ToMainCity);
-				
+
 				GameObject rank = GenericHelper.FindChildByName (mUIRoot, "Rank", false);
 				GenericHelper.NGUIOnClickSound (rank, ToRankList);
 
