@@ -27,12 +27,13 @@ public class BattleTests
 				BattleRoom room = Room(session);
 				lock (room.Lock)
 					Me(session).SafeUntil = room.Now + 60;
+				// the room's clock is read closely, so a slow answer of the player does not eat the last 0.8 s
 				while (true)
 				{
 					lock (room.Lock)
 						if (room.Now >= room.Seconds - 0.8)
 							break;
-					player.Run("wait 0.1");
+					Thread.Sleep(10);
 				}
 				// a big bot beside the player, no trap to split it: the eaten cell still moves onto it when the settle comes
 				lock (room.Lock)
