@@ -381,6 +381,8 @@ public class StateRank : SceneState
                     UILabel uiFollowButtonlbl = GenericHelper.FindChildWidgetByName<UILabel>(objFollowButton, "Label");
                     if (uiFollowButtonlbl != null)
                     {
+                        //已关注或已拉黑时点击无效，不沿用上一张名片的关注
+                        GenericHelper.NGUIOnClickSound(objFollowButton, (GameObject tem) => { });
                         if (info.isFriend == 0)
                         {
                             uiFollowButtonlbl.text = StaticString.addattention;

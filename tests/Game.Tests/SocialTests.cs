@@ -426,12 +426,28 @@ public class SocialTests
 		{
 			Character alice = Player(s, "alice");
 			Character bob = Player(s, "bob");
+			Character carol = Player(s, "carol");
 			lock (s.World.Lock)
+			{
 				bob.Star = 100;
+				carol.Star = 60;
+				alice.Attentions.Add(carol.Pid);
+			}
 			using (PlayerProcess a = InCity(s, "alice"))
 			{
 				a.Run("click btn_rank");
 				a.WaitFor("Name [UILabel \"bob\"]");
+				// the card of a player followed already does not follow the player of the card before it
+				a.Run("click UIGrid/Template_Item(Clone)/HeadIcon");
+				a.WaitFor("NickName [UILabel \"bob\"]");
+				a.Run("click BlackBG");
+				a.Run("click UIGrid/Template_Item(Clone)/HeadIcon#2");
+				Assert.Contains("NickName [UILabel \"carol\"]", a.WaitFor("NickName [UILabel \"carol\"]"));
+				a.Run("click FollowButton");
+				a.Run("wait 0.5");
+				Assert.DoesNotContain(bob.Pid, alice.Attentions);
+				a.Run("click BlackBG");
+
 				a.Run("click UIGrid/Template_Item(Clone)/HeadIcon");
 				Assert.Contains("NickName [UILabel \"bob\"]", a.WaitFor("NickName"));
 				a.Run("click FollowButton");
