@@ -116,7 +116,7 @@ public class StatePrivateChat : SceneState
     bool checkNewChat = false;
     private void Init()
     {
-        checkNewChat = true;
+        checkNewChat = targetFromOtherPage == null;
         GameObject t_goTmp = GenericHelper.FindChildByName( mUIRoot, "search_rs", true);
         searchInput = t_goTmp.GetComponent<UIInput>();
         EventDelegate.Add( searchInput.onChange, OnSearchPlayerID);
@@ -195,6 +195,8 @@ public class StatePrivateChat : SceneState
         selectedTarget = null;
         targetFromOtherPage = null;
         ClearChatItemObjs();
+        chatSettings.SetActive(false);
+        chatList.SetActive(true);
         scrollView.transform.localPosition = Vector3.zero;
         UIPanel panel = scrollView.GetComponent<UIPanel>();
         panel.clipOffset = Vector2.zero;
@@ -1156,6 +1158,14 @@ public class StatePrivateChat : SceneState
         if(mWwwSetChatTop.error != null)
         {
             Debug.LogWarning("fail to request: " + mWwwSetChatTop.error );
+            if(uploadIngoreData)
+            {
+                UploadChatIgnore();
+            }
+            else
+            {
+                base.OnLeave();
+            }
         }
         else if(mWwwSetChatTop.isDone)
         {
@@ -1201,6 +1211,7 @@ public class StatePrivateChat : SceneState
         if(mWwwSetChatIgnore.error != null)
         {
             Debug.LogWarning("fail to request: " + mWwwSetChatIgnore.error );
+            base.OnLeave();
         }
         else if(mWwwSetChatIgnore.isDone)
         {

@@ -242,6 +242,8 @@ public class SocialTests
 			Character bob = Player(s, "bob");
 			Follow(s, alice, bob);
 			Follow(s, bob, alice);
+			// an unread message of another player does not take the chat opened with bob
+			s.World.AddChat(Player(s, "carol").Pid, alice.Pid, "hi");
 			using (PlayerProcess a = InCity(s, "alice"))
 			using (PlayerProcess b = InCity(s, "bob"))
 			{
@@ -261,7 +263,7 @@ public class SocialTests
 				string ui = a.WaitFor("Content [UILabel \"Hi alice\"]");
 				Assert.Contains("Template_OtherChat(Clone)", ui);
 				Assert.DoesNotContain("！", ui);
-				Assert.Equal(2, s.World.Chats.Count);
+				Assert.Equal(3, s.World.Chats.Count);
 				AssertNoException(a, "StatePrivateChat");
 				AssertNoException(b, "StatePrivateChat");
 			}
@@ -331,6 +333,16 @@ public class SocialTests
 			{
 				a.Run("click PrivateChat");
 				a.WaitFor("Content [UILabel \"hello\"]");
+				// two keys typed in the search box at once list the partner once; the search leaves no partner
+				// selected, so the settings open before it close with it
+				a.Run("click ButtonDetails");
+				a.Run("type search_rs " + bob.Pid.ToString().Substring(0, 1));
+				a.Run("type search_rs " + bob.Pid);
+				a.Run("wait 0.3");
+				Assert.Equal(new[] { "bob" }, RowNames(a.Run("ui"), "FriendUIGrid"));
+				a.Run("click ButtonTopChat");
+				a.Run("click Template_Friend(Clone)");
+				a.WaitFor("Content [UILabel \"hello\"]");
 				a.Run("click ButtonDetails");
 				Assert.Contains("PlayerID [UILabel \"" + bob.Pid + "\"]", a.Run("ui"));
 				a.Run("click ChatSettings/PlayerHead");
@@ -342,14 +354,32 @@ public class SocialTests
 				a.Run("click msgbox_yes");
 				Assert.DoesNotContain("Content [UILabel \"hello\"]", a.WaitFor("ChatScrollView"));
 				Assert.Single(alice.HiddenChats);
-				// two keys typed in the search box at once list the partner once
-				a.Run("type search_rs " + bob.Pid.ToString().Substring(0, 1));
-				a.Run("type search_rs " + bob.Pid);
-				a.Run("wait 0.3");
-				Assert.Equal(new[] { "bob" }, RowNames(a.Run("ui"), "FriendUIGrid"));
 				a.Run("click btn_close");
 				Eventually(a, () => alice.ChatTop.Contains(bob.Pid) && alice.ChatIgnore.Contains(bob.Pid));
 				AssertNoException(a, "StatePrivateChat");
+			}
+		}
+	}
+
+	[Fact]
+	public void SettingsTheServerDoesNotSaveStillLeaveTheChat()
+	{
+		using (GameSession s = new GameSession())
+		{
+			Character alice = Player(s, "alice");
+			Character bob = Player(s, "bob");
+			s.World.AddChat(bob.Pid, alice.Pid, "hello");
+			using (PlayerProcess a = InCity(s, "alice"))
+			{
+				s.Server.Town.Route("/game/friend/setchattop", (req, acc, c) => throw new InvalidOperationException("not saved"));
+				s.Server.Town.Route("/game/friend/setchatignore", (req, acc, c) => throw new InvalidOperationException("not saved"));
+				a.Run("click PrivateChat");
+				a.WaitFor("Content [UILabel \"hello\"]");
+				a.Run("click ButtonDetails");
+				a.Run("click ButtonTopChat");
+				a.Run("click ButtonDisturb");
+				a.Run("click btn_close");
+				Assert.DoesNotContain("ui_scene_talk", a.WaitGone("ui_scene_talk"));
 			}
 		}
 	}
