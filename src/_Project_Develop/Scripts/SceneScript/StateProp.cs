@@ -164,6 +164,8 @@ public class StateProp : SceneState {
 				
 				GenericHelper.NGUIOnClickSound (this.buttonAll, OnButtonAll);
 				
+				unlockThirdSlot = false;
+				unlockFourthSlot = false;
 				this.slotCount = (int)jd ["SlotCount"];
 				if (this.slotCount == 3) {
 					GameObject unlock = GenericHelper.FindChildByName (column2, "Lock",true);
