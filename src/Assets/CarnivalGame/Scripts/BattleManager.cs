@@ -3749,7 +3749,7 @@ public class BattleManager : MonoBehaviour
         for (int i = 0; i < ts.Length; ++i)
         {
             Transform t = ts[i];
-            if (t.name.Contains(prefix_particale) && t.name != go.name)
+            if (t.name.Contains(prefix_particale) && t.name != go.name && !BattlePlayer.HasMatchingAncestor(t, go.transform, prefix_particale))
             {
                 GetParticleStartSize(t.gameObject, prefix_particale, startsizelist, radiussizelist, speedsizelist);
             }

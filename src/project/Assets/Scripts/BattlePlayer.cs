@@ -1373,7 +1373,7 @@ public class BattlePlayer : BasePlayer
         return index;
     }
     
-    private static bool HasMatchingAncestor(Transform t, Transform root, string prefix)
+    public static bool HasMatchingAncestor(Transform t, Transform root, string prefix)
     {
         for (Transform p = t.parent; p != null && p != root; p = p.parent)
         {
