@@ -35,6 +35,9 @@ public class LoginTests
 			Character c = session.World.CharacterOf(session.World.FindChannelAccount("quickSdk", "newbie"));
 			Assert.NotNull(c);
 			Assert.Equal(0, c.TutorialStep);
+			// the chat socket binds once it has connected, which may come after the tutorial has started
+			for (int i = 0; i < 40 && !session.Server.Chat.IsBound(c.Pid); i++)
+				player.Run("wait 0.25");
 			Assert.True(session.Server.Chat.IsBound(c.Pid));
 		}
 	}
