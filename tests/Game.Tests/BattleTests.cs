@@ -40,8 +40,9 @@ public class BattleTests
 					room.Viruses.Clear();
 				EatMe(room, session, 400, 11);
 				player.WaitFor("FinalRank", 20);
+				// his death counts, though a slow client may have asked to relive before the settle reached it
 				lock (room.Lock)
-					Assert.True(room.Fighters.First(f => !f.IsBot).Dead, "eaten before the settle");
+					Assert.True(room.Fighters.First(f => !f.IsBot).DeadCount > 0, "eaten before the settle");
 				player.Run("wait 1");   // the eaten cell reaches its killer under the settle screen
 				player.Run("press 640 360");
 				player.Run("release");
