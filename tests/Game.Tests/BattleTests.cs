@@ -25,20 +25,14 @@ public class BattleTests
 			{
 				StartSoloBattle(player);
 				BattleRoom room = Room(session);
+				// a big bot beside the player, no trap to split it, and the battle's end 0.8 s away: the eaten cell
+				// still moves onto it when the settle comes
 				lock (room.Lock)
-					Me(session).SafeUntil = room.Now + 60;
-				// the room's clock is read closely, so a slow answer of the player does not eat the last 0.8 s
-				while (true)
 				{
-					lock (room.Lock)
-						if (room.Now >= room.Seconds - 0.8)
-							break;
-					Thread.Sleep(10);
-				}
-				// a big bot beside the player, no trap to split it: the eaten cell still moves onto it when the settle comes
-				lock (room.Lock)
 					room.Viruses.Clear();
-				EatMe(room, session, 400, 11);
+					room.Seconds = room.Now + 0.8;
+					EatMe(room, session, 400, 11);
+				}
 				player.WaitFor("FinalRank", 20);
 				// his death counts, though a slow client may have asked to relive before the settle reached it
 				lock (room.Lock)
