@@ -461,8 +461,8 @@ public class SocialTests
 			{
 				bob.Star = 100;
 				carol.Star = 60;
-				alice.Attentions.Add(carol.Pid);
 			}
+			Follow(s, alice, carol);
 			using (PlayerProcess a = InCity(s, "alice"))
 			{
 				a.Run("click btn_rank");
